@@ -1,0 +1,7 @@
+namespace Reiboot.Helper.DF
+{
+    /// <summary>
+    /// Handler signature for events that carry DriveDetectorEventArgs.
+    /// </summary>
+    public delegate void DriveDetectorEventHandler(object sender, DriveDetectorEventArgs e);
+}

@@ -1,0 +1,16 @@
+using System;
+using Newtonsoft.Json.Serialization;
+
+namespace Reiboot.Manager
+{
+    public class testAA
+    {
+        /// <summary>
+        /// Marks each serializer error handled, so deserialization skips the bad value.
+        /// </summary>
+        public static void Abc(Object sender, ErrorEventArgs errorArgs)
+        {
+            errorArgs.ErrorContext.Handled = true;
+        }
+    }
+}

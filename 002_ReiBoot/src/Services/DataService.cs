@@ -1,0 +1,486 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Windows;
+using SoftWareLogWrapper;
+using ReiBoot.Native;
+using ReiBoot.View;
+using System.Globalization;
+
+using ReiBoot.Helper;
+using System.Configuration;
+using Microsoft.Win32;
+using System.Windows.Media.Animation;
+using System.Windows.Media;
+
+namespace ReiBoot.Services
+{
+     public   delegate void LanguageChanged(String language);
+
+     public delegate void CheckForUpdateResult(object sender,UpdateEventArgs args);
+
+    public  class DataService:IDataService
+    {
+        private string currentLanguage;
+       private List<LanguageItem> languageList = new List<LanguageItem>();
+      private  event LanguageChanged changed;
+       private string currentTheme;
+       private event CheckForUpdateResult checkResult;
+       public CultureInfo CurrentCultureInfo = System.Globalization.CultureInfo.InstalledUICulture;
+       private Dictionary<string,ResourceDictionary> _accents=new Dictionary<string, ResourceDictionary>();
+       private Dictionary<string, CancellationTokenSource> threadStateDic = new Dictionary<string, CancellationTokenSource>();
+       private AutoResetEvent autoResetEvent = new AutoResetEvent(false); 
+       public DataService()
+       {
+           InitLanguageDic();
+           InitAccent();
+           if (String.IsNullOrEmpty(ConfigurationManager.AppSettings["Theme"]))
+               currentTheme = "Default";
+           else
+               currentTheme = ConfigurationManager.AppSettings["Theme"];
+
+           ChangeTheme(currentTheme);
+       }
+
+       public string ReadAppSettingsConfig(string key)
+       {
+           if (String.IsNullOrEmpty(ConfigurationManager.AppSettings[key]))
+               return null;
+           else
+               return ConfigurationManager.AppSettings[key];
+       }
+
+
+       public bool WriteAppSettingsConfig(string key,string value)
+       {
+           try
+           {
+
+               Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+               config.AppSettings.Settings[key].Value = value;
+               config.Save(ConfigurationSaveMode.Modified);
+               ConfigurationManager.RefreshSection("appSettings");
+           }
+           catch (Exception e)
+           {
+               return false;
+           }
+           return true;
+        }
+
+       public int StartDeviceService()
+       {
+           DeviceService.GetInstance();
+
+           return 0;
+       }
+
+
+       public  event LanguageChanged LanguageChangedEvent 
+        {
+            add
+            {
+               changed += value;
+            }
+            remove
+            {
+                changed -= value;
+            }
+        }
+
+       public int ChangeLanguage(string languageName)
+       {
+           currentLanguage = languageName;
+           String languageFile = AppDomain.CurrentDomain.BaseDirectory + "Languages\\" + languageName + ".xaml";
+           ResourceDictionary defaultRes = Application.Current.Resources.MergedDictionaries.ToList().Find(p => p.Source.
+               OriginalString.Equals("Languages/DefaultLanguage.xaml"));
+            if(File.Exists(languageFile))
+            {  
+
+               ResourceDictionary activeRes = new ResourceDictionary { Source = new Uri(languageFile, UriKind.Absolute) };
+               Application.Current.Resources.BeginInit();
+               Application.Current.Resources.MergedDictionaries.Remove(languageList.Find(p=>p.Name==languageName).LanguageResource);
+               Application.Current.Resources.MergedDictionaries.Add(activeRes);
+               Application.Current.Resources.EndInit();
+            }
+           else
+            {
+                ResourceDictionary res = new ResourceDictionary { Source = new Uri("Languages/DefaultLanguage.xaml", UriKind.Relative) };
+                foreach (Object key in defaultRes.Keys)
+                {
+                    defaultRes[key] = res[key];
+                }
+            }
+            
+            
+            CurrentCultureInfo =new System.Globalization.CultureInfo( languageName);
+            System.Threading.Thread.CurrentThread.CurrentCulture = CurrentCultureInfo;
+           if(changed!=null)
+           changed(languageName);
+
+         try
+         {
+           RegistryKey key1 = Microsoft.Win32.Registry.LocalMachine;
+           RegistryKey softKey = key1.OpenSubKey("SoftWare\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\Peldabex Reiboot", true);
+                         if (softKey != null)
+                         {
+                                 softKey.SetValue(ReadAppSettingsConfig("Environment"), languageList.Find(p => p.Name == languageName).LCID);
+             
+                                 softKey.Close();
+                         }
+         }
+         catch (Exception e)
+         {
+               return -1;
+         }
+         return 0;
+      }
+
+
+
+     
+       
+
+        private void InitLanguageDic()
+        {
+            foreach (string language in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory + "Languages"))
+            {
+                ResourceDictionary res = new ResourceDictionary();
+                res.Source = new Uri(language, UriKind.Absolute);
+               LanguageItem languageItem = new LanguageItem
+               {
+                   Name=Path.GetFileNameWithoutExtension(language),
+                   DisplayName=res["LanguageName"] as String,
+                   EnglishName=res["Name"] as String,
+                   LCID=CultureInfo.GetCultureInfo(Path.GetFileNameWithoutExtension(language)).LCID,
+                   LanguageResource=res
+               };
+               languageList.Add(languageItem);
+           }
+        }
+
+        public System.Collections.IList GetLanguageList()
+        {
+            return languageList;
+        }
+
+        public int SendReport(ReportInfo info,Action<Boolean,Exception> callback)
+        {
+            String content = "Name: " + info.ReportName + "\nDeviceInfo: " + info.ReportDeviceInfo + "\nProblem: " + info.ReportProblem;
+            Byte[] pBData1 = Encoding.UTF8.GetBytes("ReiBoot");
+            GCHandle hObject1 = GCHandle.Alloc(pBData1, GCHandleType.Pinned);
+            IntPtr pfoo1 = hObject1.AddrOfPinnedObject( );
+
+            if (hObject1.IsAllocated)
+                hObject1.Free();
+
+                Byte[] pBData2 = Encoding.UTF8.GetBytes(content);
+                GCHandle hObject2 = GCHandle.Alloc(pBData2, GCHandleType.Pinned);
+                IntPtr pfoo2 =hObject2.AddrOfPinnedObject();
+
+                if (hObject2.IsAllocated)
+                    hObject2.Free();
+
+                Byte[] pBData3 = Encoding.UTF8.GetBytes(info.ReportEmail);
+                GCHandle hObject3 = GCHandle.Alloc(pBData3, GCHandleType.Pinned);
+                IntPtr pfoo3 =hObject3.AddrOfPinnedObject();
+
+                if (hObject3.IsAllocated)
+                    hObject3.Free();
+
+                int returnValue = InfoReportDll.SendInfoReport(pfoo1, pfoo3, pfoo2);
+                if (returnValue != 0)
+                {
+                    callback(false, null);
+                }
+                if (returnValue == 0)
+                {
+                    callback(true, null);
+                }
+            return 0;
+        }
+
+       public void  InitAccent()
+       {
+          String[] names= new String[] {"Blue","Default","Green", "Lawngreen", "LightBlue", "MistyRose", "Turquoise"};
+          foreach (var name in names)
+          {
+              ResourceDictionary rd = new ResourceDictionary();
+              rd.Source = new Uri(String.Format("pack://application:,,,/ReiBoot;component/Theme/Colors/{0}.xaml",name));
+              _accents.Add(name,rd);
+          }
+          
+       }
+
+       public int ChangeTheme(String themeName)
+       {
+           currentTheme = themeName;
+           ApplyResourceDictionary(_accents[themeName], Application.Current.Resources.MergedDictionaries[2]);
+           WriteAppSettingsConfig("Theme",currentTheme);
+           return 0;
+       }
+
+       [System.Security.SecurityCritical]
+       private void ApplyResourceDictionary(System.Windows.ResourceDictionary newRd, System.Windows.ResourceDictionary oldRd)
+       {
+           oldRd.BeginInit();
+           foreach (System.Collections.DictionaryEntry item in newRd)
+           {
+               if (oldRd.Contains(item.Key)) oldRd.Remove(item.Key);
+               oldRd.Add(item.Key, item.Value);
+           }
+           oldRd.EndInit();
+       }
+
+       public event CheckForUpdateResult CheckedResult
+       {
+           add
+           {
+               checkResult += value;
+           }
+           remove
+           {
+               checkResult -= value;
+           }
+       }
+
+      public int RegisterThreadCancel(String threadName)
+      {
+           if(!threadStateDic.ContainsKey(threadName))
+            threadStateDic.Add(threadName, new CancellationTokenSource());
+           return 0;
+      }
+
+      public int ChangeThreadState(String threadName,Boolean remove)
+      {
+          if (threadStateDic.ContainsKey(threadName))
+          {
+              threadStateDic[threadName].Cancel(true);
+              if(remove)
+              threadStateDic.Remove(threadName);
+          }
+
+           return 0;
+      }
+
+       public int SetResetEvent()
+      {
+          autoResetEvent.Set();
+          return 0;
+      }
+
+
+       public int CheckeForUpdate(Action<UpdateEventArgs,Exception> callback)
+       {
+           HttpWebRequest httpUrl;
+          
+          
+               try
+               {
+                   httpUrl = (HttpWebRequest.Create("http://www.peldabex.com/downloads/reiboot.txt")) as HttpWebRequest;
+                   httpUrl.Timeout = 10000;
+                   LogHelper.Instance.WriteInfo("Start read update info:   " + DateTime.Now.Second + ":" + DateTime.Now.Millisecond);
+                   using (Stream stream = httpUrl.GetResponse().GetResponseStream())
+                   {
+                       LogHelper.Instance.WriteInfo("End read:   " + DateTime.Now.Second + ":" + DateTime.Now.Millisecond);
+                       stream.ReadTimeout = 5000;
+                       stream.WriteTimeout = 5000;
+                       Byte[] bytes = new byte[256];
+                       stream.Read(bytes, 0, bytes.Length);
+                       String currentVersion = Encoding.UTF8.GetString(bytes);
+                       currentVersion = currentVersion.Substring(0, currentVersion.LastIndexOf(".") + 2);
+                       String localVersion = String.Empty;
+
+                       localVersion = ReadAppSettingsConfig("LocalVersion");
+
+                       int thenewVersion = localVersion.CompareTo(currentVersion);
+                       if (thenewVersion < 1)
+                       {
+                           if (!IsSkiped(currentVersion))
+                           {
+                               RaiseEvent(new UpdateEventArgs { IsChecking = false, HasNewVersion = true, LocVersion = localVersion, NetVersion = currentVersion});
+
+                               if (callback != null)
+                               {
+                                   callback(new UpdateEventArgs { IsChecking = false, HasNewVersion = true, LocVersion = localVersion, NetVersion = currentVersion },
+                                       null);
+                               }
+                           }
+                           else
+                           {
+                               RaiseEvent(new UpdateEventArgs { IsChecking = false, HasNewVersion = false });
+
+                               if (callback != null)
+                               {
+                                   callback(new UpdateEventArgs { IsChecking = false, HasNewVersion =false  },
+                                       null);
+                               }
+                           }
+                           return 0;
+                       }
+                       else
+                       {
+                           RaiseEvent(new UpdateEventArgs
+                            {
+                                IsChecking = false,
+                                HasNewVersion = false,
+                                LocVersion = localVersion,
+                                NetVersion = currentVersion
+                            });
+
+                           if (callback != null)
+                           {
+                               callback(new UpdateEventArgs
+                                {
+                                    IsChecking = false,
+                                    HasNewVersion = false,
+                                    LocVersion = localVersion,
+                                    NetVersion = currentVersion
+                                },
+                                    null);
+                           }
+                           return 0;
+                       }
+                            }
+               }
+               catch (WebException exception)
+               {
+                   LogHelper.Instance.WriteError(exception.Message.ToString(),exception);
+                   RaiseEvent(new UpdateEventArgs
+                         {
+                                IsChecking = false,
+                                HasNewVersion = false,
+                                LocVersion = null,
+                                NetVersion = null,
+                         });
+                   if (callback != null)
+                   {
+                       callback(null,
+                          exception);
+                   }
+                   return -1;
+               }
+
+
+       }
+
+       private void RaiseEvent(UpdateEventArgs args)
+       {
+           if (checkResult != null)
+           {
+               checkResult(null,args);
+           }
+       }
+
+
+       public int DownloadFile(IAsyncResult ar, Action<long,long,Double,Exception> callback)
+       {
+           Thread.CurrentThread.CurrentCulture = CurrentCultureInfo;
+           Thread.CurrentThread.CurrentUICulture = CurrentCultureInfo;
+          HttpWebRequest httpUrl  = null;
+
+           String configUrl = ReadAppSettingsConfig("DownloadUrl");
+           if (configUrl != null)
+           {
+               httpUrl = (HttpWebRequest.Create(configUrl)) as HttpWebRequest;
+           }
+           else
+               httpUrl = (HttpWebRequest.Create("http://www.peldabex.com/downloads/reiboot960.exe")) as HttpWebRequest;
+
+
+           
+           Int64 downloadedSize=0;
+           Int64 fileLength=0;
+           try
+           {
+               LogHelper.Instance.WriteInfo("Start GetResponse:   " + DateTime.Now.Second + ":" + DateTime.Now.Millisecond);
+
+               using (Stream stream = httpUrl.GetResponse().GetResponseStream())
+               {
+                   LogHelper.Instance.WriteInfo("end GetResponse:   " + DateTime.Now.Second + ":" + DateTime.Now.Millisecond);
+
+                   stream.ReadTimeout = 15000;
+                   stream.WriteTimeout = 15000;
+
+                   fileLength = httpUrl.GetResponse().ContentLength;
+
+                   using (FileStream fileStream = new FileStream(Environment.GetEnvironmentVariable("TEMP") + "\\reiboot.exe", FileMode.Create))
+                    {
+                        
+                       Byte[] bytes = new byte[102400];
+
+                       int currentSize = 1; 
+
+                       while (currentSize > 0)
+                       {
+                           if (threadStateDic.ContainsKey("DownloadThreadWait"))
+                           {
+                               if (threadStateDic["DownloadThreadWait"].IsCancellationRequested)
+                               {
+                                   autoResetEvent.WaitOne();
+                               }
+                           }
+                           
+                           if (!threadStateDic.ContainsKey("DownloadThreadCancel") || threadStateDic["DownloadThreadCancel"].IsCancellationRequested)
+                           {
+                                   fileStream.Flush();
+                                   fileStream.Close();
+                                   return -1;
+                           }
+                                
+                           try
+                           {
+                               currentSize = stream.Read(bytes, 0, 10240);
+                           }
+                           catch (Exception exception)
+                           {
+                               LogHelper.Instance.WriteError(exception.Message.ToString(), exception);
+
+                               callback(fileLength,downloadedSize,Convert.ToDouble(downloadedSize)  / Convert.ToDouble(fileLength) * 100, exception);
+                               return -1;
+                           }
+                           downloadedSize += currentSize;
+
+                           callback(fileLength, downloadedSize, Convert.ToDouble(downloadedSize) / Convert.ToDouble(fileLength) * 100, null);
+                           fileStream.Write(bytes, 0, currentSize);
+
+                       }
+                       
+                    }
+
+               }
+
+           }
+           catch (WebException exception)
+           {
+               LogHelper.Instance.WriteError(exception.Message.ToString(),exception);
+               callback(fileLength, downloadedSize, Convert.ToDouble(downloadedSize) / Convert.ToDouble(fileLength) * 100, exception);
+               return -1;
+           } 
+
+           if(httpUrl!=null)
+           {
+               httpUrl.Abort();
+               httpUrl=null;
+           }
+
+           return 0;
+       }
+
+
+       private Boolean IsSkiped(String netVersion)
+       {
+           if(netVersion.Equals(ConfigurationManager.AppSettings["SkipVersion"]))
+               return true;
+           else
+               return false;
+       }
+    }
+}
