@@ -1,7 +1,7 @@
 using System;
 using reiboot.core.repair;
 
-unsafe public class RepairManagerImpl:IDisposable
+unsafe public partial class RepairManagerImpl:IDisposable
 {
     private TSRepairManager* m_pRepairManager;
     private DeviceRepairCallback* m_pRepairCallback;
