@@ -107,22 +107,34 @@ namespace reiboot.core.device
             lock (_fileLock)
             {
                 string path = FilePath;
-                var lines = File.Exists(path) ? new List<string>(File.ReadAllLines(path)) : new List<string>();
-                var pending = new Dictionary<string, string>(changes, StringComparer.OrdinalIgnoreCase);
-                for (int i = 0; i < lines.Count; i++)
+                for (int attempt = 0; ; attempt++)
                 {
-                    int index = lines[i].IndexOf('=');
-                    if (index > 0 && pending.TryGetValue(lines[i].Substring(0, index).Trim(), out string value))
+                    try
                     {
-                        lines[i] = lines[i].Substring(0, index).Trim() + "=" + value;
-                        pending.Remove(lines[i].Substring(0, index));
+                        var lines = File.Exists(path) ? new List<string>(File.ReadAllLines(path)) : new List<string>();
+                        var pending = new Dictionary<string, string>(changes, StringComparer.OrdinalIgnoreCase);
+                        for (int i = 0; i < lines.Count; i++)
+                        {
+                            int index = lines[i].IndexOf('=');
+                            string key = index > 0 ? lines[i].Substring(0, index).Trim() : string.Empty;
+                            if (index > 0 && pending.TryGetValue(key, out string value))
+                            {
+                                lines[i] = key + "=" + value;
+                                pending.Remove(key);
+                            }
+                        }
+                        foreach (var pair in pending)
+                        {
+                            lines.Add(pair.Key + "=" + pair.Value);
+                        }
+                        File.WriteAllLines(path, lines);
+                        return;
+                    }
+                    catch (IOException) when (attempt < 5)
+                    {
+                        Thread.Sleep(50);
                     }
                 }
-                foreach (var pair in pending)
-                {
-                    lines.Add(pair.Key + "=" + pair.Value);
-                }
-                File.WriteAllLines(path, lines);
             }
         }
 
