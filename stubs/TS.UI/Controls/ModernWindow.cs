@@ -1,0 +1,19 @@
+// Stand-in for the maker's TS.UI library: the program's window and dialog base, a plain WPF window.
+using System.Windows;
+
+namespace TS.UI.Controls
+{
+    public class ModernWindow : Window, IView
+    {
+        /// <summary>
+        /// The frame this window navigates its pages in (the main window's main_frame), or null.
+        /// </summary>
+        public ModernFrame NavigationFrame
+        {
+            get
+            {
+                return ModernFrame.FindIn(this);
+            }
+        }
+    }
+}
