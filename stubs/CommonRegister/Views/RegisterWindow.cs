@@ -1,6 +1,7 @@
 // Stand-in for the maker's CommonRegister library: its register window, a plain WPF window that
 // takes an email and a registration code and refuses every code with a message.
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -38,10 +39,11 @@ namespace CommonRegister.Views
             Language = XmlLanguage.GetLanguage(ResourceDictionaryHelper.Culture.IetfLanguageTag);
             FlowDirection = ResourceDictionaryHelper.Culture.TextInfo.IsRightToLeft ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
 
-            if (Banner != null && VisualTreeHelper.GetParent(Banner) == null)
+            UIElement banner = Banner;
+            if (banner != null && VisualTreeHelper.GetParent(banner) == null)
             {
-                _panel.Children.Add(Banner);
-                Closed += (s, e) => _panel.Children.Remove(Banner);
+                _panel.Children.Add(banner);
+                Closed += (s, e) => _panel.Children.Remove(banner);
             }
             _emailBox.Text = email ?? string.Empty;
             _codeBox.Text = code ?? string.Empty;
@@ -97,7 +99,7 @@ namespace CommonRegister.Views
             OnUIThread(() =>
             {
                 string text = "Your licence has no room left for the connected device.";
-                Window owner = MainWindow();
+                Window owner = OwnerWindow();
                 if (owner != null)
                 {
                     MessageBox.Show(owner, text, "Device limit", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -118,7 +120,7 @@ namespace CommonRegister.Views
 
         private void SetOwner()
         {
-            Window owner = MainWindow();
+            Window owner = OwnerWindow();
             if (owner != null)
             {
                 Owner = owner;
@@ -137,10 +139,14 @@ namespace CommonRegister.Views
             return link;
         }
 
-        private static Window MainWindow()
+        /// <summary>
+        /// The active window (a dialog may be open over the main window), else the main window.
+        /// </summary>
+        private static Window OwnerWindow()
         {
-            Window main = Application.Current?.MainWindow;
-            return main != null && main.IsVisible ? main : null;
+            Application app = Application.Current;
+            Window owner = app?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive) ?? app?.MainWindow;
+            return owner != null && owner.IsVisible ? owner : null;
         }
 
         private static void OnUIThread(Action action)

@@ -1,6 +1,7 @@
 // Stand-in for the maker's TSEmbeddedPurchase library: its purchase window, a plain WPF window whose
 // payment always fails; it can only be cancelled, or hand the user to the program's web links.
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -32,11 +33,12 @@ namespace TSEmbeddedPurchase.Views
             }
 
             DockPanel root = new DockPanel { Margin = new Thickness(16) };
-            if (Banner != null && VisualTreeHelper.GetParent(Banner) == null)
+            UIElement banner = Banner;
+            if (banner != null && VisualTreeHelper.GetParent(banner) == null)
             {
-                DockPanel.SetDock(Banner, Dock.Left);
-                root.Children.Add(Banner);
-                Closed += (s, e) => root.Children.Remove(Banner);
+                DockPanel.SetDock(banner, Dock.Left);
+                root.Children.Add(banner);
+                Closed += (s, e) => root.Children.Remove(banner);
             }
 
             StackPanel panel = new StackPanel { Margin = new Thickness(12, 0, 0, 0) };
@@ -76,10 +78,10 @@ namespace TSEmbeddedPurchase.Views
             Action show = () =>
             {
                 PurchaseWindow window = new PurchaseWindow();
-                Window main = app.MainWindow;
-                if (main != null && main.IsVisible)
+                Window owner = app.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive && w != window) ?? app.MainWindow;
+                if (owner != null && owner.IsVisible)
                 {
-                    window.Owner = main;
+                    window.Owner = owner;
                     window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 }
                 else
