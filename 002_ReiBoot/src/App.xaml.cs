@@ -6,7 +6,6 @@ using ReiBoot.Helper.Watchdog;
 using ReiBoot.Manager;
 using ReiBoot.Properties;
 using ReiBoot.ViewModels;
-using ReiBoot.Views;
 using Newtonsoft.Json;
 using System;
 using System.Net;
@@ -19,7 +18,6 @@ using TS.Common.AntiCrackImpl;
 using TS.Common.Helper;
 using TS.Common.RenewBuy;
 using TS.Common.Security;
-using TS.UI.Win32;
 using TSEmbeddedPurchase.Services;
 using AppService.Component;
 using System.Windows.Interop;
@@ -103,7 +101,7 @@ namespace ReiBoot
             if (AntiCrackImpl.CheckFilesBeModified())
             {
                 DialogManager.ShowDialog(new ReiBoot.Dialog.CrackeDialog());
-                TS.Common.SimpleCommon.JumpLink(TS.Common.ProductLinkType.DefaultChoice, string.Empty);
+                TS.Common.SimpleCommon.JumpLink(TSCommon.ProductLinkType.DefaultChoice, string.Empty);
 
                 AppService.Component.Components.Logger.Info("=====" + AppService.Component.Components.AppConfig.Name + " cacked. =====");
                 // Environment.Exit ends the process without running OnExit. So the Close flag is
@@ -281,11 +279,11 @@ namespace ReiBoot
                 {
                     if (SiteHelper.IsToolKitSubprogram)
                     {
-                        TS.Common.SimpleCommon.RequestLink(TS.Common.ProductLinkType.ChoiceFlashWebUrl, "");
+                        TS.Common.SimpleCommon.RequestLink(TSCommon.ProductLinkType.ChoiceFlashWebUrl, "");
                     }
                     else
                     {
-                        TS.Common.SimpleCommon.JumpLink(TS.Common.ProductLinkType.ChoiceFlashWebUrl, "");
+                        TS.Common.SimpleCommon.JumpLink(TSCommon.ProductLinkType.ChoiceFlashWebUrl, "");
                     }
                     GAHelper.IsFirstRunning = true;
                 }
@@ -293,11 +291,11 @@ namespace ReiBoot
                 {
                     if (SiteHelper.IsToolKitSubprogram)
                     {
-                        TS.Common.SimpleCommon.RequestLink(TS.Common.ProductLinkType.ReiBootRuningWebUrl, "");
+                        TS.Common.SimpleCommon.RequestLink(TSCommon.ProductLinkType.ReiBootRuningWebUrl, "");
                     }
                     else
                     {
-                        TS.Common.SimpleCommon.JumpLink(TS.Common.ProductLinkType.ReiBootRuningWebUrl, "");
+                        TS.Common.SimpleCommon.JumpLink(TSCommon.ProductLinkType.ReiBootRuningWebUrl, "");
                     }
                 }
             }

@@ -9,7 +9,6 @@ using TS.Common;
 using TS.UI.Presentations;
 using ResourcesStoreOld = ReiBoot.Properties.Resources;
 using AppService.Component;
-using ReiBoot.Commands;
 using ReiBoot.Dialog;
 using ReiBoot.Helper;
 using ReiBoot.Manager;

@@ -112,4 +112,23 @@ namespace TSCommon
 
         public const string WatchDfuViedo = "WatchDFUVideo";
     }
+
+    /// <summary>
+    /// The places a backup tutorial link is opened from.
+    /// </summary>
+    public enum LinkBlockType
+    {
+        MenuKeepData
+    }
+
+    public static class BackupFlowHelper
+    {
+        /// <summary>
+        /// Opens the tutorial on keeping data, named after where it is opened from.
+        /// </summary>
+        public static void JumpLinkBakUp(LinkBlockType type)
+        {
+            TSCommon.Instance().JumpLink(ProductLinkType.Tutorial, type.ToString());
+        }
+    }
 }

@@ -1,11 +1,7 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
 using AppService.Component;
-using Dr.Data.Components;
-using Common.Base;
-using ReiBoot.Config;
 using ReiBoot.Enum;
-using Other.Cores;
 using TS.UI.Controls;
 
 namespace ReiBoot.Controls

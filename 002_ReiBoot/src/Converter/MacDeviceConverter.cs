@@ -1,4 +1,3 @@
-using Dr.Data;
 using System;
 using System.Globalization;
 using System.Linq;

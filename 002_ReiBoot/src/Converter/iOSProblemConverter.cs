@@ -1,4 +1,3 @@
-using Dr.Data.Components;
 using ReiBoot.Enum;
 using ReiBoot.Manager;
 using ReiBoot.Models;

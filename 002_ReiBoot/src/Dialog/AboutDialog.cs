@@ -35,7 +35,7 @@ namespace ReiBoot.Dialog
             this.runVersion.Text = string.Format("{0}.{1}.{2}", v1.Major, v1.Minor, v1.Build);
 
             // 不同语言版跳不同官网
-            this.link_Home.Text = SiteHelper.Instance().GetHomeAddressForAboutShow();
+            this.link_Home.Text = TSCommon.TSCommon.Instance().GetHomeAddressForAboutShow();
 
             string strSynopsis = Components.LanSer.GetString("Since_being_built_in_2007__0_has_been_focusing_on_");
             // The product name is passed twice so the pattern may use both {0} and {1}.
@@ -49,7 +49,7 @@ namespace ReiBoot.Dialog
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
             //跳转到官网主页
-            SiteHelper.Instance().JumpLink(TSCommon.ProductLinkType.Official_Home);
+            TSCommon.TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.Official_Home);
         }
     }
 }

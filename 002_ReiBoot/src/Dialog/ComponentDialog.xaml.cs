@@ -1,6 +1,5 @@
 using ReiBoot.Helper;
 using ReiBoot.Manager;
-using ReiBoot.ServiceProxy;
 using ReiBoot.ViewModel;
 using System;
 using System.Text;

@@ -31,7 +31,7 @@ namespace ReiBoot.Dialog
             this.txt_tip2.Text = string.Format(strUpCrackTitle, ReiBoot.Helper.MainAssemblyHelper.Instance.Title);
 
             // 官网主页
-            this.runHome.Text = TSCommon.SiteHelper.Instance().GetHomeAddressForAboutShow();
+            this.runHome.Text = TSCommon.TSCommon.Instance().GetHomeAddressForAboutShow();
         }
 
         public override void OnApplyTemplate()
@@ -42,7 +42,7 @@ namespace ReiBoot.Dialog
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
             //跳转到官网主页
-            TSCommon.SiteHelper.Instance().JumpLink(TSCommon.ProductLinkType.Official_Home);
+            TSCommon.TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.Official_Home);
         }
 
         //点击按钮，退出窗口

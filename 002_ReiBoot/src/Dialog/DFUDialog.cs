@@ -2,7 +2,6 @@ using AppService.Component;
 using AppService.Core;
 using ReiBoot.ViewModels.DialogVM;
 using System.Windows;
-using TS.Base.Global;
 using TSCommon;
 
 namespace ReiBoot.Dialog

@@ -1,5 +1,4 @@
 using ReiBoot.Enum;
-using ReiBoot.Gui.db;
 using ReiBoot.Helper;
 using ReiBoot.Manager;
 using ReiBoot.Models;

@@ -1,9 +1,7 @@
 using AppService.Core;
 using ReiBoot.Controls;
 using ReiBoot.Enum;
-using ReiBoot.Extension;
 using ReiBoot.Helper;
-using ReiBoot.Helpers;
 using ReiBoot.Manager;
 using ReiBoot.Models;
 using System;

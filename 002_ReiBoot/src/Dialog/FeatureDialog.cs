@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using TS.Common.Helper;
 using TS.UI.Controls;
 using TS.UI.Presentations;
+using WPFAssets.Helpers;
 
 namespace ReiBoot.Dialog
 {

@@ -1,8 +1,6 @@
 using AppService.Core;
 using ReiBoot.Controls;
-using ReiBoot.Extension;
 using ReiBoot.Helper;
-using ReiBoot.Helpers;
 using ReiBoot.Manager;
 using System;
 using System.Timers;
@@ -10,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using TS.UI.Controls;
 using AppService.Component;
-using ReiBoot.Services.File;
 using ReiBoot.Enum;
 
 namespace ReiBoot.Dialog

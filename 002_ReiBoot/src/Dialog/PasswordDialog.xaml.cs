@@ -5,8 +5,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using TS.UI.Controls;
-using ReiBoot.Extension;
-using ReiBoot.Helpers;
 using AppService.Component;
 
 namespace ReiBoot.Dialog

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ReiBoot.Helper;
 using ReiBoot.Manager;
-using ReiBoot.Service;
 using TS.Common;
 using TSCommon;
 

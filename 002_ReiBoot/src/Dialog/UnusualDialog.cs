@@ -3,7 +3,6 @@ using AppService.Core;
 using ReiBoot.Helper;
 using ReiBoot.Manager;
 using System.Windows;
-using TS.Base.Global;
 using TSCommon;
 
 namespace ReiBoot.Dialog

@@ -1,8 +1,6 @@
 using AppService.Core;
 using ReiBoot.Controls;
-using ReiBoot.Extension;
 using ReiBoot.Helper;
-using ReiBoot.Helpers;
 using ReiBoot.Manager;
 using System;
 using System.Timers;

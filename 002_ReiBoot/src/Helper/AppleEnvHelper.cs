@@ -1,8 +1,6 @@
-using AgentSupportCLR;
 using AppService;
 using AppService.Component;
 using AppService.Core;
-using AppService.Helper;
 using iTunesRepairCommon.Helpers;
 using ReiBoot.Controls;
 using ReiBoot.Manager;

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using AppService.Core;
 using ReiBoot.Manager;
 using ReiBoot.ViewModels;
 using TSEmbeddedPurchase.Helpers;
@@ -55,7 +56,7 @@ namespace ReiBoot.Helper
                 // release values are sent as they are.
                 if (cd4.Equals("tscn", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    cd4 = TSCommon.Instance().GetPID() == 9734 ? "360_nxz" : "tscn";
+                    cd4 = TSCommon.TSCommon.Instance().GetPID() == 9734 ? "360_nxz" : "tscn";
                 }
                 string cd5 = _isComputerInformation;
                 string cd6 = "Win";
@@ -65,7 +66,7 @@ namespace ReiBoot.Helper
 
                 // A pid of 0 means the caller gave none, so the running product's PID is used; the
                 // same value goes into cd9 and Pid.
-                int forcePid = pid == 0 ? TSCommon.Instance().GetPID() : pid;
+                int forcePid = pid == 0 ? TSCommon.TSCommon.Instance().GetPID() : pid;
                 string dimension = string.Format("&cd1={0}&cd2={1}&cd3={2}&cd4={3}&cd5={4}&cd6={5}&cd7={6}&cd8={7}&cd9={8}&cd10={9}", 
                     cd1, cd2, cd3, cd4, cd5, cd6, cd7, cd8, forcePid, cd10);
                 // Without a logged-in user the account is sent as an empty string.
@@ -106,7 +107,7 @@ namespace ReiBoot.Helper
             TSChinesePurchaseInitHelper.InitGABase(new CommonGAImpl());
             TSChinesePurchaseInitHelper.InitRegisters(new ReigterContext());
 
-            TSResourceResetHelper.SetProductMinPid(TSCommon.Instance().GetMainPID());
+            TSResourceResetHelper.SetProductMinPid(TSCommon.TSCommon.Instance().GetMainPID());
 
             var leftBanner = new BitmapImage(new Uri("/Reiboot;component/Themes/Images/CNBuy/Left.png", UriKind.Relative));
             // A constructor result is never null, so the banner is always set.
@@ -124,7 +125,7 @@ namespace ReiBoot.Helper
 
             TSChinesePurchaseInitHelper.FeedBackFunc += () =>
             {
-                TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.Feedback);
+                TSCommon.TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.Feedback);
 
             };
 
@@ -132,23 +133,23 @@ namespace ReiBoot.Helper
             // discount logic.
             TSChinesePurchaseInitHelper.JumpWebBuyFunc += () =>
             {
-                TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.PurchasePage);
+                TSCommon.TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.PurchasePage);
                 DiscountHelper.Instance.RecordBuy();
             };
 
             TSChinesePurchaseInitHelper.UserAgreementFunc += () =>
             {
-                TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.UserAgreementCH);
+                TSCommon.TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.UserAgreementCH);
             };
 
             TSChinesePurchaseInitHelper.PrivacyPolicyFunc += () =>
             {
-                TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.PrivacyPolicyCH);
+                TSCommon.TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.PrivacyPolicyCH);
             };
 
             TSChinesePurchaseInitHelper.UserRegisterSuccesFunc += () =>
             {
-                TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.BuySuccess);
+                TSCommon.TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.BuySuccess);
             };
         }
     }

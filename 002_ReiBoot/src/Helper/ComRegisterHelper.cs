@@ -1,4 +1,5 @@
 using AppService.Component;
+using AppService.Core;
 using CommonRegister.Helpers;
 using CommonRegister.Models;
 using CommonRegister.ViewModels;

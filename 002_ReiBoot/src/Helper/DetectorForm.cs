@@ -34,7 +34,7 @@ namespace ReiBoot.Helper
             Visible = false;
         }
 
-        protected override void WndProc(ref Message m)
+        protected override void WndProc(ref System.Windows.Forms.Message m)
         {
             // The base handler runs first, then the message goes to the detector.
             base.WndProc(ref m);

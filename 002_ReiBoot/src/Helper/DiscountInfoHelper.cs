@@ -1,4 +1,3 @@
-using AppService.Net;
 using Newtonsoft.Json;
 using ReiBoot.Models;
 using System;

@@ -24,10 +24,10 @@ namespace ReiBoot.Helper
             ResourceDictionaryHelper.SuccessImagePath = @"pack://application:,,,/ReiBoot;component/Themes/Images/Success.png";
             CommonAction.CompressLog += () => logPath;
 
-            CommonAction.SendMailFunc += (p) => FeedBack.SendMail(Product.Instance().GetPID(), p.UserEmailAddress, p.MailContent, p.AttachmentPath);
-            CommonAction.CustomerCenterAction += () => Product.Instance().JumpLink(TSCommon.ProductLinkType.Customer, string.Empty);
-            CommonAction.SupportAction += () => Product.Instance().JumpLink(TSCommon.ProductLinkType.Support, string.Empty);
-            CommonAction.OrderFAQAction += () => Product.Instance().JumpLink(TSCommon.ProductLinkType.OrderFAQ, string.Empty);
+            CommonAction.SendMailFunc += (p) => FeedBack.SendMail(TSCommon.TSCommon.Instance().GetPID(), p.UserEmailAddress, p.MailContent, p.AttachmentPath);
+            CommonAction.CustomerCenterAction += () => TSCommon.TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.Customer, string.Empty);
+            CommonAction.SupportAction += () => TSCommon.TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.Support, string.Empty);
+            CommonAction.OrderFAQAction += () => TSCommon.TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.OrderFAQ, string.Empty);
         }
 
         public static void ShowFeedBackDialog(string info)

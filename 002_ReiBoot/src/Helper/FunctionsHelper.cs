@@ -7,13 +7,10 @@ using AppService.VVM;
 using iTunesRepairCommon.Helpers;
 
 using System.Windows;
-using AppService.Component.Components;
-using ReiBoot.Environment;
 using ReiBoot.Enum;
 using ReiBoot.Manager;
 using ReiBoot.Models;
 
-using ReiBoot.Document;
 using ReiBoot.ViewModel;
 
 namespace ReiBoot.Helper

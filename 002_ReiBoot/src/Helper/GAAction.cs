@@ -953,5 +953,55 @@ namespace ReiBoot.Helper
 		ImportDone,
 		[Description("BkupImport")]
 		ImportFail,
+		[Description("FunctionClick")]
+		HomeBlankBtn1,
+		[Description("FunctionClick")]
+		HomeBlankBtn2,
+		[Description("UpgradeDowngrade")]
+		iOS_Upgrade,
+		[Description("UpgradeDowngrade")]
+		iOS_Downgrade,
+		[Description("Downgrade")]
+		carriage_prompt_2,
+		[Description("Downgrade")]
+		UpdatePageDownloadStatus,
+		[Description("Downgrade")]
+		ContinueDowngradePageDownloadStatus,
+		[Description("Downgrade")]
+		standard_downgrade_success_situation,
+		[Description("Downgrade")]
+		standard_end_situation,
+		[Description("Downgrade")]
+		standard_final_result_situation,
+		[Description("Downgrade")]
+		depth_end_situation,
+		[Description("Downgrade")]
+		depth_final_result_situation,
+		[Description("RomDetection")]
+		VerifyTimeBySha1,
+		[Description("RomDetection")]
+		VerifyTimeByMd5,
+		[Description("SysRepair")]
+		StartRepairingPro008,
+		[Description("SysRepair")]
+		R_RepairSuccess004,
+		[Description("SysRepair")]
+		R_DeepSuccess008,
+		[Description("SysRepair")]
+		AppGuideRepairResult,
+		[Description("SysRepair")]
+		itunesRepairResult,
+		[Description("SysRepair")]
+		AppGuideStadardRepairResultOSModel,
+		[Description("SysRepair")]
+		iTunesStadardRepairResultOSModel,
+		[Description("SysRepair")]
+		iA4HasInvokeWithScenario,
+		[Description("SysRepair")]
+		ItunesHasInvokeWithScenario,
+		[Description("SysRepair")]
+		iA4End,
+		[Description("SysRepair")]
+		ItunesEnd,
 	}
 }

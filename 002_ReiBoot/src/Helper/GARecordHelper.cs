@@ -212,7 +212,7 @@ namespace ReiBoot.Helper
         public void UpdateRenewBuyInfo()
         {
             string email = CommonRegister.Helpers.NewRegisterBuyHelper.UserInfo?.email ?? "";
-            TS.Common.RenewBuy.RenewBuy.Instance.Pid = TSCommon.Instance().GetPID();
+            TS.Common.RenewBuy.RenewBuy.Instance.Pid = TSCommon.TSCommon.Instance().GetPID();
             TS.Common.RenewBuy.RenewBuy.Instance.Email = CommonRegister.Helpers.NewRegisterBuyHelper.IsRegisted ? email : string.Empty;
         }
 

@@ -1,4 +1,3 @@
-using AppService.Model;
 using ReiBoot.Enum;
 
 namespace ReiBoot.Helper

@@ -1,11 +1,12 @@
 namespace ReiBoot.Helper
 {
 	/// <summary>
-	/// Names the functions that a limited mode can restrict; members are only the two shown here.
+	/// Names the functions that a limited mode can restrict; each has its own free-try counter.
 	/// </summary>
 	public enum LimitFunction
 	{
 		ExitRecovery,
-		Reset
+		Reset,
+		DownloadFirmware
 	}
 }

@@ -15,7 +15,7 @@ namespace ReiBoot.Helper
             {
                 if(EmbeddedPurchaseHelper.IsNeedHideEmbeddedPurchase)
                 {
-                    TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.PurchasePage,string.Empty);
+                    TSCommon.TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.PurchasePage,string.Empty);
                 }
                 else
                 {
@@ -24,7 +24,7 @@ namespace ReiBoot.Helper
             }
             else
             {
-                TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.PurchasePage, string.Empty);
+                TSCommon.TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.PurchasePage, string.Empty);
             }
 
             DiscountHelper.Instance.RecordBuy();

@@ -41,5 +41,13 @@ namespace ReiBoot.Helper
         public string Trademark { get; private set; }
 
         public string Copyright { get; private set; }
+
+        /// <summary>
+        /// The product name as the program shows it to the user.
+        /// </summary>
+        public string TranslateUpdateProductName
+        {
+            get { return Title; }
+        }
     }
 }

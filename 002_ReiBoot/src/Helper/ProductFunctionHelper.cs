@@ -12,7 +12,7 @@ namespace ReiBoot.Helper
         }
 
         /// <summary>
-        /// True only for the four Mac functions. The value lives in AppVM, so it follows whatever
+        /// True only for the Mac functions. The value lives in AppVM, so it follows whatever
         /// set CurFunctionType last.
         /// </summary>
         public static bool IsMacFunction
@@ -24,6 +24,7 @@ namespace ReiBoot.Helper
                 {
                     case ProductFunction.RepairMac:
                     case ProductFunction.DowngradeMac:
+                    case ProductFunction.MacUpgrade:
                     case ProductFunction.U2LockMac:
                     case ProductFunction.MacResetDevice:
                         result = true;

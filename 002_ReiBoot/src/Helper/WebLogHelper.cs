@@ -1,6 +1,4 @@
 using ReiBoot.Manager;
-using ReiBoot.Utility;
-using ReiBoot.ws;
 using System;
 using System.Globalization;
 using System.Linq;

@@ -1,5 +1,4 @@
 using System;
-using Native.Command;
 
 namespace ReiBoot.Manager
 {

@@ -1,13 +1,5 @@
 using ReiBoot.Helper;
 using ReiBoot.Models;
-using TS.Common.Device;
-using TS.Common.Firmware;
-using TS.Common.Groups.Firmwares;
-using TS.Common.Groups.Products;
-using TS.Common.General;
-using TS.Common.Device.iBoot;
-using TS.Common.Device.iTunes3;
-using TS.Common.Groups.Utilities;
 
 namespace ReiBoot.Manager
 {

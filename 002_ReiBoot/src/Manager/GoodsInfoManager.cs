@@ -57,7 +57,7 @@ namespace ReiBoot.Manager
                 if (!SiteHelper.IsCNSite)
                 {
                     QueryProductMealHelper.GoodsParameter goodsParameter = new QueryProductMealHelper.GoodsParameter();
-                    goodsParameter.Pid = TS.Utility.Calc.Instance().GetMainPID();
+                    goodsParameter.Pid = TSCommon.TSCommon.Instance().GetMainPID();
                     // The indexer throws when the UI language has no entry, or the name is null;
                     // the exception stays inside the task and the list is left unchanged.
                     goodsParameter.Currency = DictionaryHelper.LanguageCurTypeDir[Components.LanSer.CurrentInfo?.Name];
@@ -140,7 +140,7 @@ namespace ReiBoot.Manager
         {
             Task.Run(() =>
             {
-                int pid = TS.Utility.Calc.Instance().GetMainPID();
+                int pid = TSCommon.TSCommon.Instance().GetMainPID();
                 DiscountParameter discountParameter = new DiscountParameter();
                 DiscountModel discountModel = new DiscountModel();
                 discountParameter.Parent_pid = pid;

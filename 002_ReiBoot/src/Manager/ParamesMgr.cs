@@ -6,7 +6,6 @@ using ReiBoot.Helper;
 using ReiBoot.Models;
 using System;
 using TS.Common.Helper;
-using TS.MvvmLight.Messaging;
 
 
 namespace ReiBoot.Manager

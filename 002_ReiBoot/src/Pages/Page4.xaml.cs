@@ -5,7 +5,6 @@ using ReiBoot.ViewModel;
 using Peldabex.UI.Navigation.LinkCommands;
 using System.Windows;
 using System.Windows.Controls;
-using ReiBoot.User_Controls;
 
 
 

@@ -20,10 +20,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using TS.Framework;
-using TS.MsgSupport.Bussiness;
 using TS.UI.Controls;
 using TS.UI.Presentations;
-using TS.Updater;
 using ReiBoot.ViewModels.DialogVM;
 
 namespace ReiBoot.ViewModels

@@ -20,6 +20,11 @@ namespace TS.MvvmLight.Command
             : base(execute, true)
         {
         }
+
+        public RelayCommand(Action<T> execute, bool keepTargetAlive)
+            : base(execute, keepTargetAlive)
+        {
+        }
     }
 
     public class DelegateCommand<T> : RelayCommand<T>

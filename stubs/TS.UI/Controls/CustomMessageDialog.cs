@@ -93,6 +93,11 @@ namespace TS.UI.Controls
             return Show(message, title, system_icon, null, out dialog, main_window);
         }
 
+        public static MessageBoxResult ShowMessage<T>(string message, string title, MessageBoxImage system_icon, out T dialog, object viewModel, params Window[] main_window) where T : CustomMessageDialog, new()
+        {
+            return Show(message, title, system_icon, viewModel, out dialog, main_window);
+        }
+
         private static MessageBoxResult Show<T>(string message, string title, MessageBoxImage icon, object viewModel, out T dialog, Window[] owners) where T : CustomMessageDialog, new()
         {
             if (Application.Current != null && !Application.Current.Dispatcher.CheckAccess())

@@ -1,4 +1,4 @@
-namespace Reiboot.Helper.DF
+namespace ReiBoot.Helper.DF
 {
     /// <summary>
     /// Handler signature for events that carry DriveDetectorEventArgs.

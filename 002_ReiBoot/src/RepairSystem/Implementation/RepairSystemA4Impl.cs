@@ -4,7 +4,6 @@ using ReiBoot.Message;
 using System;
 using System.Diagnostics;
 using ReiBoot.Interface;
-using ReiBoot.Manager.DataMgr;
 using System.IO;
 using System.IO.Pipes;
 using System.Threading.Tasks;

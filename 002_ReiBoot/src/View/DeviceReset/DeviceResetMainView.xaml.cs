@@ -7,7 +7,6 @@ using ReiBoot.Helper;
 using TS.UI.Controls;
 using ReiBoot.ViewModels;
 using AppService.Component;
-using ReiBoot.UpdateAgent;
 using Microsoft.Win32;
 using ReiBoot.Enum;
 

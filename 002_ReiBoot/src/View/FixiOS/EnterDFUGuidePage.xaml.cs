@@ -1,4 +1,3 @@
-using ReiBoot.Common;
 using ReiBoot.Helper;
 using System.Windows;
 using System.Windows.Controls;
@@ -20,7 +19,7 @@ namespace ReiBoot.View.FixiOS
             // The "DFUVideo" label separates this click from the recovery video, which uses the
             // same FixGuide action.
             GA.GetInstance().SendMessageToGA(new GAMessageEx() { EnumAction = GAAction.FixGuide, Label = "DFUVideo" });
-            ProductDataCommon.Instance().JumpLink(TSCommon.ProductLinkType.Buy, UrlName.WatchDfuViedo);
+            TSCommon.TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.Buy, TSCommon.UrlName.WatchDfuViedo);
         }
     }
 }

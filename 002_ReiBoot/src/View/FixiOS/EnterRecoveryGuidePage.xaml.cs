@@ -1,4 +1,3 @@
-using ReiBoot.Common;
 using ReiBoot.Helper;
 using System.Windows;
 using System.Windows.Controls;
@@ -20,7 +19,7 @@ namespace ReiBoot.View.FixiOS
             // The "RecoveryVideo" label separates this click from the DFU video under the shared
             // FixGuide action.
             GA.GetInstance().SendMessageToGA(new GAMessageEx() { EnumAction = GAAction.FixGuide, Label = "RecoveryVideo" });
-            ProductDataCommon.Instance().JumpLink(TSCommon.ProductLinkType.Buy, UrlName.WatchRecoveryViedo);
+            TSCommon.TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.Buy, TSCommon.UrlName.WatchRecoveryViedo);
         }
     }
 }

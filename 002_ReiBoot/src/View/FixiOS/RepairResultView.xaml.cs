@@ -20,7 +20,7 @@ namespace ReiBoot.View.FixiOS
         private void Button_Click_Ultdata(object sender, RoutedEventArgs e)
         {
             // Opens the UltData link through the Buy link type.
-            ReiBoot.Common.ProductDataCommon.Instance().JumpLink(ProductLinkType.Buy, "UltData");
+            TSCommon.TSCommon.Instance().JumpLink(ProductLinkType.Buy, "UltData");
         }
 
         private void Button_Click_iCarefone(object sender, RoutedEventArgs e)

@@ -1,5 +1,4 @@
 using AppService.VVM;
-using ReiBoot.Common;
 using ReiBoot.Helper;
 using System.Windows;
 using System.Windows.Controls;
@@ -21,7 +20,7 @@ namespace ReiBoot.View.FixiOS
             // Uses a separate analytics action from the recovery guide page, although both open
             // the same recovery video link.
             GA.GetInstance().SendMessageToGA(new GAMessageEx() { EnumAction = GAAction.AisiGuideRecoveryVideo, Label = string.Empty });
-            ProductDataCommon.Instance().JumpLink(TSCommon.ProductLinkType.Buy, UrlName.WatchRecoveryViedo);
+            TSCommon.TSCommon.Instance().JumpLink(TSCommon.ProductLinkType.Buy, TSCommon.UrlName.WatchRecoveryViedo);
         }
     }
 }

@@ -2,7 +2,6 @@ using AppService.VVM;
 using ReiBoot.Enum;
 using ReiBoot.Helper;
 using ReiBoot.Manager;
-using ReiBoot.View.Navigation;
 using System.Windows;
 
 namespace ReiBoot.View.PreventDataRecovery

@@ -3,7 +3,6 @@ using ReiBoot.Decorators;
 using ReiBoot.Enum;
 using ReiBoot.Helper;
 using ReiBoot.Manager;
-using ReiBoot.View.Navigation;
 using ReiBoot.ViewModels.ProblemGuide;
 using System.Windows;
 using System.Windows.Controls;

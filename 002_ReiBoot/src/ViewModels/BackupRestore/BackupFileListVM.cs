@@ -18,7 +18,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using TS.UI.Presentations;
 using AppService.Component;
-using AppService.Net;
 using TS.UI.Controls;
 using TS.Common.iOSUtil;
 using TS.Common.Helper;
@@ -285,7 +284,7 @@ namespace ReiBoot.ViewModels.BackupRestore
             }
             catch (Exception ex)
             {
-                Logger.Error("BackupFileListVM : Failed to Load iTunes Backup File Info. {0}", ex);
+                LogHelper.WriteLog("BackupFileListVM : Failed to Load iTunes Backup File Info.", ex);
             }
         }
 

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using AppService.Component;
-using AppService.Component.Impl;
 using AppService.Core;
 using AppService.VVM;
 using ReiBoot.BackupAndRestore.Implementation;
@@ -22,7 +21,6 @@ using ReiBoot.Models;
 using TS.Common;
 using TS.Common.Helper;
 using TS.Common.iOSUtil;
-using TS.Interface;
 using TS.UI.Controls;
 using TS.UI.Presentations;
 namespace ReiBoot.ViewModels.BackupRestore

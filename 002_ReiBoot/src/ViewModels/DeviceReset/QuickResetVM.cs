@@ -58,7 +58,7 @@ namespace ReiBoot.ViewModels.DeviceReset
             {
                 return new RelayCommand((p) =>
                 {
-                    Process.Instance().JumpLink(ProductLinkType.JumpLink,"ResetIntroduce");
+                    TSCommon.TSCommon.Instance().JumpLink(ProductLinkType.JumpLink,"ResetIntroduce");
                     Helper.GA.GetInstance().SendMessageToGA(new Helper.GAMessageEx() { EnumAction = Helper.GAAction.Click6Introduction, Label = string.Empty });
                 }
                 );

@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using TS.MvvmLight.Command;
-using TS.MvvmLight.Messaging;
 using TS.UI.Controls;
 using TSUI = TS.UI;
 using CommonRegister.Helpers;

@@ -21,7 +21,6 @@ using System.Windows;
 
 using System.Windows.Controls;
 
-using TS.Common.CommonImpl.Component;
 
 using TS.UI.Controls;
 

@@ -90,7 +90,7 @@ namespace ReiBoot.ViewModels.DialogVM
                 return new RelayCommand((p) =>
                 {
                     GA.GetInstance().SendMessageToGA(new GAMessageEx() { EnumAction = GAAction.Buy_Mpre_Cart, Label = string.Empty });
-                    Process.Instance().JumpLink(ProductLinkType.BuyProductPage, string.Empty);
+                    TSCommon.TSCommon.Instance().JumpLink(ProductLinkType.BuyProductPage, string.Empty);
                 }
                 );
             }
@@ -118,7 +118,7 @@ namespace ReiBoot.ViewModels.DialogVM
                             {
                                 mpHelper.DataReport("G-XXXXXXXXXX", "YOUR_API_SECRET", "add_to_cart_from_product", "ReiBoot", "Buy_Month_Cart");
                             }
-                            Process.Instance().JumpLink(ProductLinkType.JumpLink, "MonthLimitCar");
+                            TSCommon.TSCommon.Instance().JumpLink(ProductLinkType.JumpLink, "MonthLimitCar");
                             break;
                         case "OneYear":
                             GA.GetInstance().SendMessageToGA(new GAMessageEx() { EnumAction = GAAction.Buy_Year_Cart, Label = string.Empty });
@@ -127,7 +127,7 @@ namespace ReiBoot.ViewModels.DialogVM
                             {
                                 mpHelper.DataReport("G-XXXXXXXXXX", "YOUR_API_SECRET", "add_to_cart_from_product", "ReiBoot", "Buy_Year_Cart");
                             }
-                            Process.Instance().JumpLink(ProductLinkType.JumpLink, "YearLimitCar");
+                            TSCommon.TSCommon.Instance().JumpLink(ProductLinkType.JumpLink, "YearLimitCar");
                             break;
                         case "Lifetime":
                             GA.GetInstance().SendMessageToGA(new GAMessageEx() { EnumAction = GAAction.Buy_Lifetime_Cart, Label = string.Empty });
@@ -136,7 +136,7 @@ namespace ReiBoot.ViewModels.DialogVM
                             {
                                 mpHelper.DataReport("G-XXXXXXXXXX", "YOUR_API_SECRET", "add_to_cart_from_product", "ReiBoot", "Buy_Lifetime_Cart");
                             }
-                            Process.Instance().JumpLink(ProductLinkType.JumpLink, "NoTimeLimitCar");
+                            TSCommon.TSCommon.Instance().JumpLink(ProductLinkType.JumpLink, "NoTimeLimitCar");
                             break;
                         default:
 

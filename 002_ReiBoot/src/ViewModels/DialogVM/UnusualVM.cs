@@ -116,11 +116,11 @@ namespace ReiBoot.ViewModels.DialogVM
                     if (typeStr.Equals("Recovery", StringComparison.InvariantCultureIgnoreCase))
                     {
                         videoName = "RecoveryVideo";
-                        Process.Instance().JumpLink(ProductLinkType.JumpLink, "WatchRecoveryVideo");
+                        TSCommon.TSCommon.Instance().JumpLink(ProductLinkType.JumpLink, "WatchRecoveryVideo");
                     }else//Video_DFU
                     {
                         videoName = "DFUVideo";
-                        Process.Instance().JumpLink(ProductLinkType.JumpLink, "WatchDFUVideo");
+                        TSCommon.TSCommon.Instance().JumpLink(ProductLinkType.JumpLink, "WatchDFUVideo");
                     }
                     Helper.GA.GetInstance().SendMessageToGA(new Helper.GAMessageEx() { EnumAction = Helper.GAAction.FixingGuide, Label = videoName });
                 });

@@ -8,13 +8,9 @@ using ReiBoot.Enum;
 using ReiBoot.Helper;
 using ReiBoot.Helper.Network;
 using ReiBoot.Manager;
-using ReiBoot.Manager.DeviceModeManager;
 using ReiBoot.Manager.FirmwareInfoMgr;
-using ReiBoot.Manager.UpgradeManager;
 using ReiBoot.Models;
 using ReiBoot.View.ProblemGuide;
-using ReiBoot.View.Repair;
-using ReiBoot.View.ResetPrompt;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -1983,7 +1979,7 @@ namespace ReiBoot.ViewModels.FixiOS
                     return;
                 }
 
-                FirmwareInfoMgr curFirmwareMgr = FirmwareInfoMgr.CurFirmwareMgr;
+                var curFirmwareMgr = FirmwareInfoMgr.CurFirmwareMgr;
                 // Firmware cached for this product version is reused; otherwise it is fetched in
                 // the background.
                 curFirmwareMgr.ChangeDevice(productVersion);
@@ -2340,7 +2336,7 @@ namespace ReiBoot.ViewModels.FixiOS
                 // thread.
                 CFState = CheckFirmwareState.Checking;
 
-                FirmwareInfoMgr curFirmwareMgr = FirmwareInfoMgr.CurFirmwareMgr;
+                var curFirmwareMgr = FirmwareInfoMgr.CurFirmwareMgr;
                 curFirmwareMgr.UpdateFirmwareInfo(productVersion, ecid);
 
                 if (curFirmwareMgr.HasDeviceFirmwareInfo(productVersion))

@@ -13,7 +13,6 @@ using System.Text;
 using System.Windows;
 using TS.UI.Controls;
 using ReiBoot.Controls;
-using TS.UI.Extensions;
 using TS.UI.Presentations;
 using ReiBoot.Helper;
 using ReiBoot.View;

@@ -2,7 +2,6 @@ using AppService.Component;
 using AppService.Core;
 using AppService.VVM;
 using CommonRegister.Helpers;
-using ReiBoot.Connection;
 using ReiBoot.Controls;
 using ReiBoot.Dialog;
 using ReiBoot.Enum;
@@ -14,7 +13,6 @@ using System.Collections.Generic;
 using System.Windows;
 using TS.UI.Controls;
 using TS.UI.Presentations;
-using ReiBoot.HelperNative;
 
 namespace ReiBoot.ViewModels.FixiOS
 {

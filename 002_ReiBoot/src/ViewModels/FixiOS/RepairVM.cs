@@ -13,18 +13,13 @@ using System.Windows;
 using System.Windows.Threading;
 
 using TS.Common;
-using TS.Common.Device;
 using TSCommon;
 
-using NugetAnalysisFirmwareCLR;
 
 using AppService.Component;
 using AppService.Core;
 using AppService.VVM;
 
-using TS.UpdaterCLR.Support;
-using TS.UpdaterCLR.Implementation;
-using TS.UpdaterCLR.Interface;
 
 using ReiBoot.Dialog;
 using ReiBoot.Enum;
@@ -33,7 +28,6 @@ using ReiBoot.Manager;
 using ReiBoot.Controls;
 using ReiBoot.Interface;
 using ReiBoot.Message;
-using ReiBoot.Resource;
 using ReiBoot.RepairSystem.Implementation;
 
 using CommonRegister.Helpers;
@@ -44,9 +38,7 @@ using ReiBoot.View.FixiOS;
 using ReiBoot.ViewModels.DialogVM;
 using ReiBoot.View.MacRepair;
 using ReiBoot.View.PreventDataRecovery;
-using ReiBoot.View.Error1110;
 using ReiBoot.View.Downgrade;
-using ReiBoot.ViewModels.Error1110;
 using iTunesRepairCommon.Helpers;
 
 using iTunesRepairCLR;
