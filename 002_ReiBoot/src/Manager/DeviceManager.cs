@@ -12,7 +12,7 @@ namespace ReiBoot.Manager
     /// turns the service's mode changes into DeviceModePropertyChanged, updating CurrentDevice
     /// first. Events and callbacks come from worker threads.
     /// </summary>
-    public class DeviceManager
+    public partial class DeviceManager
     {
         private const int ModeChangeTimeoutMs = 60 * 1000;
 
