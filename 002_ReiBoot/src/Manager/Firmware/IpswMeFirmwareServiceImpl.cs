@@ -17,6 +17,18 @@ namespace ReiBoot.Manager.Firmware
     class IpswMeFirmwareServiceImpl : IFirmwareService
     {
         /// <summary>
+        /// The release index's address; the setting "IpswMeServer" points it elsewhere.
+        /// </summary>
+        private static string IpswMeServer
+        {
+            get
+            {
+                string server = ConfigHelper.GetAppConfig("IpswMeServer");
+                return string.IsNullOrEmpty(server) ? "https://api.ipsw.me" : server;
+            }
+        }
+
+        /// <summary>
         /// Returns one release, or null when the model is empty or neither endpoint yields a
         /// firmware entry; the ecid argument is not used here.
         /// </summary>
@@ -57,7 +69,7 @@ namespace ReiBoot.Manager.Firmware
 
         private FirmwareInfo GetFirmwareDataFromIpswMeV2(string deviceType)
         {
-            string requestUrl = string.Format("https://api.ipsw.me/v2.1/{0}/latest/info.json", deviceType);
+            string requestUrl = string.Format(IpswMeServer + "/v2.1/{0}/latest/info.json", deviceType);
             FirmwareInfo fi = null;
 
             Func<StreamReader, bool> ProcessStreamReader = (p) =>
@@ -91,7 +103,7 @@ namespace ReiBoot.Manager.Firmware
 
         private FirmwareInfo GetFirmwareDataFromIpswMeV4(string deviceType)
         {
-            var requestUrl = string.Format("https://api.ipsw.me/v4/device/{0}", deviceType);
+            var requestUrl = string.Format(IpswMeServer + "/v4/device/{0}", deviceType);
 
             FirmwareInfo fi = null;
 
@@ -140,7 +152,7 @@ namespace ReiBoot.Manager.Firmware
 
         private List<FirmwareInfo> GetFirmwareDatasFromIpswMeV4(string deviceType)
         {
-            var requestUrl = string.Format("https://api.ipsw.me/v4/device/{0}", deviceType);
+            var requestUrl = string.Format(IpswMeServer + "/v4/device/{0}", deviceType);
 
             List<FirmwareInfo> list = new List<FirmwareInfo>();
 

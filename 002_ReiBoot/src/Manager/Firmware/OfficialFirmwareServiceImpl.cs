@@ -57,7 +57,12 @@ namespace ReiBoot.Manager.Firmware
         /// </summary>
         private DictionaryNode DownloadFirmwareVersionInfo()
         {
-            string requestUrl = "https://itunes.apple.com/WebObjects/MZStore.woa/wa/com.apple.jingle.appserver.client.MZITunesClientCheck/version";
+            // The setting "OfficialFirmwareServer" points the catalogue request elsewhere.
+            string requestUrl = ConfigHelper.GetAppConfig("OfficialFirmwareServer");
+            if (string.IsNullOrEmpty(requestUrl))
+            {
+                requestUrl = "https://itunes.apple.com/WebObjects/MZStore.woa/wa/com.apple.jingle.appserver.client.MZITunesClientCheck/version";
+            }
             HttpWebRequest wRequest = (HttpWebRequest)WebRequest.Create(requestUrl);
 
             if (requestUrl.StartsWith("https", StringComparison.OrdinalIgnoreCase))

@@ -34,7 +34,11 @@ namespace ReiBoot.Manager.Firmware
         {
             get
             {
-                // The regional site flag picks a separate host.
+                // The setting "FirmwareServer" points the service elsewhere; otherwise the
+                // regional site flag picks a separate host.
+                string server = ConfigHelper.GetAppConfig("FirmwareServer");
+                if (!string.IsNullOrEmpty(server))
+                    return server;
                 if (SiteHelper.IsCNSite)
                     return "https://firmware-cn.example";
                 else
