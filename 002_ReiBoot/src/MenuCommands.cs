@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Resources;
 using System.Windows;
@@ -23,6 +24,7 @@ using TS.Common.RenewBuy;
 using UpdateCom.Helpers;
 using iTunesRepairCommon.Helpers;
 using TSCommon;
+using WPFAssets.Helpers;
 
 namespace ReiBoot
 {
@@ -56,12 +58,43 @@ namespace ReiBoot
 
         /// <summary>
         /// Automatic check, as opposed to the user-triggered menu check below. It passes the
-        /// current UI culture and product id, with the main window as owner.
+        /// current UI culture's language and product id, with the main window as owner.
         /// </summary>
         public static void AutoCheckUpdate()
         {
             int pid = TSCommonHelper.Instance().GetPID();
-            UpdaterHelper.CheckUpdateWithAutoCheck(Components.LanSer.CurrentInfo.Culture, pid, Application.Current.MainWindow);
+            UpdaterHelper.CheckUpdateWithAutoCheck(GetLanguageType(Components.LanSer.CurrentInfo.Culture), pid, Application.Current.MainWindow);
+        }
+
+        /// <summary>
+        /// The updater's language for the program's culture: Chinese by its region, the updater's
+        /// other languages by their two-letter name, English for any language the updater lacks.
+        /// </summary>
+        public static LanguageType GetLanguageType(CultureInfo culture)
+        {
+            switch (culture.TwoLetterISOLanguageName)
+            {
+                case "zh":
+                    return culture.Name.Equals("zh-TW", StringComparison.OrdinalIgnoreCase) ? LanguageType.CNTaiWan : LanguageType.Chinese;
+                case "it":
+                    return LanguageType.Italian;
+                case "pt":
+                    return LanguageType.Portuguese;
+                case "ja":
+                    return LanguageType.Japanese;
+                case "ru":
+                    return LanguageType.Russian;
+                case "fr":
+                    return LanguageType.French;
+                case "de":
+                    return LanguageType.German;
+                case "es":
+                    return LanguageType.Spanish;
+                case "ar":
+                    return LanguageType.Arabic;
+                default:
+                    return LanguageType.English;
+            }
         }
         public static bool HasNewVersion()
         {
@@ -81,7 +114,7 @@ namespace ReiBoot
                         Labels = labels
                     });
                     int pid = TSCommonHelper.Instance().GetPID();
-                    UpdaterHelper.CheckUpdateWithMenu(Components.LanSer.CurrentInfo.Culture, pid, Application.Current.MainWindow);
+                    UpdaterHelper.CheckUpdateWithMenu(GetLanguageType(Components.LanSer.CurrentInfo.Culture), pid, Application.Current.MainWindow);
                 });
             }
         }

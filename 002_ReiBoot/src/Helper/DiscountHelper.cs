@@ -39,6 +39,13 @@ namespace ReiBoot.Helper
             get
             {
                 int pid = __nca5b25da1ca0d18ff8ad9751.Instance().GetMainPID();
+                // The setting "DiscountServer" points the activity request at another address.
+                string server = ConfigHelper.GetAppConfig("DiscountServer");
+                if (!string.IsNullOrEmpty(server))
+                {
+                    return $"{server}/api/v1/activity/config/{pid}";
+                }
+
                 if (NewRegisterBuyHelper.IsTestEnv)
                 {
                     return $"http://api-test.example/api/v1/activity/config/{pid}";

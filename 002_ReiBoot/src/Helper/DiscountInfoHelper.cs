@@ -29,7 +29,13 @@ namespace ReiBoot.Helper
             {
                 throw new Exception("主产品Pid没赋值");
             }
-            string url = (discountParameter.Isformal ? "https://campaign-web.example" : "https://campaign-web-test.example") + "/api/v1/ActTempConfigList?";
+            // The setting "CampaignServer" points the request at another address.
+            string server = ConfigHelper.GetAppConfig("CampaignServer");
+            if (string.IsNullOrEmpty(server))
+            {
+                server = discountParameter.Isformal ? "https://campaign-web.example" : "https://campaign-web-test.example";
+            }
+            string url = server + "/api/v1/ActTempConfigList?";
 
             DateTime dateTime = DateTime.Now;
             ulong timestamp = (ulong)(dateTime.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
