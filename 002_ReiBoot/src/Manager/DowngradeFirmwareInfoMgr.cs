@@ -10,7 +10,15 @@ namespace ReiBoot.Manager
     {
         public static DowngradeFirmwareInfoMgr Instance => _instance;
 
-        public FirmwareInfo SelectDowngradeFirmwareInfo { get; set; }
+        /// <summary>
+        /// The selection is the current function's firmware in ParamesMgr, so a page outside the
+        /// downgrade chain (DownloadFailedVM) reads the firmware of the repair in progress.
+        /// </summary>
+        public FirmwareInfo SelectDowngradeFirmwareInfo
+        {
+            get => ParamesMgr.CurParames.CurrentDeviceFirmwareVersion;
+            set => ParamesMgr.CurParames.CurrentDeviceFirmwareVersion = value;
+        }
 
         public DowngradeFirmwareInfoMgr()
         {

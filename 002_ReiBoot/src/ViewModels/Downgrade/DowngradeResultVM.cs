@@ -379,13 +379,13 @@ namespace ReiBoot.ViewModels.Downgrade
         }
 
         /// <summary>
-        /// DeviceIsRecovery is true only for RecoveryOrDFU. Every other state, including Normal,
-        /// gives false.
+        /// DeviceIsRecovery is true only for Recovery (as the device layer reports it) and
+        /// RecoveryOrDFU. Every other state, including Normal, gives false.
         /// </summary>
         protected void UpdateDeviceIsRecovery()
         {
             DeviceState state = DeviceManager.Instance.CurrentDevice.State;
-            if (DeviceState.RecoveryOrDFU == state)
+            if (DeviceState.Recovery == state || DeviceState.RecoveryOrDFU == state)
             {
                 DeviceIsRecovery = true;
             }

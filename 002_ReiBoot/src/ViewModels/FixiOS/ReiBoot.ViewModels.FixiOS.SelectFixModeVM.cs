@@ -97,11 +97,12 @@ namespace ReiBoot.ViewModels.FixiOS
                             break;
                     }
                     // For the Mac upgrade and downgrade functions, the IsDowngrade toggle picks
-                    // the final function, and deep repair is always forced on.
+                    // the final function, and deep repair is always forced on (in the parameters
+                    // of that function, so the function is set first).
                     if (ProductFunctionHelper.CurFunctionType == ProductFunction.MacUpgrade || ProductFunctionHelper.CurFunctionType == ProductFunction.MacDowngrade)
                     {
-                        ParamesMgr.CurParames.IsDeepRepair = true;
                         ProductFunctionHelper.CurFunctionType = IsDowngrade ? ProductFunction.MacDowngrade : ProductFunction.MacUpgrade;
+                        ParamesMgr.CurParames.IsDeepRepair = true;
                     }
 
                     NavigationHelper.GoToPage("/ReiBoot;component/View/FixiOS/ConnectDeviceView.xaml");
@@ -145,9 +146,9 @@ namespace ReiBoot.ViewModels.FixiOS
                 {
                     GA.GetInstance().SendMessageToGA(new GAMessageEx() { EnumAction = IsDowngrade ? GAAction.iOS_Downgrade : GAAction.iOS_Upgrade, Label = string.Empty });
                     // The deep repair flag follows the direction chosen: a downgrade sets it to
-                    // true and an upgrade clears it.
-                    ParamesMgr.CurParames.IsDeepRepair = IsDowngrade;
+                    // true and an upgrade clears it, in the parameters of the function chosen.
                     ProductFunctionHelper.CurFunctionType = IsDowngrade ? ProductFunction.RepairSystem_iOS_Downgrade : ProductFunction.RepairSystem_iOS_Upgrade;
+                    ParamesMgr.CurParames.IsDeepRepair = IsDowngrade;
                     
                     bool bNext = false;
                     CustomMessageDlgVM vm = new CustomMessageDlgVM();
@@ -157,8 +158,9 @@ namespace ReiBoot.ViewModels.FixiOS
                     {
                         DeviceState state = DeviceManager.Instance.CurrentDevice.State;
                         // The cases rely on the enum values that follow Disconnected. Offset 0 is
-                        // treated as not recognized, 1 allows moving on, 2 is shown as DFU and 3
-                        // as recovery. Reordering DeviceState would change which branch runs.
+                        // treated as not recognized, 1 (Normal) allows moving on, 3 (DFU) is shown
+                        // as DFU and 2 (Recovery) as recovery. Reordering DeviceState would change
+                        // which branch runs.
                         switch (state - DeviceState.Disconnected)
                         {
                             case 0:
@@ -170,7 +172,7 @@ namespace ReiBoot.ViewModels.FixiOS
                                 bNext = true;
                                 break;
 
-                            case 2:
+                            case 3:
                                 content = Components.LanSer.GetString(@"Currently_in_DFU_mode_you_need_to_exit_the_current");
                                 TS.UI.Controls.MessageBoxResult rest = CustomMessageDialog.ShowMessage<CancelYesDialog>(content, MainAssemblyHelper.Instance.Title, MessageBoxImage.Asterisk, new Window[] { Application.Current.MainWindow });
                                 
@@ -185,7 +187,7 @@ namespace ReiBoot.ViewModels.FixiOS
                                 // final dialog is never shown for this state.
                                 return; // DFU
 
-                            case 3:
+                            case 2:
                                 // If the product is not registered, the recovery case shows the
                                 // features dialog instead of offering to exit recovery.
                                 if (!NewRegisterBuyHelper.IsRegisted)
