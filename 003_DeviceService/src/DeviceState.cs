@@ -1,6 +1,7 @@
 /// <summary>
 /// A device's connection mode, shared by the device service and the program. The callers spell
-/// one meaning in several ways; those spellings are aliases of one value.
+/// one meaning in several ways; those spellings are aliases of one value. The order
+/// Disconnected, Normal, DFU, Recovery is the one the program counts on.
 /// </summary>
 public enum DeviceState
 {
@@ -18,18 +19,18 @@ public enum DeviceState
     iOSMode = Normal,
     ENUM_DEVICE_STATE_NORMAL = Normal,
 
-    Recovery = 2,
+    DFU = 2,
+    DFUMode = DFU,
+    DfuMode = DFU,
+    Dfu = DFU,
+    ENUM_DEVICE_STATE_DFU = DFU,
+
+    Recovery = 3,
     RecoveryMode = Recovery,
     Recory = Recovery,
     RECOVERY = Recovery,
     STATE_RECOVERY = Recovery,
     ENUM_DEVICE_STATE_RECOVERY = Recovery,
-
-    DFU = 3,
-    DFUMode = DFU,
-    DfuMode = DFU,
-    Dfu = DFU,
-    ENUM_DEVICE_STATE_DFU = DFU,
 
     Repairing = 4,
     RecoveryOrDFU = 5,

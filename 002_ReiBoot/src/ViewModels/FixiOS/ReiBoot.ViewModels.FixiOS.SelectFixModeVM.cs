@@ -158,9 +158,8 @@ namespace ReiBoot.ViewModels.FixiOS
                     {
                         DeviceState state = DeviceManager.Instance.CurrentDevice.State;
                         // The cases rely on the enum values that follow Disconnected. Offset 0 is
-                        // treated as not recognized, 1 (Normal) allows moving on, 3 (DFU) is shown
-                        // as DFU and 2 (Recovery) as recovery. Reordering DeviceState would change
-                        // which branch runs.
+                        // treated as not recognized, 1 allows moving on, 2 is shown as DFU and 3
+                        // as recovery. Reordering DeviceState would change which branch runs.
                         switch (state - DeviceState.Disconnected)
                         {
                             case 0:
@@ -172,7 +171,7 @@ namespace ReiBoot.ViewModels.FixiOS
                                 bNext = true;
                                 break;
 
-                            case 3:
+                            case 2:
                                 content = Components.LanSer.GetString(@"Currently_in_DFU_mode_you_need_to_exit_the_current");
                                 TS.UI.Controls.MessageBoxResult rest = CustomMessageDialog.ShowMessage<CancelYesDialog>(content, MainAssemblyHelper.Instance.Title, MessageBoxImage.Asterisk, new Window[] { Application.Current.MainWindow });
                                 
@@ -187,7 +186,7 @@ namespace ReiBoot.ViewModels.FixiOS
                                 // final dialog is never shown for this state.
                                 return; // DFU
 
-                            case 2:
+                            case 3:
                                 // If the product is not registered, the recovery case shows the
                                 // features dialog instead of offering to exit recovery.
                                 if (!NewRegisterBuyHelper.IsRegisted)
