@@ -6,8 +6,11 @@ namespace ReiBoot.Models
 {
     /// <summary>
     /// 备份文件信息
+    /// Based on the property-change base itself (not the page view model base): the record is
+    /// written to TS_backups.json, and the page base's View property went into the JSON and
+    /// cannot be loaded without WPF (Mono).
     /// </summary>
-    public class BackupFileInfo : ViewModelBase
+    public class BackupFileInfo : TS.MvvmLight.BindBase
     {
         private string _model;
         private string _name;
