@@ -24,6 +24,12 @@ namespace ReiBoot.Dialog
 
         private void PwdBox_PaswordChanged(object sender, RoutedEventArgs e)
         {
+            // The typed password goes to the view model, whose DecryptCommand checks PasswordText.
+            var vm = DataContext as ViewModels.DialogVM.PasswordDlgVM;
+            if (vm != null)
+            {
+                vm.PasswordText = PwdBox.Password;
+            }
         }
     }
 }

@@ -478,6 +478,27 @@ namespace ReiBoot.ViewModels.BackupRestore
                 {
                     Dialog.DeletebackfileDialog dialog = new DeletebackfileDialog();
                     dialog.ShowMessage();
+                    // The answer was ignored and nothing was deleted: OK now removes the selected
+                    // backup from the list and TS_backups.json, and with the box checked its folder.
+                    var backup = CurrentSelectBackupFile;
+                    if (dialog.IsdeleteFile == true && backup != null && BackupFileInfoList.Contains(backup))
+                    {
+                        _backupFileRepository?.DeleteSingleBackup(item => item.Path == backup.Path);
+                        if (dialog.cb_isdelet.IsChecked == true)
+                        {
+                            try
+                            {
+                                Directory.Delete(backup.Path, true);
+                            }
+                            catch (Exception e)
+                            {
+                                LogHelper.WriteLog("BackupFileListVM : Failed to delete the backup folder.", e);
+                            }
+                        }
+                        BackupFileInfoList.Remove(backup);
+                        CurrentSelectBackupFile = BackupFileInfoList.FirstOrDefault();
+                        IsHavedata = BackupFileInfoList.Count == 0 ? BackuFileListState.Nodata : BackuFileListState.Havedata;
+                    }
                 });
             }
         }
