@@ -243,8 +243,12 @@ namespace ReiBoot.ViewModels.DeviceReset
             // while this screen is active.
             DeviceManager.Instance.DeviceModePropertyChanged += Instance_DeviceModePropertyChanged;
             // Marks the current function as reset for the shared helpers while this screen is
-            // shown.
-            ProductFunctionHelper.CurFunctionType = ProductFunction.ResetDevice;
+            // shown. The Mac reset card opens this screen too: its function is kept, or the Mac
+            // branches of the reset commands and the repair pages would never run.
+            if (ProductFunctionHelper.CurFunctionType != ProductFunction.MacResetDevice)
+            {
+                ProductFunctionHelper.CurFunctionType = ProductFunction.ResetDevice;
+            }
             base.OnActivate();
         }
 

@@ -122,8 +122,9 @@ namespace ReiBoot.ViewModels.DeviceReset
         {
             _timer.Enabled = true;
             _timer.Start();
-            // Elapsed is added each time the page activates and never removed, so later
-            // activations fire OnTimer more than once per tick.
+            // The view model lives on across activations, so the handler is removed before it is
+            // added: once per activation would fire OnTimer more than once per tick.
+            _timer.Elapsed -= OnTimer;
             _timer.Elapsed += OnTimer;
         }
 

@@ -8,5 +8,10 @@ namespace ReiBoot.ViewModels.ProblemGuide
     public class ProblemGuideData
     {
         public FunctionData FunData { get; set; }
+
+        /// <summary>
+        /// The function's name in the current language, as the page shows it.
+        /// </summary>
+        public string Title { get; set; }
     }
 }
