@@ -40,8 +40,13 @@ namespace AppService
             }
         }
 
+        /// <summary>
+        /// log4net takes its settings from the program's config file (its log4net section) before
+        /// anything of the application logs.
+        /// </summary>
         protected override void OnStartup(StartupEventArgs e)
         {
+            log4net.Config.XmlConfigurator.Configure();
             ITSApplication application = this as ITSApplication;
             if (application != null)
             {

@@ -81,7 +81,15 @@ namespace ReiBoot.ViewModels.DialogVM
                 // The null-conditional covers only this line; the following lines read
                 // CurrentDevice directly, so a connected device is a precondition of the
                 // constructor.
-                deviceStateModel.DeviceState = DeviceManager.Instance.CurrentDevice?.State.ToString();
+                // DeviceState has several names per value, so ToString() gives no fixed one: the
+                // names the commands below switch on are spelled out.
+                deviceStateModel.DeviceState = DeviceManager.Instance.CurrentDevice?.State switch
+                {
+                    DeviceState.Normal => "ENUM_DEVICE_STATE_NORMAL",
+                    DeviceState.Recovery => "ENUM_DEVICE_STATE_RECOVERY",
+                    DeviceState.DFU => "ENUM_DEVICE_STATE_DFU",
+                    var state => state.ToString()
+                };
                 deviceStateModel.ECID = DeviceManager.Instance.CurrentDevice.ECID;
                 this.CurrentDeviceState = deviceStateModel.DeviceState;
                 deviceStateModel.DeviceType = DeviceManager.Instance.CurrentDevice.ProductVersion;
@@ -89,13 +97,12 @@ namespace ReiBoot.ViewModels.DialogVM
                 deviceStateModel.DeviceName = string.IsNullOrEmpty(DeviceManager.Instance.CurrentDevice.DeviceName) ? "- -" : DeviceManager.Instance.CurrentDevice.DeviceName;
                 deviceStateModel.DeviceNameModel = "(" + DeviceManager.Instance.CurrentDevice.DeviceType + ")";
                 deviceStateModel.IsMacDevice = MacHandleHelper.IsMacDevice(DeviceManager.Instance.CurrentDevice.DeviceType);
-                // DeviceState holds the enum name text, so these comparisons rely on
-                // State.ToString() matching the enum member names.
-                if (deviceStateModel.IsMacDevice && deviceStateModel.DeviceState.Equals(DeviceState.ENUM_DEVICE_STATE_DFU.ToString()))
+                // DeviceState holds the enum name text set above.
+                if (deviceStateModel.IsMacDevice && deviceStateModel.DeviceState.Equals("ENUM_DEVICE_STATE_DFU"))
                 {
                     deviceStateModel.DeviceShowType = ReiBoot.Enum.ShowType.MacButton;
                 }
-                else if (deviceStateModel.IsMacDevice && deviceStateModel.DeviceState.Equals(DeviceState.ENUM_DEVICE_STATE_NORMAL.ToString()))
+                else if (deviceStateModel.IsMacDevice && deviceStateModel.DeviceState.Equals("ENUM_DEVICE_STATE_NORMAL"))
                 {
                     deviceStateModel.DeviceShowType = ReiBoot.Enum.ShowType.MacText;
                 }

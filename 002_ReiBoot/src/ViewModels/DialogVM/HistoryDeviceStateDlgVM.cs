@@ -175,8 +175,15 @@ namespace ReiBoot.ViewModels.DialogVM
                     item.DetectionTime = DetectionTime;
 
                     // The state's enum name is stored as text. The comparisons below and the
-                    // command parameters match against these names.
-                    item.DeviceState = DeviceManager.Instance.CurrentDevice?.State.ToString();
+                    // command parameters match against these names. DeviceState has several names
+                    // per value, so ToString() gives no fixed one: the three names are spelled out.
+                    item.DeviceState = DeviceManager.Instance.CurrentDevice?.State switch
+                    {
+                        DeviceState.Normal => "ENUM_DEVICE_STATE_NORMAL",
+                        DeviceState.Recovery => "ENUM_DEVICE_STATE_RECOVERY",
+                        DeviceState.DFU => "ENUM_DEVICE_STATE_DFU",
+                        var state => state.ToString()
+                    };
 
                     item.DeviceNameModel = "(" + DeviceManager.Instance.CurrentDevice.DeviceType + ")";
 
