@@ -47,6 +47,12 @@ namespace ReiBoot.Manager
         {
             get
             {
+                // The setting "FunctionConfigServer" points the download at another address.
+                string server = ConfigHelper.GetAppConfig("FunctionConfigServer");
+                if (!string.IsNullOrEmpty(server))
+                {
+                    return server + "/downloads/iOS/WinReibootFunctionConfig.json";
+                }
                 if (SiteHelper.IsCNSite)
                 {
                     return $"https://download-cn.example/downloads/iOS/WinReibootFunctionConfig.json";
