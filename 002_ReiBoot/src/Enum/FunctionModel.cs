@@ -2,12 +2,12 @@ namespace ReiBoot.Enum
 {
     /// <summary>
     /// The functions the home screen and the function config offer, by the names the config's
-    /// "Function" values use.
+    /// "Function" values use. A name the config gives and this list lacks reads as Unknown.
     /// </summary>
     public enum FunctionModel
     {
-        None = 0,
-        Unknown,
+        Unknown = 0,
+        None,
         iTunesRepair,
         BackupAndRestore,
         RemoveScreenLock,

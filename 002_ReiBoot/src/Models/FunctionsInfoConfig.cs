@@ -34,10 +34,10 @@ namespace ReiBoot.Models
     {
         /// <summary>
         /// The "Function" value is read into the FunctionModel enum, so an unknown name fails to
-        /// deserialize and leaves Unknown, which the function config drops.
+        /// deserialize.
         /// </summary>
         [JsonProperty("Function")]
-        public FunctionModel FunctionName { get; set; } = FunctionModel.Unknown;
+        public FunctionModel FunctionName { get; set; }
 
         [JsonProperty("Recommend")]
         public int RecommendFlag { get; set; }
