@@ -72,6 +72,12 @@ namespace ReiBoot.Helper
                 {
                     // 使用配置文件中指定的保存地址
                     _jsonFilePath = lastsavepath;
+                    // A file deleted since (with its folder) is made anew; else no backup could be recorded again.
+                    if (!File.Exists(_jsonFilePath))
+                    {
+                        Directory.CreateDirectory(Path.GetDirectoryName(_jsonFilePath));
+                        File.WriteAllText(_jsonFilePath, "[]");
+                    }
                 }
             }
             catch (Exception e)
