@@ -32,6 +32,11 @@ namespace ReiBoot.Helper
             _logger.Error(msg);
         }
 
+        public void WriteError(string msg, Exception ex)
+        {
+            _logger.Error(msg, ex);
+        }
+
         public void WriteShareInfo(string msg)
         {
             _logger.Info(msg);

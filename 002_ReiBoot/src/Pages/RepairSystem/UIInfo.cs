@@ -1,7 +1,5 @@
 using DeviceService;
-using ReiBoot.Helper.AppleServices;
 using ReiBoot.Manager;
-using ReiBoot.ViewModel.RepairSystem;
 
 namespace ReiBoot.Pages.RepairSystem
 {

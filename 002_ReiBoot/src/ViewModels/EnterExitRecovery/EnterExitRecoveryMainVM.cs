@@ -341,7 +341,7 @@ namespace ReiBoot.ViewModels.EnterExitRecovery
                 if (success)
                 {
                     // Every successful exit counts a use, whether or not the copy is registered.
-                    limitHelper.Instance.IncreaseUseCount();
+                    limitHelper.Instance.IncreaseUseCount(LimitFunction.ExitRecovery);
                     // "<<productName>>" in the text is replaced with the window title. Yes opens
                     // the share link.
                     TS.UI.Controls.MessageBoxResult msgResult = CustomMessageDialog.ShowMessage<ShareCancelDialog>(Components.LanSer.GetString("Exited_Recovery_Mode_successfully_Your_device_is_b")
@@ -396,7 +396,7 @@ namespace ReiBoot.ViewModels.EnterExitRecovery
             bool bContinue = true;
             // Prompt only when unregistered with no tries left. For example, unregistered with 1
             // try left proceeds with no prompt, and with 0 it shows FeaturesDialog.
-            if (!DllWrapper.Weblog.CurrentAssemblyWrapper.Instance().IsRegsitered() && limitHelper.Instance.SurplusTryCount() <= 0)
+            if (!DllWrapper.Weblog.CurrentAssemblyWrapper.Instance().IsRegsitered() && limitHelper.Instance.SurplusTryCount(LimitFunction.ExitRecovery) <= 0)
             {
                 GA.GetInstance().SendMessageToGA(new GAMessageEx
                 {
@@ -463,7 +463,7 @@ namespace ReiBoot.ViewModels.EnterExitRecovery
             MainWindowVM mainWindow = Application.Current.MainWindow.DataContext as MainWindowVM;
             if (null != mainWindow)
             {
-                mainWindow.FunctionType = ProductFunction.RepairSystem;
+                ProductFunctionHelper.CurFunctionType = ProductFunction.RepairSystem;
             }
 
             // Registered users skip straight to choosing a fix mode.
