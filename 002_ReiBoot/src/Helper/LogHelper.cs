@@ -41,5 +41,10 @@ namespace ReiBoot.Helper
         {
             _logger.Info(msg);
         }
+
+        public void WriteShareInfo()
+        {
+            _logger.Info("Share");
+        }
     }
 }
