@@ -1,57 +1,15 @@
-using AppService.VVM;
 using ReiBoot.Enum;
-using ReiBoot.Manager;
-using TS.UI.Presentations;
 
 namespace ReiBoot.ViewModels.ProblemGuide
 {
     /// <summary>
-    /// Guide for taking a device out of DFU mode: the steps are picked by the device type. Its video link is in the view's code-behind.
+    /// Guide for taking a device out of DFU mode; its video link is in the view's code-behind.
     /// </summary>
-    class ExitDFUGuideVM : ViewModelBase
+    class ExitDFUGuideVM : DeviceGuideVM
     {
-        AppleDevice _SelectedAppleDevice = AppleDevice.iPhone;
-        public AppleDevice SelectedAppleDevice
+        public ExitDFUGuideVM()
         {
-            get => _SelectedAppleDevice;
-            set
-            {
-                _SelectedAppleDevice = value;
-                RaisePropertyChanged("SelectedAppleDevice");
-            }
-        }
-
-        public RelayCommand SelectDeviceTypeCommand
-        {
-            get
-            {
-                return new RelayCommand((p) =>
-                {
-                    if (p is AppleDevice type)
-                    {
-                        SelectedAppleDevice = type;
-                    }
-                });
-            }
-        }
-
-        /// <summary>
-        /// Starts on the connected device's type; a device the exit-DFU guides do not cover, or no
-        /// device, starts on iPhone.
-        /// </summary>
-        public override void OnActivate()
-        {
-            AppleDevice device = AppleDevice.iPhone;
-            if (DeviceManager.CheckHasDeviceConnected())
-            {
-                device = ParamesMgr.String2AppleDeviceType(DeviceManager.Instance.CurrentDevice.ProductVersion);
-            }
-            if (!(device == AppleDevice.iPhone || device == AppleDevice.iPad || device == AppleDevice.iPod))
-            {
-                device = AppleDevice.iPhone;
-            }
-            SelectedAppleDevice = device;
-            base.OnActivate();
+            _coveredDevices = new[] { AppleDevice.iPhone, AppleDevice.iPad, AppleDevice.iPod };
         }
     }
 }
