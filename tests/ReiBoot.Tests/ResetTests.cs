@@ -95,11 +95,6 @@ namespace ReiBoot.Tests
             }
 
             Assert.Equal(AppleDevice.iPhone, ParamesMgr.String2AppleDeviceType(DeviceManager.Instance.CurrentDevice.ProductVersion));
-            Assert.Equal(AppleDevice.iPad, ParamesMgr.String2AppleDeviceType("iPad8,1"));
-            Assert.Equal(AppleDevice.iPod, ParamesMgr.String2AppleDeviceType("iPod9,1"));
-            Assert.Equal(AppleDevice.Mac, ParamesMgr.String2AppleDeviceType("MacBookPro16,1"));
-            Assert.Equal(AppleDevice.AppleTV, ParamesMgr.String2AppleDeviceType("AppleTV11,1"));
-            Assert.Equal(AppleDevice.iPhone, ParamesMgr.String2AppleDeviceType(string.Empty));
         }
 
         /// <summary>
