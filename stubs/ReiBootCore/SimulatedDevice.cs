@@ -127,7 +127,7 @@ namespace reiboot.core.device
                         {
                             lines.Add(pair.Key + "=" + pair.Value);
                         }
-                        File.WriteAllLines(path, lines);
+                        Write(path, lines);
                         return;
                     }
                     catch (IOException) when (attempt < 5)
@@ -135,6 +135,24 @@ namespace reiboot.core.device
                         Thread.Sleep(50);
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Writes the whole file at once (a new file put in place), so a reader never sees it half
+        /// written.
+        /// </summary>
+        public static void Write(string path, IEnumerable<string> lines)
+        {
+            string temp = path + "." + Guid.NewGuid().ToString("N") + ".tmp";
+            File.WriteAllLines(temp, lines);
+            if (File.Exists(path))
+            {
+                File.Replace(temp, path, null);
+            }
+            else
+            {
+                File.Move(temp, path);
             }
         }
 

@@ -18,7 +18,7 @@ namespace ReiBoot.Tests
 
         public static void Plug(string mode = "Normal")
         {
-            File.WriteAllLines(FilePath, new[]
+            SimulatedDevice.Write(FilePath, new[]
             {
                 "Mode=" + mode,
                 "ECID=0x1A2B3C4D5E6F",
