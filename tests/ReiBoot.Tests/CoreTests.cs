@@ -18,37 +18,6 @@ using Xunit;
 
 namespace ReiBoot.Tests
 {
-    /// <summary>
-    /// Polls a condition (the device listener polls its file every 200 ms).
-    /// </summary>
-    internal static class Wait
-    {
-        public static bool Until(Func<bool> condition, int timeoutMs = 5000)
-        {
-            DateTime deadline = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (!condition())
-            {
-                if (DateTime.Now > deadline)
-                {
-                    return false;
-                }
-                Thread.Sleep(50);
-            }
-            return true;
-        }
-
-        /// <summary>
-        /// Runs a call that answers through a callback and returns what it answered.
-        /// </summary>
-        public static bool Callback(Action<Action<bool>> call, int timeoutMs = 10000)
-        {
-            var answer = new TaskCompletionSource<bool>();
-            call(ok => answer.TrySetResult(ok));
-            Assert.True(answer.Task.Wait(timeoutMs), "no callback");
-            return answer.Task.Result;
-        }
-    }
-
     [Collection("Device")]
     public class CoreTests
     {

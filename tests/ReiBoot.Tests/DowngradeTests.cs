@@ -96,7 +96,7 @@ namespace ReiBoot.Tests
         public void BetaList_OffersTheVendorBetaFirmwaresFromTheDeviceVersionUp()
         {
             TestDevice.Plug();
-            Assert.True(RepairTests.WaitFor(() => DeviceManager.CheckHasDeviceConnected() && DeviceManager.Instance.CurrentDevice.OSVersion == "14.2", 5000));
+            Assert.True(Wait.Until(() => DeviceManager.CheckHasDeviceConnected() && DeviceManager.Instance.CurrentDevice.OSVersion == "14.2", 5000));
             using (var server = new LocalServer(r =>
                 r.Url.AbsolutePath == "/get-firmware/beta" ? Vendor(Fw("14.1", "beta"), Fw("14.5 beta", "beta"), Fw("14.2", "beta"))
                 : r.Url.AbsolutePath == "/get-firmware/common" ? Vendor(Fw("14.4", "common")) : null))
@@ -108,7 +108,7 @@ namespace ReiBoot.Tests
 
                 page.Check("iPhone12,1", "0x1A2B3C4D5E6F");
 
-                Assert.True(RepairTests.WaitFor(() => page.CFState == CheckFirmwareState.CheckSuccessed, 10000), "state " + page.CFState);
+                Assert.True(Wait.Until(() => page.CFState == CheckFirmwareState.CheckSuccessed, 10000), "state " + page.CFState);
                 Assert.Equal(new[] { "14.5 beta", "14.2" }, page.FirmwareInfos.Select(f => f.Version));
             }
         }

@@ -92,11 +92,7 @@ namespace ReiBoot.Tests
                 TestConfig.Set("DiscountServer", server.BaseAddress);
                 DiscountHelper discount = DiscountHelper.Instance;
                 discount.Init();
-                DateTime deadline = DateTime.Now.AddSeconds(10);
-                while (discount.ActivityImage == null && DateTime.Now < deadline)
-                {
-                    Thread.Sleep(50);
-                }
+                Wait.Until(() => discount.ActivityImage != null, 10000);
 
                 Assert.Equal("30%", discount.Discount);
                 Assert.Equal("SAVE30", discount.DiscountCode);

@@ -53,7 +53,7 @@ namespace ReiBoot.Tests
 
                 page.Check("iPhone12,1", Ecid);
 
-                Assert.True(WaitFor(() => page.CFState == CheckFirmwareState.CheckSuccessed, 10000), "state " + page.CFState);
+                Assert.True(Wait.Until(() => page.CFState == CheckFirmwareState.CheckSuccessed, 10000), "state " + page.CFState);
                 Assert.Equal(new[] { "14.3" }, page.FirmwareInfos.Select(f => f.Version));
                 Assert.Equal("18C66", ParamesMgr.CurParames.CurrentDeviceFirmwareVersion.BuildId);
 
@@ -234,14 +234,14 @@ namespace ReiBoot.Tests
             var downloader = new DownloadManager();
             downloader.DownloadCompletedEvent += (s, e) => result = e;
             downloader.StartDownload(folder, url);
-            Assert.True(WaitFor(() => result != null, 20000));
+            Assert.True(Wait.Until(() => result != null, 20000));
             return result;
         }
 
         private static void PlugDevice()
         {
             TestDevice.Plug();
-            Assert.True(WaitFor(() => DeviceManager.CheckHasDeviceConnected() && DeviceManager.Instance.CurrentDevice.ECID == Ecid, 5000));
+            Assert.True(Wait.Until(() => DeviceManager.CheckHasDeviceConnected() && DeviceManager.Instance.CurrentDevice.ECID == Ecid, 5000));
         }
 
         internal static void PointFirmwareServersAt(LocalServer server)
@@ -280,20 +280,6 @@ namespace ReiBoot.Tests
             string folder = Path.Combine(Path.GetTempPath(), "reiboot-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
-        }
-
-        internal static bool WaitFor(Func<bool> condition, int timeoutMs)
-        {
-            DateTime deadline = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (!condition())
-            {
-                if (DateTime.Now > deadline)
-                {
-                    return false;
-                }
-                Thread.Sleep(50);
-            }
-            return true;
         }
     }
 

@@ -88,11 +88,7 @@ namespace ReiBoot.Tests
         public void ResetPage_DeviceTypeComesFromTheConnectedDevicesProductType()
         {
             TestDevice.Plug();
-            DateTime deadline = DateTime.Now.AddSeconds(5);
-            while (DeviceManager.Instance.CurrentDevice.ProductVersion != "iPhone12,1" && DateTime.Now < deadline)
-            {
-                Thread.Sleep(50);
-            }
+            Wait.Until(() => DeviceManager.Instance.CurrentDevice.ProductVersion == "iPhone12,1");
 
             Assert.Equal(AppleDevice.iPhone, ParamesMgr.String2AppleDeviceType(DeviceManager.Instance.CurrentDevice.ProductVersion));
         }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using ReiBoot.Helper;
 using Xunit;
 
@@ -33,6 +34,37 @@ namespace ReiBoot.Tests
         public static void Set(string key, string value)
         {
             ConfigHelper.SaveConfig(key, value);
+        }
+    }
+
+    /// <summary>
+    /// Polls a condition (the device listener polls its file every 200 ms).
+    /// </summary>
+    internal static class Wait
+    {
+        public static bool Until(Func<bool> condition, int timeoutMs = 5000)
+        {
+            DateTime deadline = DateTime.Now.AddMilliseconds(timeoutMs);
+            while (!condition())
+            {
+                if (DateTime.Now > deadline)
+                {
+                    return false;
+                }
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Runs a call that answers through a callback and returns what it answered.
+        /// </summary>
+        public static bool Callback(Action<Action<bool>> call, int timeoutMs = 10000)
+        {
+            var answer = new TaskCompletionSource<bool>();
+            call(ok => answer.TrySetResult(ok));
+            Assert.True(answer.Task.Wait(timeoutMs), "no callback");
+            return answer.Task.Result;
         }
     }
 
