@@ -1,8 +1,11 @@
 using AppService.VVM;
+using ReiBoot.Dialog;
 using ReiBoot.Helper;
 using ReiBoot.Interface;
 using ReiBoot.View;
 using ReiBoot.ViewModels;
+using ReiBoot.ViewModels.DialogVM;
+using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Navigation;
@@ -20,6 +23,16 @@ namespace ReiBoot
         {
             InitializeComponent();
             Title = MainAssemblyHelper.Instance.Title;
+            ContentRendered += MainWindow_ContentRendered;
+        }
+
+        /// <summary>
+        /// Once the window has been shown, the updater checks for a newer version by itself.
+        /// </summary>
+        private void MainWindow_ContentRendered(object sender, EventArgs e)
+        {
+            ContentRendered -= MainWindow_ContentRendered;
+            MenuCommands.AutoCheckUpdate();
         }
 
         /// <summary>
@@ -47,13 +60,19 @@ namespace ReiBoot
 
         /// <summary>
         /// While the close button is disabled (AppVM.IsEnabledCloseBtn), the window's own close
-        /// does nothing either.
+        /// does nothing either. When the discount tip is due, it is shown once; the program closes
+        /// only when the user takes its close-program link.
         /// </summary>
         private void MainWindow_Closing(object sender, CancelEventArgs e)
         {
             if (!AppVM.Instance.IsEnabledCloseBtn)
             {
                 e.Cancel = true;
+            }
+            else if (DiscountHelper.Instance.CheckNeedShowTips())
+            {
+                DiscountHelper.Instance.RecordShowTips();
+                e.Cancel = DialogManager.ShowDialog<DiscountDialog>(new DiscountDlgVM()) != true;
             }
         }
 

@@ -11,7 +11,11 @@ namespace TS.Common
         /// <summary>
         /// Raised when the updater is about to install a new version and restart the program.
         /// </summary>
-        public static event EventHandler UpdaterInstallWillRelanchHandler;
+        public static event EventHandler UpdaterInstallWillRelanchHandler
+        {
+            add { ISTSUpdaterManager.Instance().InstallWillRelanchHandler += value; }
+            remove { ISTSUpdaterManager.Instance().InstallWillRelanchHandler -= value; }
+        }
 
         public static int GetPID()
         {

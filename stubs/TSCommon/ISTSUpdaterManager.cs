@@ -1,7 +1,8 @@
 // Stand-in for the maker's TSCommon updater: a small working replacement. The update
 // information is a JSON object ("Version", "Release Date", "What's News", "DownloadUrl") read
 // from the address in the appSettings key "UpdateInfoUrl" of the program's config file; "{0}"
-// and "{1}" in that address take the product id and the language.
+// and "{1}" in that address take the product id and the language. Install starts the downloaded
+// package and ends the program, so the installer does not meet it running.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -34,6 +35,11 @@ namespace TSCommon
         public event EventHandler<DownloadProgressEventArgs> DownloadProgressHandler;
 
         public event EventHandler<DownloadFinishedEventArgs> DownloadFinishedHandler;
+
+        /// <summary>
+        /// Raised before the program ends for the installer (SimpleCommon.UpdaterInstallWillRelanchHandler).
+        /// </summary>
+        internal event EventHandler InstallWillRelanchHandler;
 
         public static ISTSUpdaterManager Instance()
         {
@@ -117,6 +123,8 @@ namespace TSCommon
             if (!string.IsNullOrEmpty(_packagePath) && File.Exists(_packagePath))
             {
                 Process.Start(_packagePath);
+                InstallWillRelanchHandler?.Invoke(this, EventArgs.Empty);
+                Environment.Exit(0);
             }
         }
 
