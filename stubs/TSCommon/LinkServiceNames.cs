@@ -26,14 +26,6 @@ namespace TSCommon
         }
     }
 
-    public static class ProductLink
-    {
-        public static TSCommon Instance()
-        {
-            return TSCommon.Instance();
-        }
-    }
-
     public static class ProductLinkHelper
     {
         public static TSCommon Instance()
@@ -59,14 +51,6 @@ namespace TSCommon
     }
 
     public static class CommonHelper
-    {
-        public static TSCommon Instance()
-        {
-            return TSCommon.Instance();
-        }
-    }
-
-    public static class iTunesHelper
     {
         public static TSCommon Instance()
         {

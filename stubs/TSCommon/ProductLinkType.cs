@@ -8,8 +8,6 @@ namespace TSCommon
         DefaultChoice,
         ChoiceFlashWebUrl,
         ReiBootRuningWebUrl,
-        Update,
-        DownLoadLink,
         Buy,
         BuyProductPage,
         BuySuccess,
@@ -22,7 +20,6 @@ namespace TSCommon
         UpgradeASAP,
         PROLINK_TFO,
         App_Store,
-        InAppPossiblyWeb,
         UltData,
         FourMKey,
         Unlocker,
@@ -48,7 +45,6 @@ namespace TSCommon
         RegisterQueryLink,
         Thank,
         Facebook,
-        DeviceSocialLink,
         UserAgreementCH,
         PrivacyPolicyCH
     }
