@@ -1,8 +1,8 @@
 // Stand-in for the external erase tool exela_iearse.exe: erases the simulated device.
 // Run as: exela_iearse -u <udid> -l "<logs folder>" (the logs folder is not used here). The device
 // is the one in SimulatedDevice.cs with that UDID, in any mode; erasing it leaves it in normal mode
-// with the same ECID, all its data space free, no passcode and no backup password (the device file
-// key BackupPassword emptied). Exit code 0 when erased, 1 without a UDID, 2 when no device with
+// with the same ECID, all its data space free, no user data, Find My off, no passcode and no backup
+// password. Exit code 0 when erased, 1 without a UDID, 2 when no device with
 // that UDID is plugged in.
 using System;
 using System.Collections.Generic;
@@ -41,8 +41,11 @@ namespace ireset
             {
                 { "Mode", "Normal" },
                 { "TotalDataAvailable", SimulatedDevice.Get("TotalDataCapacity") },
+                { "UserData", string.Empty },
+                { "FindMyIPhone", "0" },
                 { "PasswordProtected", "0" },
                 { "Locked", "0" },
+                { "BackupEncrypted", "0" },
                 { "BackupPassword", string.Empty }
             });
             Console.WriteLine("Erased the device {0}.", udid);

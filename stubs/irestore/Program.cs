@@ -4,7 +4,8 @@
 //     messages of 8 bytes: Int32 step, Int32 progress 0..100
 //   irestore [-e] -i <ecid> -p \\.\pipe\<name> -l "<logs folder>" "<extracted ipsw folder>"
 //     messages of 16 bytes: Int32 step, Int32 status (0), Double fraction 0..1
-// -e erases the user data; -v also prints the progress; -o and the logs folder are not used here.
+// -e erases the user data (with Find My, the passcode and the backup password); -v also prints the
+// progress; -o and the logs folder are not used here.
 // Steps sent: 1 (device found), then 2 (restoring); never 12 or 13, which make the program kill
 // the tool. The device is the one in SimulatedDevice.cs with that ECID; none plugged in with it:
 // exit code -1. The device file key FailRestoreWith=<code> (not 0) makes every restore of that
@@ -160,6 +161,12 @@ namespace irestore
             if (erase)
             {
                 values["TotalDataAvailable"] = SimulatedDevice.Get("TotalDataCapacity");
+                values["UserData"] = string.Empty;
+                values["FindMyIPhone"] = "0";
+                values["PasswordProtected"] = "0";
+                values["Locked"] = "0";
+                values["BackupEncrypted"] = "0";
+                values["BackupPassword"] = string.Empty;
             }
             SimulatedDevice.Set(values);
             Report(2, 100);

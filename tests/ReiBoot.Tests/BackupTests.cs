@@ -92,6 +92,22 @@ namespace ReiBoot.Tests
         }
 
         [Fact]
+        public void Backup_AfterAReset_HoldsNoneOfTheOldData()
+        {
+            SimulatedDevice.Set("FindMyIPhone", "1");
+            Assert.Equal(1, DeviceManager.Ibk_enable_backup_pw(Udid, "1"));
+
+            Assert.True(IresetHelper.DeviceReset(Udid));
+            string path = Backup(string.Empty);
+
+            Assert.Equal(0, DeviceManager.Ibk_verify_device_fmip(Udid));
+            var info = new BackupInfoHelper();
+            Assert.True(info.Parse(path));
+            Assert.False(info.IsEncrypted());
+            Assert.DoesNotContain(Directory.GetFiles(path, "*", SearchOption.AllDirectories), f => File.ReadAllText(f).Contains("photos and notes"));
+        }
+
+        [Fact]
         public void BackupFileRepository_AddsOnceRemovesAndKeepsItsJsonFile()
         {
             string json = Path.Combine(_root, "TS_BackupFile", "TS_backups.json");

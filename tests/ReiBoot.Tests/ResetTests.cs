@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Threading;
 using CommonRegister.Helpers;
 using Microsoft.Win32;
@@ -59,6 +60,32 @@ namespace ReiBoot.Tests
             finally
             {
                 ProductFunctionHelper.CurFunctionType = function;
+            }
+        }
+
+        /// <summary>
+        /// The Reset Mac card of the more-tools list, as the home screen enters it.
+        /// </summary>
+        [Fact]
+        public void MacResetCard_IsEnteredAsMacResetOnTheResetPage()
+        {
+            Assert.Contains(FunctionConfigMgr.Instance.MoreFunctions, f => f.FunctionName == FunctionModel.Mac_DeviceReset);
+
+            EnterStep("UploadGAWithEnterFunction");
+            Assert.Equal(ProductFunction.MacResetDevice, EnterStep("TypeConverter"));
+            Assert.Equal(new[] { "/ReiBoot;component/View/DeviceReset/DeviceResetMainView.xaml" }, EnterStep("GetFunctionPages"));
+        }
+
+        // FunctionsHelper.EnterFunction runs these steps, then navigates (WPF).
+        private static object EnterStep(string step)
+        {
+            try
+            {
+                return typeof(FunctionsHelper).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { FunctionModel.Mac_DeviceReset });
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
             }
         }
 

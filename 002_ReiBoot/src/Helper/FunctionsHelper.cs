@@ -317,6 +317,7 @@ namespace ReiBoot.Helper
                     break;
                 case FunctionModel.BackupAndRestore:
                 case FunctionModel.RemoveScreenLock:
+                case FunctionModel.Mac_DeviceReset:
                     break;
                 case FunctionModel.Repair4013:
                     GA.GetInstance().SendMessageToGA(new GAMessageEx() { EnumAction = GAAction.Click_4013, Label = string.Empty });

@@ -430,6 +430,18 @@ namespace ReiBoot.ViewModels
             if (DeviceManager.CheckHasDeviceConnected())
             {
                 DeviceType = ParamesMgr.String2AppleDeviceType(DeviceManager.Instance.CurrentDevice.ProductVersion);
+                // Each check of the device shows its state in the current-state dialog, which
+                // stores it in the history, unless another window is open.
+                Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
+                {
+                    _checkDevuceStateDlg?.Close();
+                    _checkDevuceStateDlg = null;
+                    if (!IsHaveOtherModernWindow())
+                    {
+                        _checkDevuceStateDlg = new CurrentDeviceStateDialog { Owner = Application.Current.MainWindow, ShowInTaskbar = false };
+                        _checkDevuceStateDlg.Show();
+                    }
+                }));
             }
             else
             {

@@ -1,4 +1,5 @@
 using AppService.VVM;
+using ReiBoot.Manager;
 using TS.UI.Presentations;
 
 namespace ReiBoot.ViewModels.PreventDataRecovery
@@ -16,6 +17,8 @@ namespace ReiBoot.ViewModels.PreventDataRecovery
             {
                 return new RelayCommand((p) =>
                 {
+                    // The repair erases the data (deep repair), as Error1110 does.
+                    ParamesMgr.CurParames.IsDeepRepair = true;
                     NavigationHelper.GoToPage("/ReiBoot;component/View/FixiOS/ConnectDeviceView.xaml");
                 });
             }
