@@ -24,11 +24,11 @@ namespace ReiBoot.Dialog
         public bool IsdeleteSourceFile;
         public bool? IsdeleteFile = false;
         /// <summary>
-        /// IsChecked is nullable, so a three-state box can store null here.
+        /// The box says whether the backup's files are deleted too.
         /// </summary>
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            this.IsdeleteFile = cb_isdelet.IsChecked;
+            this.IsdeleteSourceFile = cb_isdelet.IsChecked == true;
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace ReiBoot.Dialog
         }
 
         /// <summary>
-        /// Either button overrides the checkbox value. Close runs only if Activate succeeds.
+        /// Either button sets the answer (IsdeleteFile). Close runs only if Activate succeeds.
         /// </summary>
         private void Button_Click_ok(object sender, RoutedEventArgs e)
         {

@@ -81,11 +81,13 @@ namespace ReiBoot.Helper
                                                 MessageBoxImage.Question,
                                                 System.Windows.Application.Current.MainWindow);
                                                 
-            if (messageBoxResult == TS.UI.Controls.MessageBoxResult.Cancel)
+            // Closed without a choice: neither. The backup button returns Yes, start downgrade
+            // (the relabelled Cancel button) Cancel.
+            if (messageBoxResult == TS.UI.Controls.MessageBoxResult.None)
             {
                 return false;
             }
-            else if (messageBoxResult == TS.UI.Controls.MessageBoxResult.No)
+            else if (messageBoxResult == TS.UI.Controls.MessageBoxResult.Yes)
             {
                 Dictionary<string, string> Labels = new Dictionary<string, string>();
                 Labels.Add("Label0", "PreFlashWarn");

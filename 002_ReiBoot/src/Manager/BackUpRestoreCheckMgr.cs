@@ -49,7 +49,7 @@ namespace ReiBoot.Manager
                 break;
                 case DeviceState.DFU:
                 messgage = AppService.Component.Components.LanSer.GetString("Currently_in_DFU_mode_you_need_to_exit_the_current");
-                if (TS.UI.Controls.MessageBoxResult.OK == CustomMessageDialog.ShowMessage<CancelYesDialog>(messgage, MainAssemblyHelper.Instance.Title, System.Windows.MessageBoxImage.Asterisk,Application.Current.MainWindow))
+                if (TS.UI.Controls.MessageBoxResult.Yes == CustomMessageDialog.ShowMessage<CancelYesDialog>(messgage, MainAssemblyHelper.Instance.Title, System.Windows.MessageBoxImage.Asterisk,Application.Current.MainWindow))
                 {
                     // Navigating to the DFU guide still returns false, so the user must start the
                     // check again after leaving DFU.
@@ -59,7 +59,7 @@ namespace ReiBoot.Manager
                 return false;
                 case DeviceState.Recory:
                 messgage = AppService.Component.Components.LanSer.GetString("Currently_in_recovery_mode_you_need_to_exit_the_cu");
-                if (TS.UI.Controls.MessageBoxResult.OK == CustomMessageDialog.ShowMessage<CancelYesDialog>(messgage, MainAssemblyHelper.Instance.Title, System.Windows.MessageBoxImage.Asterisk,Application.Current.MainWindow))
+                if (TS.UI.Controls.MessageBoxResult.Yes == CustomMessageDialog.ShowMessage<CancelYesDialog>(messgage, MainAssemblyHelper.Instance.Title, System.Windows.MessageBoxImage.Asterisk,Application.Current.MainWindow))
                 {
                     ExitRecoveryWithReset();
                 }

@@ -484,7 +484,7 @@ namespace ReiBoot.ViewModels.BackupRestore
                     if (dialog.IsdeleteFile == true && backup != null && BackupFileInfoList.Contains(backup))
                     {
                         _backupFileRepository?.DeleteSingleBackup(item => item.Path == backup.Path);
-                        if (dialog.cb_isdelet.IsChecked == true)
+                        if (dialog.IsdeleteSourceFile)
                         {
                             try
                             {
@@ -597,8 +597,8 @@ namespace ReiBoot.ViewModels.BackupRestore
                             {
                                 Dictionary<string, string> results = new Dictionary<string, string>();
                                 // The user is prompted again and again until device tracking
-                                // reports as off. Only a No answer leaves the loop, so the check
-                                // is repeated after every other answer.
+                                // reports as off. Closing the prompt leaves the loop, so the check
+                                // is repeated only after its button.
                                 while (DeviceManager.Ibk_verify_device_fmip(DeviceManager.Instance.CurrentDevice?.UUID) != 0)
                                 {
                                     //"开始备份以前，请在您的设备上关闭"查找我的iPhone"。"
@@ -610,7 +610,7 @@ namespace ReiBoot.ViewModels.BackupRestore
                                                    MainAssemblyHelper.Instance.Title,
                                                    MessageBoxImage.Question,
                                                    Application.Current.MainWindow) ==
-                                                  MessageBoxResult.No)
+                                                  MessageBoxResult.None)
                                     {
                                         CheckState = false;
                                         return;

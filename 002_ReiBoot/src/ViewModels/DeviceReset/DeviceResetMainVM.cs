@@ -405,8 +405,9 @@ namespace ReiBoot.ViewModels.DeviceReset
                         MainAssemblyHelper.Instance.Title,
                         MessageBoxImage.Asterisk, Application.Current.MainWindow);
 
-                    // Only OK starts deep repair. Any other result leaves the user on this screen.
-                    if (ret == MessageBoxResult.OK)
+                    // Only Start repair (Yes) starts deep repair. Any other result leaves the user on
+                    // this screen.
+                    if (ret == MessageBoxResult.Yes)
                     {
                         // Returns to the main view first. Then the function type switches to
                         // system repair, and then the repair page is opened. Registered users skip

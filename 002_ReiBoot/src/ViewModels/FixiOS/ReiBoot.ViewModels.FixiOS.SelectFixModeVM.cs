@@ -347,7 +347,7 @@ namespace ReiBoot.ViewModels.FixiOS
 					eventValues.Add("Label5", DeviceManager.Instance.CurrentDevice?.OSVersion);
 					GA.GetInstance().SendMessageToGA(new GAMessageEx() { EnumAction = GAAction.RecoverExitFail, Labels = eventValues });
 					TS.UI.Controls.MessageBoxResult result = CustomMessageDialog.ShowMessage<StartRepairMessageDialog>(Components.LanSer.GetString(@"Exited_Recovery_Mode_failed_Please_try_to_repair_y"), MainAssemblyHelper.Instance.Title, MessageBoxImage.Asterisk, new Window[] { Application.Current.MainWindow });
-                    if (result == TS.UI.Controls.MessageBoxResult.OK)
+                    if (result == TS.UI.Controls.MessageBoxResult.Yes)
                     {
                         // 执行修复操作
                         ProductFunctionHelper.CurFunctionType = ProductFunction.RepairSystem;
