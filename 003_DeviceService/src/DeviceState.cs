@@ -18,6 +18,7 @@ public enum DeviceState
     Normal_iOS = Normal,
     iOSMode = Normal,
     ENUM_DEVICE_STATE_NORMAL = Normal,
+    DeviceMode = Normal,
 
     DFU = 2,
     DFUMode = DFU,
@@ -36,6 +37,5 @@ public enum DeviceState
     RecoveryOrDFU = 5,
     DetectFailed = 6,
     InaccessibleMode = 7,
-    DeviceMode = 8,
     PurpleRecovery = 9
 }

@@ -2048,6 +2048,7 @@ namespace ReiBoot.ViewModels.FixiOS
                 if (ProductFunctionHelper.IsMacFunction)
                 {
                     PageType = ConnectDevicePage.DFUGuide;
+                    CurrentAppleDeviceType = AppleDevice.Mac;
                 }
                 else
                 {
