@@ -14,7 +14,7 @@ using Xunit;
 namespace ReiBoot.Tests
 {
     /// <summary>
-    /// Backup and restore (issue 8) through BackuporRestoreImpl on the simulated device. The
+    /// Backup and restore through BackuporRestoreImpl on the simulated device. The
     /// progress page (BackuporRestoreProcessVM) records a finished backup in TS_backups.json on the
     /// UI thread of WPF, so its recording step is followed here with the same helpers it calls.
     /// </summary>

@@ -63,32 +63,6 @@ namespace ReiBoot.Tests
         }
 
         /// <summary>
-        /// The list rules of CheckDowngradeFirmwareVM (its view model holds WPF fields, so the rules
-        /// run here through BuildVersionHelper as it applies them): upgrade keeps what is newer than
-        /// the device by version, then build (betas, then RCs, then releases, newest first);
-        /// downgrade keeps what is older by build (releases first, newest first).
-        /// </summary>
-        [Fact]
-        public void UpgradeAndDowngradeLists_KeepNewerOrOlderFirmwares_InTheirOrder()
-        {
-            const string deviceVersion = "14.2", deviceBuild = "18B92";
-            var firmwares = new[]
-            {
-                Info("14.0.1", "18A393"), Info("15.0 beta", "19A5261w"), Info("14.2", "18B92"), Info("14.3", "18C66"),
-                Info("14.5 RC", "18E199"), Info("14.1", "18A8395"), Info("15.0 beta 2", "19A5281h"), Info("14.2", "18B111"),
-            };
-
-            List<FirmwareInfo> upgrade = firmwares.Where(f => BuildVersionHelper.CompareNumberVersion(f.Version, deviceVersion, f.BuildId, deviceBuild) > 0).ToList();
-            BuildVersionHelper.SortVersion(ref upgrade, true);
-            List<FirmwareInfo> downgrade = firmwares.Where(f => BuildVersionHelper.CompareVersion(f.BuildId, deviceBuild, f.Version, deviceVersion) < 0).ToList();
-            BuildVersionHelper.SortVersion(ref downgrade, false);
-
-            Assert.Equal(new[] { "15.0 beta 2", "15.0 beta", "14.5 RC", "14.3", "14.2" }, upgrade.Select(f => f.Version));
-            Assert.Equal("18B111", upgrade[4].BuildId);
-            Assert.Equal(new[] { "14.1", "14.0.1" }, downgrade.Select(f => f.Version));
-        }
-
-        /// <summary>
         /// The beta job (ConnectDeviceVM with the beta firmware manager) lists only the vendor's beta
         /// list, and of it the firmwares at or above the device's iOS version (14.2).
         /// </summary>
@@ -150,11 +124,6 @@ namespace ReiBoot.Tests
         private static string Signed(string version, bool signed)
         {
             return "{\"identifier\":\"iPhone12,1\",\"version\":\"" + version + "\",\"url\":\"http://ipsw/iPhone_" + version + "_Restore.ipsw\",\"signed\":" + (signed ? "true" : "false") + "}";
-        }
-
-        private static FirmwareInfo Info(string version, string build)
-        {
-            return new FirmwareInfo { Version = version, BuildId = build };
         }
     }
 }

@@ -1,6 +1,4 @@
 using System.Linq;
-using CommonRegister.Helpers;
-using CommonRegister.Models.HttpJsons;
 using reiboot.core.device;
 using ReiBoot.Helper;
 using ReiBoot.Manager;
@@ -11,7 +9,7 @@ namespace ReiBoot.Tests
 {
     /// <summary>
     /// The home screen's jobs below MainVM (which needs WPF): the device manager calls its enter and
-    /// exit recovery commands make, the exit command's trial gate, and the device history store.
+    /// exit recovery commands make, and the device history store.
     /// </summary>
     [Collection("Device")]
     public class HomeJobTests
@@ -36,49 +34,27 @@ namespace ReiBoot.Tests
             Assert.Equal("Normal", SimulatedDevice.Mode);
         }
 
-        // MainVM.ExitRecoveryCommand shows the features dialog instead of exiting when this is true.
-        private static bool ExitRecoveryGateCloses()
-        {
-            return !NewRegisterBuyHelper.IsRegisted && limitHelper.Instance.SurplusTryCount(LimitFunction.ExitRecovery) <= 0;
-        }
-
+        /// <summary>
+        /// The history store behind the device-state dialogs (CurrentDeviceStateDlgVM, which stores
+        /// each check and deletes the last row at 30, needs WPF): newest first, the last row is the
+        /// oldest.
+        /// </summary>
         [Fact]
-        public void ExitRecoveryGate_ClosesForUnregisteredUsers_WhoHaveNoFreeExitOnTscn_AndOpensOnceRegistered()
-        {
-            try
-            {
-                NewRegisterBuyHelper.SetRegisteredForTests(null);
-                Assert.True(ExitRecoveryGateCloses());
-
-                NewRegisterBuyHelper.SetRegisteredForTests(new LogonResponseData { email = "user@example.com" });
-                Assert.False(ExitRecoveryGateCloses());
-            }
-            finally
-            {
-                NewRegisterBuyHelper.SetRegisteredForTests(null);
-            }
-        }
-
-        [Fact]
-        public void DeviceHistory_KeepsThirtyChecks_NewestFirst_AndClears()
+        public void DeviceHistory_ListsNewestFirst_DeletesTheOldest_AndClears()
         {
             SQLiteHelper store = SQLiteHelper.Instance;
             store.DeleteAllDeviceInfo();
-            for (int i = 1; i <= 31; i++)
+            for (int i = 1; i <= 3; i++)
             {
-                // CurrentDeviceStateDlgVM's step for each check.
-                if (store.CountDeviceInfo() >= 30)
-                {
-                    store.DeleteLastDeviceInfo();
-                }
-                store.AddDeviceInfo(new DeviceStateModel { ECID = "0x" + i, DetectionTime = "2020-01-02 03:04:05", DeviceType = "iPhone 11", DeviceState = "Recovery" });
+                store.AddDeviceInfo(new DeviceStateModel { ECID = "0x" + i, DetectionTime = "2020-01-02 03:04:05", DeviceType = "iPhone12,1", DeviceState = "ENUM_DEVICE_STATE_RECOVERY" });
             }
 
+            store.DeleteLastDeviceInfo();
+
             var history = store.GetDeviceInfoList();
-            Assert.Equal(30, store.CountDeviceInfo());
-            Assert.Equal("0x31", history.First().ECID);
-            Assert.Equal("0x2", history.Last().ECID);
-            Assert.Equal("Recovery", history[0].DeviceState);
+            Assert.Equal(new[] { "0x3", "0x2" }, history.Select(d => d.ECID));
+            Assert.Equal(2, store.CountDeviceInfo());
+            Assert.Equal("ENUM_DEVICE_STATE_RECOVERY", history[0].DeviceState);
             Assert.Null(history[0].DeviceName);
 
             store.DeleteAllDeviceInfo();

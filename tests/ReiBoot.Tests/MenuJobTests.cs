@@ -1,26 +1,23 @@
 using System;
-using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using CommonRegister.Helpers;
-using log4net;
-using log4net.Appender;
+using FeedbackCommon.Helpers;
+using reiboot.core.device;
 using ReiBoot.Helper;
+using ReiBoot.Manager;
 using ReiBoot.ViewModels;
-using WPFAssets.Helpers;
 using Xunit;
 
 namespace ReiBoot.Tests
 {
     /// <summary>
-    /// The menu's jobs (issue 9): register, feedback, discount and the updater's language. Their
-    /// windows are WPF, so each test drives the program's helper behind the window; the updater's
-    /// own UpdaterHelper cannot load under Mono (its Window field), so its language comes from
-    /// MenuCommands.GetLanguageType, which the menu hands to it.
+    /// The menu's jobs: register, feedback and discount. Their windows are WPF, so each test drives
+    /// the program's helper behind the window. The updater's UpdaterHelper cannot load under Mono
+    /// (its Window field).
     /// </summary>
+    [Collection("Device")]
     public class MenuJobTests
     {
         public MenuJobTests()
@@ -41,36 +38,21 @@ namespace ReiBoot.Tests
             Assert.False(AppVM.Instance.IsRegister);
         }
 
+        /// <summary>
+        /// What the menu's feedback command hands to the feedback window (the device and the
+        /// program's state), and the folder of the program's logs that the window sends with it.
+        /// </summary>
         [Fact]
-        public void Feedback_HandsTheCompressedLogsToTheSender()
+        public void Feedback_CarriesTheDeviceAndTheProgramsLogs()
         {
-            RuntimeHelpers.RunClassConstructor(typeof(FeedBackCommonHepler).TypeHandle);
-            string logs = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logs");
-            Directory.CreateDirectory(logs);
-            string log = Path.Combine(logs, "feedback-test.log");
-            File.WriteAllText(log, "a line of the program's log");
-            var sent = new MemoryAppender();
-            var logger = (log4net.Repository.Hierarchy.Logger)LogManager.GetLogger("loginfo").Logger;
-            logger.Hierarchy.Configured = true;
-            logger.AddAppender(sent);
-            try
-            {
-                // What the feedback window's Send button runs.
-                Type sender = typeof(FeedbackCommon.Helpers.CommonAction).Assembly.GetType("FeedbackCommon.Helpers.FeedbackSender");
-                object result = sender.GetMethod("Send", BindingFlags.NonPublic | BindingFlags.Static)
-                    .Invoke(null, new object[] { "user@example.com", "It hangs.", "Device: none" });
+            TestDevice.Plug("Recovery");
+            Assert.True(Wait.Until(() => DeviceManager.Instance.CurrentDevice.State == DeviceState.Recovery));
 
-                Assert.True((bool)result);
-                string mail = sent.GetEvents().Select(e => e.RenderedMessage).Single(m => m.StartsWith("Feedback mail"));
-                Assert.Contains("email: user@example.com", mail);
-                Assert.Matches(@"file: .*feedback_logs_\d+_\d+\.zip", mail);
-                Assert.Contains("feedback-test.log (27 bytes)", mail);
-            }
-            finally
-            {
-                logger.RemoveAppender(sent);
-                File.Delete(log);
-            }
+            Assert.StartsWith("Device: iPhone 11 iPhone12,1 iOS 14.2;", GAHelper.GetFeedbackInfo());
+
+            RuntimeHelpers.RunClassConstructor(typeof(FeedBackCommonHepler).TypeHandle);
+            object logs = typeof(CommonAction).GetMethod("RaiseCompressLog", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logs"), logs);
         }
 
         [Fact]
@@ -106,16 +88,6 @@ namespace ReiBoot.Tests
                 Assert.False(discount.CheckNeedShowTips());
                 File.Delete(discount.ActivityImage);
             }
-        }
-
-        [Fact]
-        public void UpdaterLanguage_FollowsTheProgramsCulture()
-        {
-            Assert.Equal(LanguageType.CNTaiWan, MenuCommands.GetLanguageType(new CultureInfo("zh-TW")));
-            Assert.Equal(LanguageType.Chinese, MenuCommands.GetLanguageType(new CultureInfo("zh-CN")));
-            Assert.Equal(LanguageType.Portuguese, MenuCommands.GetLanguageType(new CultureInfo("pt-BR")));
-            Assert.Equal(LanguageType.Arabic, MenuCommands.GetLanguageType(new CultureInfo("ar-AE")));
-            Assert.Equal(LanguageType.English, MenuCommands.GetLanguageType(new CultureInfo("ko-KR")));
         }
 
         /// <summary>

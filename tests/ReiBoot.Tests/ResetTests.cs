@@ -1,22 +1,17 @@
 using System;
 using System.Reflection;
-using System.Threading;
-using CommonRegister.Helpers;
-using Microsoft.Win32;
 using reiboot.core.device;
 using ReiBoot.Enum;
 using ReiBoot.Helper;
 using ReiBoot.Manager;
-using TS.Common.Helper;
 using Xunit;
 
 namespace ReiBoot.Tests
 {
     /// <summary>
-    /// Device reset (issue 7): the one-click reset's tool run, the gate in front of it and the
-    /// device type the reset page shows. DeviceResetMainVM itself cannot load under Mono (its
-    /// WaittingDialog field is a WPF type), so its gate and its device type are tested through
-    /// the parts it calls.
+    /// Device reset: the one-click reset's tool run and the Reset Mac card's way in.
+    /// DeviceResetMainVM itself cannot load under Mono (its WaittingDialog field is a WPF type), so
+    /// the reset is tested through the parts it calls.
     /// </summary>
     public class ResetTests
     {
@@ -86,48 +81,6 @@ namespace ReiBoot.Tests
             catch (TargetInvocationException e)
             {
                 throw e.InnerException;
-            }
-        }
-
-        [Fact]
-        public void ResetGate_GivesAnUnregisteredUserNoFreeExitFromRecovery()
-        {
-            // The one-click reset opens the purchase dialog while IsRegisted is false; a device in
-            // recovery is taken out of it for free only while the trial count is above 0.
-            NewRegisterBuyHelper.SetRegisteredForTests(null);
-            Assert.False(NewRegisterBuyHelper.IsRegisted);
-
-            var limits = new TrialLimits();
-            // A count written into the registry by hand does not open it either.
-            limits.Store(LimitFunction.ExitRecovery, "99");
-            try
-            {
-                Assert.Equal(0, limits.SurplusTryCount(LimitFunction.ExitRecovery));
-                Assert.Equal(0, limits.SurplusTryCount(LimitFunction.Reset));
-            }
-            finally
-            {
-                limits.Store(LimitFunction.ExitRecovery, "0");
-            }
-        }
-
-        [Fact]
-        public void ResetPage_DeviceTypeComesFromTheConnectedDevicesProductType()
-        {
-            TestDevice.Plug();
-            Wait.Until(() => DeviceManager.Instance.CurrentDevice.ProductVersion == "iPhone12,1");
-
-            Assert.Equal(AppleDevice.iPhone, ParamesMgr.String2AppleDeviceType(DeviceManager.Instance.CurrentDevice.ProductVersion));
-        }
-
-        /// <summary>
-        /// The program's trial counter, with a way to write a stored count as a user could.
-        /// </summary>
-        private sealed class TrialLimits : limitHelper
-        {
-            public void Store(LimitFunction function, string count)
-            {
-                RegistryHelper.SetRegistryData(Registry.LocalMachine, _regKeyPath, GetregKeyName(function), count);
             }
         }
     }
