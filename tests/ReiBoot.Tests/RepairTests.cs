@@ -178,6 +178,31 @@ namespace ReiBoot.Tests
         }
 
         /// <summary>
+        /// The connect page with no device: a Mac function shows the Mac guide, and an iOS function
+        /// after it shows the iOS guide again; a type the user picked in the list stays.
+        /// </summary>
+        [Fact]
+        public void ConnectPage_AfterAMacFunction_ShowsTheIosGuide()
+        {
+            TestDevice.Unplug();
+            Assert.True(Wait.Until(() => !DeviceManager.CheckHasDeviceConnected(), 5000));
+            var page = new ConnectPage();
+
+            Assert.Equal("Mac_False", Guide(page, ProductFunction.RepairMac));
+            Assert.Equal("iPhone_False", Guide(page, ProductFunction.RepairSystem));
+            page.CurrentAppleDeviceType = AppleDevice.iPad;
+            Assert.Equal("iPad_False", Guide(page, ProductFunction.RepairSystem));
+        }
+
+        private static string Guide(ConnectDeviceVM page, ProductFunction function)
+        {
+            ProductFunctionHelper.CurFunctionType = function;
+            page.OnActivate();
+            page.OnDeactivate();
+            return page.RecoveryPageTemplate;
+        }
+
+        /// <summary>
         /// RepairFlowImpl's rules on the code an engine fails with. Under Mono the engines cannot
         /// run (message-mode pipes), so the test raises the queued engine's own finished event with
         /// the code the engine would report: 1110 guides a standard repair to Recovery (not a deep

@@ -359,10 +359,8 @@ namespace ReiBoot.ViewModels.BackupRestore
                         case -105:
                             label = "LowDiskSpace";
                             var title = string.Format(Components.LanSer.GetString("drive_0_has_insufficient_space"), DiskHelper.GetPathRoot(BackupRestoreMgr.Instance.BackupFile, false));
-                            // ExpectedBackupSize is divided by 1024 twice with integer division,
-                            // so whatever fraction is left is dropped before the number goes into
-                            // the message.
-                            var msg = string.Format(Components.LanSer.GetString("the_current_device_backup_requires_0_gb_of"), DeviceManager.Instance.CurrentDevice.ExpectedBackupSize / 1024 / 1024);
+                            // ExpectedBackupSize is in bytes; the message gives it in GB.
+                            var msg = string.Format(Components.LanSer.GetString("the_current_device_backup_requires_0_gb_of"), GetBackupSizeGB(DeviceManager.Instance.CurrentDevice.ExpectedBackupSize));
                             CustomMessageDialog.ShowMessage<NoPermissionsMessageDialog>(title + "\n" + msg,
                                 MainAssemblyHelper.Instance.Title,
                                 MessageBoxImage.Asterisk, Application.Current.MainWindow);

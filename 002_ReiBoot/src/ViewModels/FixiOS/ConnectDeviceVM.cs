@@ -2053,6 +2053,11 @@ namespace ReiBoot.ViewModels.FixiOS
                 else
                 {
                     PageType = ConnectDevicePage.RecoveryGuide;
+                    // A type left at Mac by a Mac function goes back to the list's first entry.
+                    if (CurrentAppleDeviceType == AppleDevice.Mac)
+                    {
+                        CurrentAppleDeviceType = AppleDevice.iPhone;
+                    }
                 }
 
                 //进入模式页面   

@@ -69,6 +69,7 @@ namespace ReiBoot.ViewModels.FixiOS {
         internal IRepairFlow _repairObj = null;
         private DateTime _beginRepair;
         private bool _enterRecoveryForRepair;
+        private bool _goDownloadFirmware;
         private System.Timers.Timer _dfuStuckTimer;
         private System.Timers.Timer _dfuCheckDriveTimer;
         #endregion
@@ -638,6 +639,7 @@ namespace ReiBoot.ViewModels.FixiOS {
         protected CheckAndExtractResult CheckAndExtract(string ipswFile, string extractorDirectory)
         {
             CheckAndExtractResult ret = CheckAndExtractResult.CheckFirmwareFailed;
+            _goDownloadFirmware = false;
             int checkExtractorRetryCount = 1;
             bool hadCheckFirmwareFile = false;
             bool hasEnoughSpace = true;
@@ -671,11 +673,11 @@ namespace ReiBoot.ViewModels.FixiOS {
                             LogHelper.WriteLog(string.Format("{0}", ex));
                         }
                     }
-                    // result is never assigned from the dialog, so it stays OK and the navigation
-                    // branch below does not run.
+                    // Yes leaves for the download page to get the matching firmware.
                     var result = TS.UI.Controls.MessageBoxResult.OK;
-                    Execute.OnUIThread(() => CustomMessageDialog.ShowMessage<ReiBoot.Controls.YesCancelDialog>(Components.LanSer.GetString("The_firmware_package_doesn_t_match_your_device_mod"), MainAssemblyHelper.Instance.Title, MessageBoxImage.Asterisk, Application.Current.MainWindow));
-                    if (TS.UI.Controls.MessageBoxResult.Yes == result) {
+                    Execute.OnUIThread(() => result = CustomMessageDialog.ShowMessage<ReiBoot.Controls.YesCancelDialog>(Components.LanSer.GetString("The_firmware_package_doesn_t_match_your_device_mod"), MainAssemblyHelper.Instance.Title, MessageBoxImage.Asterisk, Application.Current.MainWindow));
+                    _goDownloadFirmware = TS.UI.Controls.MessageBoxResult.Yes == result;
+                    if (_goDownloadFirmware) {
                         NavigationHelper.BrowseBack("/ReiBoot;component/View/FixiOS/RepairView.xaml");
                         NavigationHelper.GoToPage("/ReiBoot;component/View/FixiOS/DownloadFirmwareView.xaml");
                     }
@@ -904,8 +906,10 @@ namespace ReiBoot.ViewModels.FixiOS {
                         labels.Add("Label8", string.IsNullOrEmpty(DeviceManager.Instance.CurrentDevice?.OSVersion) ? "Null" : DeviceManager.Instance.CurrentDevice?.OSVersion);
                         GA.GetInstance().SendMessageToGA(new GAMessageEx() { EnumAction = GAAction.DetectionDefeated, Labels = labels });
                         // Check failure and missing device both go back to the same page the Back
-                        // button would pick.
-                        NavigationHelper.BrowseBack(((INavigationBack)this).BackTarget);
+                        // button would pick, unless the user left for the download page.
+                        if (!_goDownloadFirmware) {
+                            NavigationHelper.BrowseBack(((INavigationBack)this).BackTarget);
+                        }
                         return;
                     }
                 case CheckAndExtractResult.CheckFailedAndNoDevice: {
