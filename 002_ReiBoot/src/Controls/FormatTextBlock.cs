@@ -52,16 +52,18 @@ namespace ReiBoot.Controls
         }
         private void FormatTextBlock_Loaded(object sender, RoutedEventArgs e)
         {
-            // Only RichText inlines present at load are collected; the handler is removed before
-            // being added so a repeated Loaded does not subscribe twice.
-            RichTexts.Clear();
-            foreach (var item in Inlines)
+            // Only RichText inlines present at the first load are collected; the handler is
+            // removed before being added so a repeated Loaded does not subscribe twice.
+            if (RichTexts.Count == 0)
             {
-                if (item is RichText)
+                foreach (var item in Inlines)
                 {
-                    RichTexts.Add(item as RichText);
-                    (item as RichText).DecorationTextChangedEvent -= Item_DecorationTextChangedEvent;
-                    (item as RichText).DecorationTextChangedEvent += Item_DecorationTextChangedEvent;
+                    if (item is RichText)
+                    {
+                        RichTexts.Add(item as RichText);
+                        (item as RichText).DecorationTextChangedEvent -= Item_DecorationTextChangedEvent;
+                        (item as RichText).DecorationTextChangedEvent += Item_DecorationTextChangedEvent;
+                    }
                 }
             }
             GenerateText();
@@ -110,9 +112,13 @@ namespace ReiBoot.Controls
                         }
                     }
                 }
-                // If no marked word is found in the text, the existing inlines are left as they
-                // are.
-                if (richTexts.Count == 0) return;
+                // If no marked word is found in the text, it is shown as one plain run.
+                if (richTexts.Count == 0)
+                {
+                    Inlines.Clear();
+                    Inlines.Add(new Run(str));
+                    return;
+                }
                 foreach (var item in texts)
                 {
                     if (str.Contains(item))
