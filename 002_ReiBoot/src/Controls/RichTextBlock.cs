@@ -100,7 +100,12 @@ namespace ReiBoot.Controls
                         }
                     }
                 }
-                if (richTexts.Count == 0) return;
+                if (richTexts.Count == 0)
+                {
+                    Inlines.Clear();
+                    Inlines.Add(new System.Windows.Documents.Run(Text));
+                    return;
+                }
                 // Each plain segment is found once in the masked text and becomes an unstyled run,
                 // e.g. "Tap here now" with "here" yields runs at 0, 4 and 8.
                 foreach (var item in texts)
