@@ -17,7 +17,8 @@ namespace ReiBoot.Converter
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // Target types other than Visibility and ImageSource, and any exception thrown by
-            // either helper, leave Binding.DoNothing so the target keeps its value.
+            // the image helper, leave Binding.DoNothing so the target keeps its value; an
+            // exception for a Visibility target collapses the element.
             var result = Binding.DoNothing;
             try
             {
@@ -31,6 +32,10 @@ namespace ReiBoot.Converter
                 }
             }
             catch {
+                if (targetType == typeof(Visibility))
+                {
+                    result = Visibility.Collapsed;
+                }
             }
 
             return result;
@@ -52,7 +57,7 @@ namespace ReiBoot.Converter
             var manifestUri = new Uri("/ReiBoot;component/Themes/Images/iOSUpAndDown/" + str, UriKind.RelativeOrAbsolute);
             // The stream is opened only to test that the resource exists, then closed at once;
             // GetResourceStream throws for a missing resource, which Convert catches, so the
-            // element stays unchanged.
+            // element is collapsed.
             var manifestResourceStream = Application.GetResourceStream( manifestUri);
             if (manifestResourceStream != null && manifestResourceStream.Stream != null)
             {
