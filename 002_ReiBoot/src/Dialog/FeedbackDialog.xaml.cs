@@ -133,14 +133,13 @@ namespace ReiBoot.Dialog
                         else
                         {
                             // With no network the failed template is shown and nothing is sent;
-                            // otherwise success is shown before zipping and sending.
+                            // otherwise the result is shown after zipping and sending.
                             if (!NetworkStatus.IsAvailable)
                             {
                                 PART_MessageBox.ContentTemplate = submitFailedTemplate;
                             }
                             else
                             {
-                                PART_MessageBox.ContentTemplate = submitSucceedTemplate;
                                 Task.Factory.StartNew(() =>
                                 {
                                     // 7z.exe from the "7z" folder next to the program packs
@@ -156,9 +155,18 @@ namespace ReiBoot.Dialog
                                     pro.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                                     pro.StartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
 
-                                    var isStartRet = pro.Start();
+                                    var isStartRet = false;
+                                    try
+                                    {
+                                        isStartRet = pro.Start();
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        LogHelper.WriteLog(ex.Message, ex);
+                                    }
                                     if (!isStartRet)
                                     {
+                                        DispatcherHelper.CheckBeginInvokeOnUI(() => PART_MessageBox.ContentTemplate = submitFailedTemplate);
                                         return;
                                     }
 
@@ -167,14 +175,18 @@ namespace ReiBoot.Dialog
                                     pro.WaitForExit();
                                     string attachmentPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName);
                                     // Tries the send up to three times and stops at the first
-                                    // success. If all three fail, nothing is shown, because the
-                                    // success template is already displayed.
+                                    // success, which shows the success template. If all three
+                                    // fail, the failed template is shown.
                                     for (int i = 0; i < 3; i++)
                                     {
                                         var ret = DllWrapper.FeedBack.FeedBack.SendMail(4, email, content, attachmentPath);
                                         if (ret)
+                                        {
+                                            DispatcherHelper.CheckBeginInvokeOnUI(() => PART_MessageBox.ContentTemplate = submitSucceedTemplate);
                                             return;
+                                        }
                                     }
+                                    DispatcherHelper.CheckBeginInvokeOnUI(() => PART_MessageBox.ContentTemplate = submitFailedTemplate);
                                 });
                             }
                         }
