@@ -269,6 +269,7 @@ namespace ReiBoot.Tests
             Assert.True(BuildVersionHelper.CompareNumberVersion("16.0", "16.0.0", "20A362", "20A371") < 0);
             Assert.True(BuildVersionHelper.CompareNumberVersion("16.0 beta", "15.7", "20A5283p", "19H12") > 0);
             Assert.True(BuildVersionHelper.CompareNumberVersion("15.5(Release)", "15.4", "19F77", "19E241") > 0);
+            Assert.True(BuildVersionHelper.CompareNumberVersion("18.0", "18.0", "22A3354", "22A3370") < 0);
             Assert.True(BuildVersionHelper.IntNumberVersion("17.0.1", "17.0") > 0);
             Assert.Equal(0, BuildVersionHelper.IntNumberVersion("17.0", "17"));
         }

@@ -137,15 +137,16 @@ namespace ReiBoot.Helper
                     return match;
                 }
                 // Mirror of the 18.0 rule in CompareVersion but with the opposite sign: 18.0 or
-                // 18.0 RC on side A is newer than any B up to 18.0 and ties with anything later.
+                // 18.0 RC on side A is newer than any B before 18.0, goes on to the normal compare
+                // when B is 18.0, and ties with anything later.
                 if (versionA.ToLower().Equals("18.0rc") || versionA.ToLower().Equals("18.0 rc") || versionA.ToLower().Equals("18.0"))
                 {
                     string version18 = "18.0";
-                    if (BuildVersionHelper.IntNumberVersion(versionB, version18) <= 0)
+                    if (BuildVersionHelper.IntNumberVersion(versionB, version18) < 0)
                     {
                         return 1;
                     }
-                    else
+                    else if (BuildVersionHelper.IntNumberVersion(versionB, version18) > 0)
                     {
                         return 0;
                     }
