@@ -27,9 +27,20 @@ namespace ReiBoot.Helper
                     AutoResetEvent resetEvent = new AutoResetEvent(false);
                     Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(delegate
                     {
-                        frame = ((Application.Current.MainWindow == null) ? null : (((System.Windows.Window)Application.Current.MainWindow) as MainWindow)).main_frame;
-                        historyStack = ((frame == null) ? null : frame.GetType().GetField("history", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(frame) as Stack<Uri>);
-                        resetEvent.Set();
+                        try
+                        {
+                            frame = ((Application.Current.MainWindow == null) ? null : (((System.Windows.Window)Application.Current.MainWindow) as MainWindow)).main_frame;
+                            historyStack = ((frame == null) ? null : frame.GetType().GetField("history", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(frame) as Stack<Uri>);
+                        }
+                        catch (Exception ex)
+                        {
+                            historyStack = null;
+                            LogHelper.WriteLog(string.Format("GetHistoryError:{0}", ex));
+                        }
+                        finally
+                        {
+                            resetEvent.Set();
+                        }
                     }));
                     // Waits with no timeout, so this must not be called while the UI thread is
                     // waiting on this thread.
