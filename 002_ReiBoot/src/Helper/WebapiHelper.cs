@@ -9,7 +9,7 @@ namespace ReiBoot.Helper
 {
     /// <summary>
     /// Sends one HTTP request and hands the response body to a caller-supplied reader; returns
-    /// false on any exception.
+    /// false on any exception or when the reader returns false.
     /// </summary>
     class WebapiHelper
     {
@@ -82,10 +82,10 @@ namespace ReiBoot.Helper
                     {
                         using (StreamReader reader = new StreamReader(temps))
                         {
-                            // The result of func does not change the return value: true and false
-                            // both lead to returning state, which is still true here.
-                            if (func(reader))
-                                return state;
+                            // The result of func becomes the return value: false from the reader
+                            // makes the call report failure.
+                            if (!func(reader))
+                                state = false;
                         }                       
                     }
                    
