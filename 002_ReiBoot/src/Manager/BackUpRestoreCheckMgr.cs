@@ -210,8 +210,9 @@ namespace ReiBoot.Manager
                     if (DeviceManager.Instance.CurrentDevice.State != DeviceState.Normal)
                     {
                         CustomMessageDialog.ShowMessage<OkMessageDialog>(AppService.Component.Components.LanSer.GetString("Device_not_recognized_Please_reconnect_the_device_"), MainAssemblyHelper.Instance.Title, System.Windows.MessageBoxImage.Asterisk, Application.Current.MainWindow);
-                        // This early return skips the line at the end that turns the close button
-                        // back on.
+                        // This early return skips the line at the end, so the close button is
+                        // turned back on here.
+                        ViewModels.AppVM.Instance.IsEnabledCloseBtn = true;
                         return;
                     }
                 }
