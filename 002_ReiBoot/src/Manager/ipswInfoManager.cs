@@ -33,6 +33,7 @@ namespace ReiBoot.Manager
         {
             if (!File.Exists(_fn))
             {
+                IsValid = false;
                 return;
             }
 
@@ -47,6 +48,7 @@ namespace ReiBoot.Manager
                         if (s == "BuildManifest.plist")
                         {
                             extractor.ExtractFile(s, ms);
+                            ms.Position = 0;
                             break;
                         }
                     }
@@ -79,7 +81,7 @@ namespace ReiBoot.Manager
 
         protected bool _isAnalysised;
         protected System.Version _firmwareVersion;
-        protected List<string> _productTypes;
+        protected List<string> _productTypes = new List<string>();
         protected string _fn = string.Empty;
         protected bool _isValid = true;
     }
