@@ -60,9 +60,11 @@ namespace ReiBoot.Pages.RepairSystem
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>
                 {
                     // A false argument means the stall has cleared, so any open timeout dialog is
-                    // closed. The timer is left as it is.
+                    // closed and the timer stops polling.
                     if (!p)
                     {
+                        networkTimer.IsEnabled = false;
+                        networkTimer.Stop();
                         if(downloadOutTimeDialog != null && downloadOutTimeDialog.IsActive)
                         {
                             downloadOutTimeDialog.Close();
@@ -71,8 +73,12 @@ namespace ReiBoot.Pages.RepairSystem
                     else
                     {
                         // Only the file name after the last slash of the top entry is compared.
-                        // Full paths and bare names both match. If the stack is empty, Peek throws
-                        // inside the dispatched action.
+                        // Full paths and bare names both match. If the stack is empty, the event
+                        // is ignored.
+                        if (uiStack.Count == 0)
+                        {
+                            return;
+                        }
                         string currentUIName =
                             uiStack.Peek().CurrentUI.Substring(uiStack.Peek().CurrentUI.LastIndexOf("/") + 1);
                         // The timeout is only acted on while the download step is showing. On any
