@@ -288,9 +288,9 @@ namespace ReiBoot.Pages.RepairSystem
         private void link_report_ermail_Click(object sender, RoutedEventArgs e)
         {
             // When no .eml handler is registered, the feedback dialog is used in place of a mail
-            // client. The key is opened writable, which may need rights the user lacks.
+            // client. The key is opened read-only.
             RegistryKey root = Microsoft.Win32.Registry.ClassesRoot;
-            RegistryKey key = root.OpenSubKey(".eml", true);
+            RegistryKey key = root.OpenSubKey(".eml");
             if (key == null)
             {
                 btn_feedback_Click(null, null);
