@@ -189,7 +189,7 @@ namespace ReiBoot.Pages.RepairSystem
                 if (e.State == DeviceState.Recovery || e.State == DeviceState.DFU || e.State == DeviceState.Normal ||
                     e.State == DeviceState.WTF)
                 {
-                    LinkCommands.NavigateLink.Execute("/Pages/1.xaml", this);
+                    LinkCommands.NavigateLink.Execute("/Pages/page1.xaml", this);
                 }
             });
         }
