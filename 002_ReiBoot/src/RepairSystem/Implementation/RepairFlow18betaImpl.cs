@@ -113,6 +113,7 @@ namespace ReiBoot.RepairSystem.Implementation
             }
 
             _stopFlag = false;
+            _isContinueRepair = true;
 
             _retryStartPos = 0;
             _lastProgress = 0;
@@ -140,10 +141,9 @@ namespace ReiBoot.RepairSystem.Implementation
 
         public void ContinueRepair(bool isContinue)
         {
-            // Set runs before _isContinueRepair is assigned, so the waiting thread may read the
-            // previous value.
-            this._waitContinue.Set();
+            // _isContinueRepair is assigned before Set, so the waiting thread reads the new value.
             this._isContinueRepair = isContinue;
+            this._waitContinue.Set();
 
             GAAction action = GAAction.Start;
             if(DeepRepair)
