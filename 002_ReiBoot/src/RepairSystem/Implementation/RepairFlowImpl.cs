@@ -102,6 +102,7 @@ namespace ReiBoot.RepairSystem.Implementation
                 child.RepairFinishedEvent += this.OnRepairFinished;
             }
             this._stopFlag = false;
+            this._isContinueRepair = true;
             this._retryStartPos = 0;
             this._lastProgress = 0;
             this._currentRepairObj = this._repairLst.Dequeue();
