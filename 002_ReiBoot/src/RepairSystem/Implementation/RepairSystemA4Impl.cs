@@ -93,9 +93,15 @@ namespace ReiBoot.RepairSystem.Implementation
 
                 if (RunExe(arg))
                 {
-                    // Blocks with no timeout. If the tool exits without connecting, this never
-                    // returns.
-                    pipe.WaitForConnection();
+                    // Waits until the tool connects or exits, whichever comes first.
+                    IAsyncResult connectResult = pipe.BeginWaitForConnection(null, null);
+                    while (!connectResult.AsyncWaitHandle.WaitOne(500) && !this._repairProcess.HasExited)
+                    {
+                    }
+                    if (connectResult.IsCompleted)
+                    {
+                        pipe.EndWaitForConnection(connectResult);
+                    }
                     if (!pipe.IsConnected)
                     {
                         LogHelper.WriteLog("管道Pipe connection failure");
@@ -192,7 +198,17 @@ namespace ReiBoot.RepairSystem.Implementation
             this._repairProcess.StartInfo.UseShellExecute = false;
             this._repairProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             LogHelper.WriteLog("RepairSystemA4ImplStartInfo:" + HotfixConfigMgr.Instance.i4FolderPath);
-            if (!this._repairProcess.Start())
+            bool started;
+            try
+            {
+                started = this._repairProcess.Start();
+            }
+            catch (Exception exp)
+            {
+                LogHelper.WriteLog(exp.Message, exp);
+                started = false;
+            }
+            if (!started)
             {
                 LogHelper.WriteLog("RepairSystemA4Impl, Failed to load irestore process");
                 return false;
