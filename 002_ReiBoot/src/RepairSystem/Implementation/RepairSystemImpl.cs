@@ -113,8 +113,15 @@ namespace ReiBoot.RepairSystem.Implementation
 
                 if (RunExe(arg))
                 {
-                    // Blocks with no timeout until the tool connects.
-                    pipeStream.WaitForConnection();
+                    // Waits until the tool connects, or stops waiting once the tool has exited.
+                    var connectResult = pipeStream.BeginWaitForConnection(null, null);
+                    while (!connectResult.AsyncWaitHandle.WaitOne(500) && !_repairProcess.HasExited)
+                    {
+                    }
+                    if (connectResult.IsCompleted)
+                    {
+                        pipeStream.EndWaitForConnection(connectResult);
+                    }
                     
                     if (!pipeStream.IsConnected)
                     {
@@ -232,7 +239,17 @@ namespace ReiBoot.RepairSystem.Implementation
             _repairProcess.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "irestore.exe");
             _repairProcess.StartInfo.UseShellExecute = false;
             _repairProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-            if (!_repairProcess.Start())
+            bool started;
+            try
+            {
+                started = _repairProcess.Start();
+            }
+            catch (Exception ex)
+            {
+                LogHelper.WriteLog(ex.Message, ex);
+                started = false;
+            }
+            if (!started)
             {
                 LogHelper.WriteLog("RepairSystemImpl, Failed to load irestore process");
                 return false;
