@@ -178,24 +178,24 @@ namespace ReiBoot.Services
             GCHandle hObject1 = GCHandle.Alloc(pBData1, GCHandleType.Pinned);
             IntPtr pfoo1 = hObject1.AddrOfPinnedObject( );
 
-            if (hObject1.IsAllocated)
-                hObject1.Free();
-
                 Byte[] pBData2 = Encoding.UTF8.GetBytes(content);
                 GCHandle hObject2 = GCHandle.Alloc(pBData2, GCHandleType.Pinned);
                 IntPtr pfoo2 =hObject2.AddrOfPinnedObject();
-
-                if (hObject2.IsAllocated)
-                    hObject2.Free();
 
                 Byte[] pBData3 = Encoding.UTF8.GetBytes(info.ReportEmail);
                 GCHandle hObject3 = GCHandle.Alloc(pBData3, GCHandleType.Pinned);
                 IntPtr pfoo3 =hObject3.AddrOfPinnedObject();
 
+                int returnValue = InfoReportDll.SendInfoReport(pfoo1, pfoo3, pfoo2);
+
+            if (hObject1.IsAllocated)
+                hObject1.Free();
+
+                if (hObject2.IsAllocated)
+                    hObject2.Free();
+
                 if (hObject3.IsAllocated)
                     hObject3.Free();
-
-                int returnValue = InfoReportDll.SendInfoReport(pfoo1, pfoo3, pfoo2);
                 if (returnValue != 0)
                 {
                     callback(false, null);
@@ -300,8 +300,8 @@ namespace ReiBoot.Services
 
                        localVersion = ReadAppSettingsConfig("LocalVersion");
 
-                       int thenewVersion = localVersion.CompareTo(currentVersion);
-                       if (thenewVersion < 1)
+                       int thenewVersion = new Version(localVersion.Trim()).CompareTo(new Version(currentVersion.Trim()));
+                       if (thenewVersion < 0)
                        {
                            if (!IsSkiped(currentVersion))
                            {
