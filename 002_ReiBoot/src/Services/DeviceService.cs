@@ -160,7 +160,8 @@ namespace ReiBoot.Services
                 var array2 = Marshal.PtrToStringAnsi(key[1]);
 			if (!String.IsNullOrEmpty(array2))
 				{
-					info.DeviceType = iPhoneTypeDic[array2];
+					string typeName;
+					info.DeviceType = iPhoneTypeDic.TryGetValue(array2, out typeName) ? typeName : array2;
 				}
                  info.DeviceVersion = Marshal.PtrToStringAnsi(key[2]);
                  
@@ -187,6 +188,7 @@ namespace ReiBoot.Services
                     catch (Exception e)
                     {
                        callback(null,e);
+                       return 0;
                     }
                   
                  callback(null,null);
@@ -203,6 +205,7 @@ namespace ReiBoot.Services
                     catch (Exception e)
                     {
                        callback(null,e);
+                       return 0;
                     }
                    callback(null,null);
                        return 0;
