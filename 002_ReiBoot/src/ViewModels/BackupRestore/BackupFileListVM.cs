@@ -643,7 +643,7 @@ namespace ReiBoot.ViewModels.BackupRestore
                                   GA.GetInstance().SendMessageToGA(new GAMessageEx { EnumAction = GAAction.DataRestore, Label = string.Empty });
 
                                   CheckState = false;
-                                  AppService.VVM.NavigationHelper.GoToPage("/ReiBoot;component/View/BackupRestore/BackuporRestoreProcessView.xaml");
+                                  AppService.Core.Execute.OnUIThread(() => AppService.VVM.NavigationHelper.GoToPage("/ReiBoot;component/View/BackupRestore/BackuporRestoreProcessView.xaml"));
                               }
                               else
                               {
@@ -688,7 +688,7 @@ namespace ReiBoot.ViewModels.BackupRestore
                                       GA.GetInstance().SendMessageToGA(new GAMessageEx { EnumAction = GAAction.DataRestore, Label = string.Empty });
 
                                       CheckState = false;
-                                      AppService.VVM.NavigationHelper.GoToPage("/ReiBoot;component/View/BackupRestore/BackuporRestoreProcessView.xaml");
+                                      AppService.Core.Execute.OnUIThread(() => AppService.VVM.NavigationHelper.GoToPage("/ReiBoot;component/View/BackupRestore/BackuporRestoreProcessView.xaml"));
                                   }
                               }
 
