@@ -569,7 +569,10 @@ namespace ReiBoot.ViewModels.Downgrade
                 // if has get firmware info successfully
                 if (FirmwareInfoMgr.CurFirmwareMgr.HasDeviceFirmwareInfo(productVersion))
                 {
-                    this.UpdateFirmwareInfosAndCDFSate();
+                    if (ProductFunctionHelper.IsMacFunction)
+                        this.UpdateMacFirmwareInfosAndCDFSate();
+                    else
+                        this.UpdateFirmwareInfosAndCDFSate();
                 }
                 else
                 {
@@ -823,7 +826,7 @@ namespace ReiBoot.ViewModels.Downgrade
                 ParamesMgr.CurParames.IsLocalFile = true;
                 // The version comes from the selected firmware, which CheckFileMatch has already
                 // matched against the file.
-                ParamesMgr.CurParames.FirmwareVersion = CurrentSelectFirmware.Version;
+                ParamesMgr.CurParames.FirmwareVersion = CurrentSelectFirmware?.Version;
                 ParamesMgr.CurParames.DeviceType = DeviceType;
                 ParamesMgr.CurParames.ProductVersion = DeviceManager.Instance.CurrentDevice.ProductVersion;
                 NavigationHelper.GoToPage("/ReiBoot;component/View/FixiOS/ReadyFirmwareView.xaml", null);
