@@ -384,7 +384,7 @@ namespace ReiBoot.ViewModels.Downgrade
         /// </summary>
         protected void UpdateDeviceIsRecovery()
         {
-            DeviceState state = DeviceManager.Instance.CurrentDevice.State;
+            DeviceState? state = DeviceManager.Instance.CurrentDevice?.State;
             if (DeviceState.Recovery == state || DeviceState.RecoveryOrDFU == state)
             {
                 DeviceIsRecovery = true;
