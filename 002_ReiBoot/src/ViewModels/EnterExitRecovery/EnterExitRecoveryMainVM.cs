@@ -277,8 +277,9 @@ namespace ReiBoot.ViewModels.EnterExitRecovery
         /// <summary>
         /// The dialog and back button work is posted to the main window's dispatcher, so this
         /// callback may arrive on any thread. BeginInvoke does not wait, so the success event below
-        /// is sent before the dialog is closed. PageType is not changed here; it leaves
-        /// EnteringRecovery only when a device mode change reaches UpdatePageType.
+        /// is sent before the dialog is closed. On success PageType is not changed here; it leaves
+        /// EnteringRecovery when a device mode change reaches UpdatePageType. On failure it is set
+        /// again from the current device state.
         /// </summary>
         protected void OnEnterRecoveryFinished(bool success)
         {
@@ -299,6 +300,7 @@ namespace ReiBoot.ViewModels.EnterExitRecovery
                 }
                 else
                 {
+                    UpdatePageType(DeviceManager.Instance.CurrentDevice.State);
                     CustomMessageDialog.ShowMessage<OkMessageDialog>(Components.LanSer.GetString("Enter_Recovery_Mode_failed_"), 
                        MainAssemblyHelper.Instance.Title,
                         System.Windows.MessageBoxImage.Asterisk, Application.Current.MainWindow);
@@ -355,6 +357,7 @@ namespace ReiBoot.ViewModels.EnterExitRecovery
                 }
                 else
                 {
+                    UpdatePageType(DeviceManager.Instance.CurrentDevice.State);
                     CustomMessageDialog.ShowMessage<OkMessageDialog>(Components.LanSer.GetString("Exited_Recovery_Mode_failed_Please_try_to_repair_y")
                             .Replace("<<productName>>", MainAssemblyHelper.Instance.Title),
                         MainAssemblyHelper.Instance.Title, System.Windows.MessageBoxImage.Asterisk);
