@@ -80,6 +80,7 @@ namespace ReiBoot.RepairSystem.Implementation
                 repairObj.RepairFinishedEvent += OnRepairFinished;
             }
             _stopFlag = false;
+            _isContinueRepair = true;
             _retryStartPos = 0.0;
             _lastProgress = 0.0;
             _currentRepairObj = _repairLst.Dequeue();
@@ -99,10 +100,9 @@ namespace ReiBoot.RepairSystem.Implementation
 
         public void ContinueRepair(bool isContinue)
         {
-            // Set happens before the flag is written, so a waiting thread that wakes at once may
-            // still read the old value of _isContinueRepair.
-            _waitContinue.Set();
+            // The flag is written before Set, so the waiting thread reads the new value.
             _isContinueRepair = isContinue;
+            _waitContinue.Set();
         }
 
         public bool IsInterrupRepair

@@ -83,6 +83,7 @@ namespace ReiBoot.RepairSystem.Implementation
             InstallMacDrive();
 
             _stopFlag = false;
+            _isContinueRepair = true;
             _retryStartPos = 0.0;
             _lastProgress = 0.0;
             _currentRepairObj = _repairLst.Dequeue();
@@ -100,11 +101,10 @@ namespace ReiBoot.RepairSystem.Implementation
 
         public void ContinueRepair(bool isContinue)
         {
-            // Set happens before the flag is written, so a waiting thread that wakes at once may
-            // read the old value. Each call also sends one statistics event with "Continue" or
-            // "Back".
-            _waitContinue.Set();
+            // The flag is written before Set, so the waiting thread reads the new value. Each call
+            // also sends one statistics event with "Continue" or "Back".
             _isContinueRepair = isContinue;
+            _waitContinue.Set();
             GAAction action;
             if (DeepRepair)
             {
