@@ -89,7 +89,7 @@ namespace ReiBoot.Manager
         {
             using (StreamReader file = new StreamReader(fn, Encoding.UTF8))
             {
-                JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings { Error = testAA.Abc, ReferenceLoopHandling = ReferenceLoopHandling.Serialize }); 
+                JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings { Error = JsonErrorHandler.IgnoreError, ReferenceLoopHandling = ReferenceLoopHandling.Serialize }); 
                 JsonReader reader = new JsonTextReader(file);
                 var configInfo = serializer.Deserialize<FunctionsInfoConfig>(reader);
                 if (configInfo != null)

@@ -21,9 +21,9 @@ namespace ReiBoot.Manager
     /// Json error handler that marks every error as handled, so bad members are skipped rather than
     /// stopping deserialization.
     /// </summary>
-    public class testAA
+    public class JsonErrorHandler
     {
-        public static void Abc(object sender, Newtonsoft.Json.Serialization.ErrorEventArgs errorArgs)
+        public static void IgnoreError(object sender, Newtonsoft.Json.Serialization.ErrorEventArgs errorArgs)
         {
             errorArgs.ErrorContext.Handled = true;
         }
@@ -110,7 +110,7 @@ namespace ReiBoot.Manager
         {
             using (StreamReader file = new StreamReader(fn, Encoding.UTF8))
             {
-                JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings { Error = testAA.Abc, ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
+                JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings { Error = JsonErrorHandler.IgnoreError, ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
                 JsonReader reader = new JsonTextReader(file);
                 FunctionsInfoConfig configObj = serializer.Deserialize<FunctionsInfoConfig>(reader);
                 if (configObj == null)

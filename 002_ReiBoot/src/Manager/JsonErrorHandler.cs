@@ -3,12 +3,12 @@ using Newtonsoft.Json.Serialization;
 
 namespace Reiboot.Manager
 {
-    public class testAA
+    public class JsonErrorHandler
     {
         /// <summary>
         /// Marks each serializer error handled, so deserialization skips the bad value.
         /// </summary>
-        public static void Abc(Object sender, ErrorEventArgs errorArgs)
+        public static void IgnoreError(Object sender, ErrorEventArgs errorArgs)
         {
             errorArgs.ErrorContext.Handled = true;
         }
