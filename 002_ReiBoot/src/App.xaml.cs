@@ -1,6 +1,6 @@
 using ReiBoot.Dialog;
 using ReiBoot.Helper;
-using ReiBoot.Helper.BugSpalat;
+using ReiBoot.Helper.BugSplat;
 using ReiBoot.Helper.Event;
 using ReiBoot.Helper.Watchdog;
 using ReiBoot.Manager;
@@ -129,7 +129,7 @@ namespace ReiBoot
             // Only catches exceptions on Windows Forms message loops. WPF dispatcher exceptions do
             // not pass through this event.
             System.Windows.Forms.Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(ApplicationThreadException_EventHandler);
-            FukeyException.HandleException();
+            UnhandledExceptionHandler.HandleException();
             AppService.Component.Components.Logger.Info("end Init Bugsplat");
             #endregion
 

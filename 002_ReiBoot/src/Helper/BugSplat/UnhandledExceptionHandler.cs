@@ -2,12 +2,12 @@ using System;
 using System.Threading.Tasks;
 using System.Windows;
 
-namespace ReiBoot.Helper.BugSpalat
+namespace ReiBoot.Helper.BugSplat
 {
     /// <summary>
     /// Routes the exceptions nobody caught to the log and the crash reporter.
     /// </summary>
-    public static class FukeyException
+    public static class UnhandledExceptionHandler
     {
         public static void HandleException()
         {
@@ -18,7 +18,7 @@ namespace ReiBoot.Helper.BugSpalat
                 Application.Current.DispatcherUnhandledException += (sender, e) =>
                 {
                     LogHelper.WriteLog("DispatcherUnhandledException", e.Exception);
-                    BugSplat.CrashReporter.ApplicationThreadException(sender, new System.Threading.ThreadExceptionEventArgs(e.Exception));
+                    global::BugSplat.CrashReporter.ApplicationThreadException(sender, new System.Threading.ThreadExceptionEventArgs(e.Exception));
                 };
             }
         }
@@ -33,7 +33,7 @@ namespace ReiBoot.Helper.BugSpalat
         {
             Exception ex = e.ExceptionObject as Exception;
             LogHelper.WriteLog("UnhandledException", ex);
-            BugSplat.CrashReporter.ApplicationThreadException(sender, new System.Threading.ThreadExceptionEventArgs(ex));
+            global::BugSplat.CrashReporter.ApplicationThreadException(sender, new System.Threading.ThreadExceptionEventArgs(ex));
         }
 
         private static void OnUnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)

@@ -1,4 +1,4 @@
-namespace ReiBoot.Helper.BugSpalat
+namespace ReiBoot.Helper.BugSplat
 {
     /// <summary>
     /// Ends crash reporting when the program closes normally.
@@ -7,7 +7,7 @@ namespace ReiBoot.Helper.BugSpalat
     {
         public static void ExitDestroyed()
         {
-            FukeyException.Remove();
+            UnhandledExceptionHandler.Remove();
         }
     }
 }
