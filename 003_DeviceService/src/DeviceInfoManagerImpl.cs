@@ -7,9 +7,9 @@ unsafe public partial class DeviceInfoManagerImpl : IDisposable
     /// Every field gets a default before any native read, so a null manager leaves empty strings,
     /// zero capacities and state NONE, never null.
     /// </summary>
-    public DeviceInfoManagerImpl(TSDeviceManager* m_pDeviceMgr, void* handle)
+    public DeviceInfoManagerImpl(TSDeviceManager* pDeviceMgr, void* handle)
     {
-        this.m_pDeviceMgr = m_pDeviceMgr;
+        this.m_pDeviceMgr = pDeviceMgr;
         m_ecid = string.Empty;
         m_deviceName = string.Empty;
         m_productType = string.Empty;
@@ -39,7 +39,7 @@ unsafe public partial class DeviceInfoManagerImpl : IDisposable
     private Int64 m_totalSystemCapacity;
     private Int64 m_totalDataAvailable;
 
-    private void NullThisShit()
+    private void ClearDeviceManagerPointer()
     {
         m_pDeviceMgr = null;
     }

@@ -85,8 +85,8 @@ namespace ReiBoot.Behavious
                 if (ps != null)
                 {
                     object viewModel = associatedTextBlock.DataContext;
-                    object getPropPv = viewModel.GetType().GetProperty(ps.Param)?.GetValue(viewModel);
-                    arr[i] = getPropPv == null ? null : getPropPv.ToString();
+                    object propertyValue = viewModel.GetType().GetProperty(ps.Param)?.GetValue(viewModel);
+                    arr[i] = propertyValue == null ? null : propertyValue.ToString();
                 }
             }
             associatedTextBlock.Text = string.Format(Text, arr);

@@ -114,14 +114,14 @@ namespace Config
             {
                 // The reader is told to use UTF-8; a byte order mark at the start, if present, is
                 // still detected and skipped by StreamReader.
-                using (var readTemp = new StreamReader(filename, Encoding.UTF8))
+                using (var reader = new StreamReader(filename, Encoding.UTF8))
                 {
                     // The whole file is read into memory and parsed in one go. Malformed JSON
                     // makes Json.NET throw, and nothing here catches it, so the exception reaches
                     // the caller while the using block still closes the reader. The expected shape
                     // is a JSON object whose property names are keys and whose values are arrays
                     // of firmware entries.
-                    var models = DeserializeObject<Dictionary<string, List<FirmwareInfoEx>>>(readTemp.ReadToEnd());
+                    var models = DeserializeObject<Dictionary<string, List<FirmwareInfoEx>>>(reader.ReadToEnd());
                     return models;
                 }
             }

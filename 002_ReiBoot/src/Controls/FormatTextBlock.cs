@@ -77,7 +77,7 @@ namespace ReiBoot.Controls
                 List<string> args = new List<string>();
                 foreach (var arg in RichTexts)
                 {
-                    args.Add((arg as RichText).DecorationText);
+                    args.Add(arg.DecorationText);
                 }
                 // Placeholder {i} takes the DecorationText of the i-th collected RichText, e.g.
                 // "Tap {0} now" with "here" gives "Tap here now".

@@ -10,7 +10,7 @@ namespace ReiBoot.Controls
     /// The two buttons come from one shared static dialog, so every caller gets the same button
     /// instances.
     /// </summary>
-    public class test
+    public class SharedYesCancelButtons
     {
         private static CustomMessageDialog _dlg = new CustomMessageDialog();
         public static IEnumerable<Button> YesAandCancelButtons()

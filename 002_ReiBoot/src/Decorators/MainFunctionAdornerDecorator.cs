@@ -55,21 +55,21 @@ namespace ReiBoot.Decorators
             : base(adornedElement)
         {
             // 获取功能模型
-            FrameworkElement ee;
+            FrameworkElement element;
             // The function model comes from the element's DataContext, either directly or through
             // a problem-guide item. Otherwise it stays null and nothing is drawn.
-            if ((ee = adornedElement as FrameworkElement) != null)
+            if ((element = adornedElement as FrameworkElement) != null)
             {
-                if (ee.DataContext is FunctionData)
+                if (element.DataContext is FunctionData)
                 {
-                    _curFunctionData = ee.DataContext as FunctionData;
+                    _curFunctionData = element.DataContext as FunctionData;
                 }
                 else
                 {
-                    ProblemGuideData pgd;
-                    if ((pgd = ee.DataContext as ProblemGuideData) != null)
+                    ProblemGuideData guideData;
+                    if ((guideData = element.DataContext as ProblemGuideData) != null)
                     {
-                        _curFunctionData = pgd.FunData;
+                        _curFunctionData = guideData.FunData;
                     }
                 }
             }

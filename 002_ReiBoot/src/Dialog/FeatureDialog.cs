@@ -62,7 +62,7 @@ namespace ReiBoot.Dialog
             };
 
             // mac修复放在了这里
-            var featureData0 = new FeatureData() { Title = lanSer.GetString("macOS_Upgrade_Downgrade"), FreeVersion = int.MinValue, OfficialVersion = int.MaxValue, UsedVersion = 0 };
+            var macFeatureData = new FeatureData() { Title = lanSer.GetString("macOS_Upgrade_Downgrade"), FreeVersion = int.MinValue, OfficialVersion = int.MaxValue, UsedVersion = 0 };
 
             // Outside the CN site, exit recovery is not offered in the free column. On the CN site
             // the free column carries a limited try count plus the remaining count for the counter
@@ -93,9 +93,9 @@ namespace ReiBoot.Dialog
             if(!SiteHelper.IsFreeMacRepair)
             {
                 // Zero makes the template selector show "none" in the free column for this row.
-                featureData0.FreeVersion = 0;
+                macFeatureData.FreeVersion = 0;
             }
-            datas.Add(featureData0);
+            datas.Add(macFeatureData);
 
             // Both grids share one list instance, so any later change to a row appears in both.
             this.dg_data.ItemsSource = datas;

@@ -62,8 +62,8 @@ namespace ReiBoot.Dialog
             _timer.Elapsed += OnTimer;
             _timer.Start();
 
-            var _tem = Components.LanSer.GetString("Please_unlock_xxx_and_trust_this_computer_to_conti");
-            tbTitle.Text = string.Format(_tem, DeviceManager.Instance.CurrentDevice.DeviceName, DeviceManager.Instance.CurrentDevice.DeviceType);
+            var titleFormat = Components.LanSer.GetString("Please_unlock_xxx_and_trust_this_computer_to_conti");
+            tbTitle.Text = string.Format(titleFormat, DeviceManager.Instance.CurrentDevice.DeviceName, DeviceManager.Instance.CurrentDevice.DeviceType);
             // The recovery-guide link is hidden during iOS upgrade and downgrade.
             if (ProductFunctionHelper.CurFunctionType == ProductFunction.iOSUpgrade || ProductFunctionHelper.CurFunctionType == ProductFunction.iOSDowngrade)
             {

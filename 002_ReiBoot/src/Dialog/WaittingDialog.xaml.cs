@@ -82,31 +82,31 @@ namespace ReiBoot.Dialog
         /// </summary>
         public static bool? ShowMessage(string text,string title, out WaittingDialog self, Window owner = null,int time=0)
         {
-            WaittingDialog tmp = new WaittingDialog();
-            tmp.Title = title;
-            tmp.Msg = text;
-            tmp._times = time;
-            self = tmp;
+            WaittingDialog dialog = new WaittingDialog();
+            dialog.Title = title;
+            dialog.Msg = text;
+            dialog._times = time;
+            self = dialog;
 
             if (Components.LanSer.CurrentInfo.Culture.Name == "ar-AE")
             {
-                tmp.FlowDirection = FlowDirection.RightToLeft;
+                dialog.FlowDirection = FlowDirection.RightToLeft;
             }
             else
             {
-                tmp.FlowDirection = FlowDirection.LeftToRight;
+                dialog.FlowDirection = FlowDirection.LeftToRight;
             }
 
             if (owner == null)
-                tmp.Owner = Application.Current.MainWindow;
+                dialog.Owner = Application.Current.MainWindow;
             else
-                tmp.Owner = owner;
-            tmp.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            tmp.ShowInTaskbar = false;
+                dialog.Owner = owner;
+            dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            dialog.ShowInTaskbar = false;
 
-            tmp.ShowDialog();
+            dialog.ShowDialog();
 
-            return tmp.DialogResult;
+            return dialog.DialogResult;
         }
 
         /// <summary>

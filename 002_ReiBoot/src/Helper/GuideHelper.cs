@@ -57,10 +57,10 @@ namespace ReiBoot.Helper
                 };
                 foreach (string fileName in fileNames)
                 {
-                    string caseinfofile = Path.Combine(keyValue, fileName);
-                    if (File.Exists(caseinfofile))
+                    string candidatePath = Path.Combine(keyValue, fileName);
+                    if (File.Exists(candidatePath))
                     {
-                        filename = caseinfofile;
+                        filename = candidatePath;
                         isInstalled = true;
                         break;
                     }
@@ -107,10 +107,10 @@ namespace ReiBoot.Helper
                 };
                 foreach (string fileName in fileNames)
                 {
-                    string caseinfofile = Path.Combine(keyValue, fileName);
-                    if (File.Exists(caseinfofile))
+                    string candidatePath = Path.Combine(keyValue, fileName);
+                    if (File.Exists(candidatePath))
                     {
-                        filename = caseinfofile;
+                        filename = candidatePath;
                         isInstalled = true;
                         break;
                     }

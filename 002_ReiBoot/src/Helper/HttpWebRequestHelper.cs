@@ -64,11 +64,11 @@ namespace ReiBoot.Helper
             stream.Read(buffer, 0, buffer.Length);
             // Rewinds so the caller can read the same stream again.
             stream.Seek(0, SeekOrigin.Begin);
-            FileStream bw = new FileStream(fileName, FileMode.Create);
-            BinaryWriter binWriter = new BinaryWriter(bw);
+            FileStream fileStream = new FileStream(fileName, FileMode.Create);
+            BinaryWriter binWriter = new BinaryWriter(fileStream);
             binWriter.Write(buffer);
             binWriter.Close();
-            bw.Close();
+            fileStream.Close();
         }
 
         /// <summary>

@@ -56,22 +56,22 @@ namespace ReiBoot.Helper
                 // while the current function is ResetDevice.
                 if (object.Equals(ProductFunction.ResetDevice, ProductFunctionHelper.CurFunctionType))
                 {
-                    Dictionary<string, string> gaGage = new Dictionary<string, string>();
-                    gaGage.Add("Label1", "OneClick_Reset");
-                    gaGage.Add("Label4", string.Format("{0}", ps.ExitCode));
+                    Dictionary<string, string> gaLabels = new Dictionary<string, string>();
+                    gaLabels.Add("Label1", "OneClick_Reset");
+                    gaLabels.Add("Label4", string.Format("{0}", ps.ExitCode));
 					if (DeviceManager.Instance.CurrentDevice == null)
 					{
-						gaGage.Add("Label5", null);
+						gaLabels.Add("Label5", null);
 					}
 					else
 					{
-						gaGage.Add("Label5", DeviceManager.Instance.CurrentDevice.OSVersion);
+						gaLabels.Add("Label5", DeviceManager.Instance.CurrentDevice.OSVersion);
 					}
 
                     GA.GetInstance().SendMessageToGA(new GAMessageEx
                     {
                         EnumAction = GAAction.ResetFail,
-                        Labels = gaGage
+                        Labels = gaLabels
                     });
                 }
                 return false;

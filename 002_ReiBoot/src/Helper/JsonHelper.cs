@@ -78,8 +78,7 @@ namespace ReiBoot.Helper
                     }
                     return hasData;
                 };
-				string url = jsonurl;
-                WebapiHelper.RequestWebapi("GET", url, func);
+                WebapiHelper.RequestWebapi("GET", jsonurl, func);
                 return jsonValue;
             }
             catch (Exception ex)

@@ -29,7 +29,7 @@ namespace ReiBoot.Helper
                     {
                         try
                         {
-                            frame = ((Application.Current.MainWindow == null) ? null : (((System.Windows.Window)Application.Current.MainWindow) as MainWindow)).main_frame;
+                            frame = ((Application.Current.MainWindow == null) ? null : (Application.Current.MainWindow as MainWindow)).main_frame;
                             historyStack = ((frame == null) ? null : frame.GetType().GetField("history", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(frame) as Stack<Uri>);
                         }
                         catch (Exception ex)
@@ -48,7 +48,7 @@ namespace ReiBoot.Helper
                 }
                 else
                 {
-                    frame = ((Application.Current.MainWindow == null) ? null : (((System.Windows.Window)Application.Current.MainWindow) as MainWindow)).main_frame;
+                    frame = ((Application.Current.MainWindow == null) ? null : (Application.Current.MainWindow as MainWindow)).main_frame;
                     historyStack = ((frame == null) ? null : frame.GetType().GetField("history", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(frame) as Stack<Uri>);
                 }
                 // This is the frame's own stack instance, so changing it changes the frame's

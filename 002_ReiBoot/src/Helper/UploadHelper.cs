@@ -45,9 +45,9 @@ namespace ReiBoot.Helper
                         {
                             if (!string.IsNullOrEmpty(line))
                             {
-                                int stop = 0;
-                                int.TryParse(line, out stop);
-                                if (stop != 0)                        
+                                int uploadEnabled = 0;
+                                int.TryParse(line, out uploadEnabled);
+                                if (uploadEnabled != 0)                        
                                 {
                                     break;
                                 }
@@ -68,7 +68,7 @@ namespace ReiBoot.Helper
 
 
                     //压缩
-                    using (var zipFile = new System.Diagnostics.Process())
+                    using (var zipProcess = new System.Diagnostics.Process())
                     {
                         string zipName = string.Empty;
                         if (string.IsNullOrEmpty(attchmentKeyWord))
@@ -85,20 +85,20 @@ namespace ReiBoot.Helper
 
                         // Relative paths resolve against the working directory set below, so the
                         // archive lands in the base directory where filePath expects it.
-                        zipFile.StartInfo.Arguments = " a -t7z \"" + zipName + "\" \"logs_tmp\\*\"";
-                        zipFile.StartInfo.CreateNoWindow = true;
-                        zipFile.StartInfo.FileName = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "7z", "7z.exe");
-                        zipFile.StartInfo.UseShellExecute = false;
-                        zipFile.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
-                        zipFile.StartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+                        zipProcess.StartInfo.Arguments = " a -t7z \"" + zipName + "\" \"logs_tmp\\*\"";
+                        zipProcess.StartInfo.CreateNoWindow = true;
+                        zipProcess.StartInfo.FileName = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "7z", "7z.exe");
+                        zipProcess.StartInfo.UseShellExecute = false;
+                        zipProcess.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+                        zipProcess.StartInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
 
                         //run the process
-                        if (!zipFile.Start())
+                        if (!zipProcess.Start())
                         {
                             return;
                         }
                         // Waits for 7z to finish before uploading. The exit code is not checked.
-                        zipFile.WaitForExit();
+                        zipProcess.WaitForExit();
 
                         string filePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, zipName);
 

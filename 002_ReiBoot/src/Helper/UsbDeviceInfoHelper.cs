@@ -21,17 +21,17 @@ namespace ReiBoot.Helper
         /// Returns hash codes of entries whose propKey value equals propValue. The list is empty
         /// when none match, and null when the query throws.
         /// </summary>
-        public static List<int> GetAllCombest(string hardType,string propKey, string propValue = "Apple Mobile Device USB Device")
+        public static List<int> GetMatchingDeviceHashCodes(string hardType,string propKey, string propValue = "Apple Mobile Device USB Device")
         {
             List<int> descriptions = new List<int>();
             try
             {
                 using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from " + hardType))
                 {
-                    var combestCollection = searcher.Get();
-                    if (combestCollection != null)
+                    var queryResults = searcher.Get();
+                    if (queryResults != null)
                     {
-                        foreach (var item in combestCollection)
+                        foreach (var item in queryResults)
                         {
                             if (item.Properties[propKey]?.Value != null && item.Properties[propKey].Value.ToString() == propValue)
                             {
@@ -56,14 +56,14 @@ namespace ReiBoot.Helper
                 LogHelper.WriteLog("UsbDeviceInfoHelper.CheckAppleDeviceHard, Started!");
                 try
                 {
-                    var currentDescriptions = GetAllCombest("Win32_PnPEntity", "Name", propValue);
+                    var currentDescriptions = GetMatchingDeviceHashCodes("Win32_PnPEntity", "Name", propValue);
                     // A null result compares false and skips the fallback. An empty result retries
                     // with the driver name some Windows 7 machines report.
                     if (currentDescriptions?.Count < 1)
                     {
                         //兼容部分win7电脑 description的值可能为：Apple Mobile Device USB Driver
                         propValue = "Apple Mobile Device USB Driver";
-                        currentDescriptions = GetAllCombest("Win32_PnPEntity", "Name", propValue);
+                        currentDescriptions = GetMatchingDeviceHashCodes("Win32_PnPEntity", "Name", propValue);
                     }
                     // Codes present in both lists are kept, new ones are added and reported, and
                     // vanished ones are dropped so a reconnect is reported again.

@@ -78,9 +78,9 @@ namespace ReiBoot.Helper
                 using (WebResponse response = request.GetResponse())
                 {
                     // Close and clean up the StreamReader
-                    using (Stream temps = response.GetResponseStream())
+                    using (Stream responseStream = response.GetResponseStream())
                     {
-                        using (StreamReader reader = new StreamReader(temps))
+                        using (StreamReader reader = new StreamReader(responseStream))
                         {
                             // The result of func becomes the return value: false from the reader
                             // makes the call report failure.

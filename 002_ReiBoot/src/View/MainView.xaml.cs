@@ -66,18 +66,18 @@ namespace ReiBoot.View
         {
             // Any element's Loaded event can route here. Non-FrameworkElement senders and elements
             // without FunctionData as their DataContext get no badge.
-            var adorner = sender as FrameworkElement;
-            if (adorner is null) { return; }
+            var element = sender as FrameworkElement;
+            if (element is null) { return; }
             //如果是不需要显示推荐功能，直接返回
-            var m = adorner.DataContext as FunctionData;
-            if (m is null) { return; }
+            var functionData = element.DataContext as FunctionData;
+            if (functionData is null) { return; }
             // A RecommendFlag of zero or less means the function is not recommended, so no corner
             // badge is added.
-            if (m.RecommendFlag < 1)
+            if (functionData.RecommendFlag < 1)
             {
                 return;
             }
-            MainFunctionAdornerDecorator.AddToAdornerLayer(Enum.AdornerDecoratorType.MainFunc, adorner, false);
+            MainFunctionAdornerDecorator.AddToAdornerLayer(Enum.AdornerDecoratorType.MainFunc, element, false);
         }
 
         //页面初始化

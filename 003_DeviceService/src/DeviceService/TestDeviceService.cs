@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 namespace DeviceService
 {
-    class pri_test : DeviceService.IDeviceService
+    class TestDeviceService : DeviceService.IDeviceService
     {
         public virtual int ConnectDevice()
         {
@@ -45,13 +45,13 @@ namespace DeviceService
 
         public virtual event DeviceModeChangedEventHander DeviceModeChangedEvent;
 
-        protected virtual void raise_DeviceModeChangedEvent(object value0, DeviceService.DeviceModeChangedArgs value1)
+        protected virtual void raise_DeviceModeChangedEvent(object sender, DeviceService.DeviceModeChangedArgs args)
         {
             // Reading the event once into a local before the check would keep a handler removed on
             // another thread from causing a null call.
             if ((this.DeviceModeChangedEvent != null))
             {
-                this.DeviceModeChangedEvent(value0, value1);
+                this.DeviceModeChangedEvent(sender, args);
             }
         }
     }
