@@ -106,9 +106,9 @@ namespace ReiBoot.Manager
         /// Fills the function lists from one JSON stream; returns false only when the JSON yields
         /// no object.
         /// </summary>
-        protected Boolean UpdateConfig(Stream fn)
+        protected Boolean UpdateConfig(Stream stream)
         {
-            using (StreamReader file = new StreamReader(fn, Encoding.UTF8))
+            using (StreamReader file = new StreamReader(stream, Encoding.UTF8))
             {
                 JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings { Error = JsonErrorHandler.IgnoreError, ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
                 JsonReader reader = new JsonTextReader(file);

@@ -138,9 +138,9 @@ namespace ReiBoot.Manager
                     EnumAction = GAAction.VersionCheck,
                     Label = CurrentHotfixInfo.Version + "_" + webjsonVersion
                 });
-                var n1Version = new Version(webjsonVersion);
-                var n2Version = new Version(CurrentHotfixInfo.Version);
-                if (n1Version > n2Version)
+                var webVersion = new Version(webjsonVersion);
+                var currentVersion = new Version(CurrentHotfixInfo.Version);
+                if (webVersion > currentVersion)
                 {
                     GA.GetInstance().SendMessageToGA(new GAMessageEx()
                     {
@@ -180,12 +180,12 @@ namespace ReiBoot.Manager
             }
         }
 
-        private HotfixInfo GetJsonInfo(string jsonurl)
+        private HotfixInfo GetJsonInfo(string jsonPath)
         {
             var hotfixInfo = new HotfixInfo();
             try
             {
-                var remoteStr = File.ReadAllText(jsonurl);
+                var remoteStr = File.ReadAllText(jsonPath);
                 hotfixInfo = JsonConvert.DeserializeObject<FileJudgeInfo>(remoteStr).PlanB;
             }
             catch (Exception ex)

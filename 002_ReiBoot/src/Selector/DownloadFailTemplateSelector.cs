@@ -17,9 +17,9 @@ namespace ReiBoot.Selector
 				return frameworkElement.TryFindResource("Default") as DataTemplate;
 			}
 			// A non-null item that is not a boxed int throws InvalidCastException here.
-			int num = (int)item;
+			int errorCode = (int)item;
 			string text = string.Empty;
-			switch (num)
+			switch (errorCode)
 			{
 			// These keys are looked up by exact match, so a code is only recognised if it equals
 			// one of these three values.

@@ -174,28 +174,28 @@ namespace ReiBoot.Services
         public int SendReport(ReportInfo info,Action<Boolean,Exception> callback)
         {
             String content = "Name: " + info.ReportName + "\nDeviceInfo: " + info.ReportDeviceInfo + "\nProblem: " + info.ReportProblem;
-            Byte[] pBData1 = Encoding.UTF8.GetBytes("ReiBoot");
-            GCHandle hObject1 = GCHandle.Alloc(pBData1, GCHandleType.Pinned);
-            IntPtr pfoo1 = hObject1.AddrOfPinnedObject( );
+            Byte[] productBytes = Encoding.UTF8.GetBytes("ReiBoot");
+            GCHandle productHandle = GCHandle.Alloc(productBytes, GCHandleType.Pinned);
+            IntPtr productPtr = productHandle.AddrOfPinnedObject( );
 
-                Byte[] pBData2 = Encoding.UTF8.GetBytes(content);
-                GCHandle hObject2 = GCHandle.Alloc(pBData2, GCHandleType.Pinned);
-                IntPtr pfoo2 =hObject2.AddrOfPinnedObject();
+                Byte[] contentBytes = Encoding.UTF8.GetBytes(content);
+                GCHandle contentHandle = GCHandle.Alloc(contentBytes, GCHandleType.Pinned);
+                IntPtr contentPtr =contentHandle.AddrOfPinnedObject();
 
-                Byte[] pBData3 = Encoding.UTF8.GetBytes(info.ReportEmail);
-                GCHandle hObject3 = GCHandle.Alloc(pBData3, GCHandleType.Pinned);
-                IntPtr pfoo3 =hObject3.AddrOfPinnedObject();
+                Byte[] emailBytes = Encoding.UTF8.GetBytes(info.ReportEmail);
+                GCHandle emailHandle = GCHandle.Alloc(emailBytes, GCHandleType.Pinned);
+                IntPtr emailPtr =emailHandle.AddrOfPinnedObject();
 
-                int returnValue = InfoReportDll.SendInfoReport(pfoo1, pfoo3, pfoo2);
+                int returnValue = InfoReportDll.SendInfoReport(productPtr, emailPtr, contentPtr);
 
-            if (hObject1.IsAllocated)
-                hObject1.Free();
+            if (productHandle.IsAllocated)
+                productHandle.Free();
 
-                if (hObject2.IsAllocated)
-                    hObject2.Free();
+                if (contentHandle.IsAllocated)
+                    contentHandle.Free();
 
-                if (hObject3.IsAllocated)
-                    hObject3.Free();
+                if (emailHandle.IsAllocated)
+                    emailHandle.Free();
                 if (returnValue != 0)
                 {
                     callback(false, null);
@@ -279,37 +279,37 @@ namespace ReiBoot.Services
 
        public int CheckeForUpdate(Action<UpdateEventArgs,Exception> callback)
        {
-           HttpWebRequest httpUrl;
+           HttpWebRequest request;
           
           
                try
                {
-                   httpUrl = (HttpWebRequest.Create("http://www.peldabex.com/downloads/reiboot.txt")) as HttpWebRequest;
-                   httpUrl.Timeout = 10000;
+                   request = (HttpWebRequest.Create("http://www.peldabex.com/downloads/reiboot.txt")) as HttpWebRequest;
+                   request.Timeout = 10000;
                    LogHelper.Instance.WriteInfo("Start read update info:   " + DateTime.Now.Second + ":" + DateTime.Now.Millisecond);
-                   using (Stream stream = httpUrl.GetResponse().GetResponseStream())
+                   using (Stream stream = request.GetResponse().GetResponseStream())
                    {
                        LogHelper.Instance.WriteInfo("End read:   " + DateTime.Now.Second + ":" + DateTime.Now.Millisecond);
                        stream.ReadTimeout = 5000;
                        stream.WriteTimeout = 5000;
                        Byte[] bytes = new byte[256];
                        stream.Read(bytes, 0, bytes.Length);
-                       String currentVersion = Encoding.UTF8.GetString(bytes);
-                       currentVersion = currentVersion.Substring(0, currentVersion.LastIndexOf(".") + 2);
+                       String netVersion = Encoding.UTF8.GetString(bytes);
+                       netVersion = netVersion.Substring(0, netVersion.LastIndexOf(".") + 2);
                        String localVersion = String.Empty;
 
                        localVersion = ReadAppSettingsConfig("LocalVersion");
 
-                       int thenewVersion = new Version(localVersion.Trim()).CompareTo(new Version(currentVersion.Trim()));
-                       if (thenewVersion < 0)
+                       int versionComparison = new Version(localVersion.Trim()).CompareTo(new Version(netVersion.Trim()));
+                       if (versionComparison < 0)
                        {
-                           if (!IsSkiped(currentVersion))
+                           if (!IsSkiped(netVersion))
                            {
-                               RaiseEvent(new UpdateEventArgs { IsChecking = false, HasNewVersion = true, LocVersion = localVersion, NetVersion = currentVersion});
+                               RaiseEvent(new UpdateEventArgs { IsChecking = false, HasNewVersion = true, LocVersion = localVersion, NetVersion = netVersion});
 
                                if (callback != null)
                                {
-                                   callback(new UpdateEventArgs { IsChecking = false, HasNewVersion = true, LocVersion = localVersion, NetVersion = currentVersion },
+                                   callback(new UpdateEventArgs { IsChecking = false, HasNewVersion = true, LocVersion = localVersion, NetVersion = netVersion },
                                        null);
                                }
                            }
@@ -332,7 +332,7 @@ namespace ReiBoot.Services
                                 IsChecking = false,
                                 HasNewVersion = false,
                                 LocVersion = localVersion,
-                                NetVersion = currentVersion
+                                NetVersion = netVersion
                             });
 
                            if (callback != null)
@@ -342,7 +342,7 @@ namespace ReiBoot.Services
                                     IsChecking = false,
                                     HasNewVersion = false,
                                     LocVersion = localVersion,
-                                    NetVersion = currentVersion
+                                    NetVersion = netVersion
                                 },
                                     null);
                            }
@@ -384,15 +384,15 @@ namespace ReiBoot.Services
        {
            Thread.CurrentThread.CurrentCulture = CurrentCultureInfo;
            Thread.CurrentThread.CurrentUICulture = CurrentCultureInfo;
-          HttpWebRequest httpUrl  = null;
+          HttpWebRequest request  = null;
 
            String configUrl = ReadAppSettingsConfig("DownloadUrl");
            if (configUrl != null)
            {
-               httpUrl = (HttpWebRequest.Create(configUrl)) as HttpWebRequest;
+               request = (HttpWebRequest.Create(configUrl)) as HttpWebRequest;
            }
            else
-               httpUrl = (HttpWebRequest.Create("http://www.peldabex.com/downloads/reiboot960.exe")) as HttpWebRequest;
+               request = (HttpWebRequest.Create("http://www.peldabex.com/downloads/reiboot960.exe")) as HttpWebRequest;
 
 
            
@@ -402,14 +402,14 @@ namespace ReiBoot.Services
            {
                LogHelper.Instance.WriteInfo("Start GetResponse:   " + DateTime.Now.Second + ":" + DateTime.Now.Millisecond);
 
-               using (Stream stream = httpUrl.GetResponse().GetResponseStream())
+               using (Stream stream = request.GetResponse().GetResponseStream())
                {
                    LogHelper.Instance.WriteInfo("end GetResponse:   " + DateTime.Now.Second + ":" + DateTime.Now.Millisecond);
 
                    stream.ReadTimeout = 15000;
                    stream.WriteTimeout = 15000;
 
-                   fileLength = httpUrl.GetResponse().ContentLength;
+                   fileLength = request.GetResponse().ContentLength;
 
                    using (FileStream fileStream = new FileStream(Environment.GetEnvironmentVariable("TEMP") + "\\reiboot.exe", FileMode.Create))
                     {
@@ -465,10 +465,10 @@ namespace ReiBoot.Services
                return -1;
            } 
 
-           if(httpUrl!=null)
+           if(request!=null)
            {
-               httpUrl.Abort();
-               httpUrl=null;
+               request.Abort();
+               request=null;
            }
 
            return 0;

@@ -153,15 +153,15 @@ namespace ReiBoot.Services
                  callback(1,null);
                  return -1;
              }
-                 byte []array1 = new byte[40];
-                 Marshal.Copy(key[0],array1,0,40);
-             	info.DeviceName =   Encoding.UTF8.GetString(array1, 0, array1.Length) ;
+                 byte []nameBytes = new byte[40];
+                 Marshal.Copy(key[0],nameBytes,0,40);
+             	info.DeviceName =   Encoding.UTF8.GetString(nameBytes, 0, nameBytes.Length) ;
 				info.DeviceName = info.DeviceName.Substring(0, info.DeviceName.IndexOf("\0"));
-                var array2 = Marshal.PtrToStringAnsi(key[1]);
-			if (!String.IsNullOrEmpty(array2))
+                var productType = Marshal.PtrToStringAnsi(key[1]);
+			if (!String.IsNullOrEmpty(productType))
 				{
 					string typeName;
-					info.DeviceType = iPhoneTypeDic.TryGetValue(array2, out typeName) ? typeName : array2;
+					info.DeviceType = iPhoneTypeDic.TryGetValue(productType, out typeName) ? typeName : productType;
 				}
                  info.DeviceVersion = Marshal.PtrToStringAnsi(key[2]);
                  

@@ -42,22 +42,22 @@ namespace ReiBoot.Manager.FirmwareInfoMgr
             #endregion
 
             #region init _betaInfoMgr
-            List<IFirmwareService> firmwareServices2 = new List<IFirmwareService>();
+            List<IFirmwareService> betaFirmwareServices = new List<IFirmwareService>();
 
             // Beta mode uses only the vendor beta endpoint, with no fallback.
-            TSFirmwareServiceImpl tsFirmwareServiceImpl2 = new TSFirmwareServiceImpl(true);
+            TSFirmwareServiceImpl tsBetaFirmwareServiceImpl = new TSFirmwareServiceImpl(true);
 
-            firmwareServices2.Add(tsFirmwareServiceImpl2);
-            _betaInfoMgr = new FirmwareInfoMgrImpl(firmwareServices2);
+            betaFirmwareServices.Add(tsBetaFirmwareServiceImpl);
+            _betaInfoMgr = new FirmwareInfoMgrImpl(betaFirmwareServices);
             #endregion
 
             #region init _iOSUpgradefirmwareInfoMgr
-            List<IFirmwareService> firmwareServices3 = new List<IFirmwareService>();
+            List<IFirmwareService> upgradeFirmwareServices = new List<IFirmwareService>();
 
             MultipleFirmwareServiceImpl multipleFirmwareServiceImpl = new MultipleFirmwareServiceImpl();
            
-            firmwareServices3.Add(multipleFirmwareServiceImpl);
-            _iOSUpgradefirmwareInfoMgr = new FirmwareInfoMgrImpl(firmwareServices3);
+            upgradeFirmwareServices.Add(multipleFirmwareServiceImpl);
+            _iOSUpgradefirmwareInfoMgr = new FirmwareInfoMgrImpl(upgradeFirmwareServices);
             #endregion
         }
 

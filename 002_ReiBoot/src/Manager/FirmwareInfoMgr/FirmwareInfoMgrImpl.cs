@@ -86,11 +86,11 @@ namespace ReiBoot.Manager.FirmwareInfoMgr
                 }
             }
             // Each update takes at least one second; for example, a 300 ms lookup sleeps 700 ms.
-            double timeLast = (DateTime.Now - startTime).TotalMilliseconds;
-            double maxTime = 1000;
-            if (timeLast < maxTime)
+            double elapsedMs = (DateTime.Now - startTime).TotalMilliseconds;
+            double minDurationMs = 1000;
+            if (elapsedMs < minDurationMs)
             {
-                Thread.Sleep((int)(maxTime - timeLast));
+                Thread.Sleep((int)(minDurationMs - elapsedMs));
             }
         }
 
