@@ -62,9 +62,9 @@ namespace ReiBoot.RepairSystem.Implementation
             _lastiTunesRepairErrorCode = 0;
             _repairLst.Clear();
             // One hour in milliseconds, passed to each attempt.
-            int time1 = 3600000;
-            var itunesRepairObj_first = new RepairSystemImpl(DeviceEcid, FirmwareExtractedPath, DeepRepair, true, time1);
-            var itunesRepairObj_second = new RepairSystemImpl(DeviceEcid, FirmwareExtractedPath, DeepRepair, true, time1);
+            int repairTimeout = 3600000;
+            var itunesRepairObj_first = new RepairSystemImpl(DeviceEcid, FirmwareExtractedPath, DeepRepair, true, repairTimeout);
+            var itunesRepairObj_second = new RepairSystemImpl(DeviceEcid, FirmwareExtractedPath, DeepRepair, true, repairTimeout);
   
             // Both attempts are built up front so the retry needs no new setup; only the first is
             // dequeued at start.

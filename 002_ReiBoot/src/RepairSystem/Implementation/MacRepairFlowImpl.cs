@@ -29,7 +29,7 @@ namespace ReiBoot.RepairSystem.Implementation
         private bool _isContinueRepair = true;
         private List<string> _gaRepairPath = new List<string>();
         private string _productType = string.Empty;
-        private string _model = string.Empty;
+        private string _startDeviceMode = string.Empty;
 
         public MacRepairFlowImpl(string ecid, string firmwareExtracted, string firmwareFile, bool deepRepair, string productType)
         {
@@ -59,9 +59,9 @@ namespace ReiBoot.RepairSystem.Implementation
         {
             _repairLst.Clear();
             // Two hours in milliseconds, passed to each attempt.
-            int time1 = 7200000;
-            var a4RepairObj_first = new RepairSystemA4Impl(DeviceEcid, FirmwareExtractedPath, FirmwareFile, DeepRepair, time1);
-            var a4RepairObj_second = new RepairSystemA4Impl(DeviceEcid, FirmwareExtractedPath, FirmwareFile, DeepRepair, time1);
+            int repairTimeout = 7200000;
+            var a4RepairObj_first = new RepairSystemA4Impl(DeviceEcid, FirmwareExtractedPath, FirmwareFile, DeepRepair, repairTimeout);
+            var a4RepairObj_second = new RepairSystemA4Impl(DeviceEcid, FirmwareExtractedPath, FirmwareFile, DeepRepair, repairTimeout);
 
             _repairLst.Enqueue(a4RepairObj_first);
             _repairLst.Enqueue(a4RepairObj_second);
@@ -114,19 +114,19 @@ namespace ReiBoot.RepairSystem.Implementation
             {
                 action = GAAction.StaRepairFailedToRecovery;
             }
-            string len = string.Empty;
+            string choiceLabel = string.Empty;
             if (isContinue)
             {
-                len = "Continue";
+                choiceLabel = "Continue";
             }
             else
             {
-                len = "Back";
+                choiceLabel = "Back";
             }
             GA.GetInstance().SendMessageToGA(new GAMessageEx
             {
                 EnumAction = action,
-                Label = len
+                Label = choiceLabel
             });
         }
 
@@ -157,8 +157,7 @@ namespace ReiBoot.RepairSystem.Implementation
             // The working directory is the installer's own folder, so files it loads by relative
             // path resolve there.
             process.StartInfo.WorkingDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LAInstSpdri");
-            bool flag = process.Start();
-            if (flag)
+            if (process.Start())
             {
                 // No timeout is used; a hung installer blocks StartRepair indefinitely.
                 process.WaitForExit();
@@ -173,16 +172,16 @@ namespace ReiBoot.RepairSystem.Implementation
             switch (state)
             {
                 case DeviceState.Normal:
-                    _model = "Normal";
+                    _startDeviceMode = "Normal";
                     break;
                 case DeviceState.DFU:
-                    _model = "DFU";
+                    _startDeviceMode = "DFU";
                     break;
                 case DeviceState.Recovery:
-                    _model = "Recovery";
+                    _startDeviceMode = "Recovery";
                     break;
                 default:
-                    _model = "UnConnect";
+                    _startDeviceMode = "UnConnect";
                     break;
             }
             if (RepairStaredEvent != null)
@@ -335,7 +334,7 @@ namespace ReiBoot.RepairSystem.Implementation
             GA.GetInstance().SendMessageToGA(new GAMessageEx
             {
                 EnumAction = isDepth ? GAAction.depth_end_situation : GAAction.standard_end_situation,
-                Label = string.Format("{0}_{1}_{2}", args.ErrorCode, strRepair, _model)
+                Label = string.Format("{0}_{1}_{2}", args.ErrorCode, strRepair, _startDeviceMode)
             });
         }
 

@@ -178,36 +178,36 @@ namespace ReiBoot.RepairSystem.Implementation
             switch (DeviceManager.Instance.CurrentDevice.State)
             {
                 case DeviceState.Normal:
-                    _model = "Normal";
+                    _startDeviceMode = "Normal";
                     break;
                 case DeviceState.DFU:
-                    _model = "DFU";
+                    _startDeviceMode = "DFU";
                     break;
                 case DeviceState.Recovery:
-                    _model = "Recovery";
+                    _startDeviceMode = "Recovery";
                     break;
                 default:
-                    _model = "UnConnect";
+                    _startDeviceMode = "UnConnect";
                     break;
             }
 
             this.RepairStaredEvent?.Invoke(this, args);
 
-            RepairSystemImpl objImpl = sender as RepairSystemImpl;
-            if(objImpl != null)
+            RepairSystemImpl itunesRepair = sender as RepairSystemImpl;
+            if(itunesRepair != null)
             {
-                DetectFixDriveTimer(objImpl);
+                DetectFixDriveTimer(itunesRepair);
             }
         }
 
-        private string _model = string.Empty;
+        private string _startDeviceMode = string.Empty;
 
         private void OnRepairBegin(object sender, EventArgs args)
         {
-            RepairSystemImpl objImpl1 = sender as RepairSystemImpl;
-            if (objImpl1 != null)
+            RepairSystemImpl itunesRepair = sender as RepairSystemImpl;
+            if (itunesRepair != null)
             {
-                if (objImpl1.OriginalPlan)
+                if (itunesRepair.OriginalPlan)
                 {
                     _gaRepairPath.Add("iTunes1");
                 }
@@ -221,11 +221,11 @@ namespace ReiBoot.RepairSystem.Implementation
 
             else
             {
-                RepairSystemA4Impl objImpl2 = sender as RepairSystemA4Impl;
-                if(objImpl2 != null)
+                RepairSystemA4Impl a4Repair = sender as RepairSystemA4Impl;
+                if(a4Repair != null)
                 {
                     // A positive NeedSpace marks the attempt set up after a guide to recovery.
-                    if(objImpl2.NeedSpace > 0)
+                    if(a4Repair.NeedSpace > 0)
                     {
                         _gaRepairPath.Add("Aisi1110");
                     }
@@ -296,7 +296,7 @@ namespace ReiBoot.RepairSystem.Implementation
                 {
                     // Uses the last error recorded from a RepairSystemImpl, not necessarily this
                     // failure's code. A4 failures leave it unchanged.
-                    DeviceState s = CheckNeedGuideToState(_lastiTunesRepairErrorCode);
+                    DeviceState guideToState = CheckNeedGuideToState(_lastiTunesRepairErrorCode);
                     int newWantSpace = 0;
                     bool isNeedIPSW = false;
                     bool stoppedWhileWaiting = false;
@@ -305,7 +305,7 @@ namespace ReiBoot.RepairSystem.Implementation
                     // flow then polls up to 60 s for the same ECID to reconnect. If it does not
                     // reconnect, the user is guided to recovery and the flow restarts from the
                     // last queued repair.
-                    if (DeviceState.DetectFailed == s)
+                    if (DeviceState.DetectFailed == guideToState)
                     {
                         int toalWaitingTime = 60 * 1000;
                         var conntected = WaitDeviceConnect(DeviceEcid, toalWaitingTime);
@@ -325,10 +325,10 @@ namespace ReiBoot.RepairSystem.Implementation
                     }
                     else
                     {
-                        GuideToDeviceState(s);
+                        GuideToDeviceState(guideToState);
                         _retryStartPos = _lastProgress = 0;
 
-                        if (s == DeviceState.Recovery)
+                        if (guideToState == DeviceState.Recovery)
                         {
                             isNeedIPSW = true;
                             // The space value is fetched only when guiding to recovery. On the
@@ -390,16 +390,16 @@ namespace ReiBoot.RepairSystem.Implementation
 
         private DeviceState CheckNeedGuideToState(int errorCode)
         {
-            DeviceState s = DeviceState.DetectFailed;
+            DeviceState guideToState = DeviceState.DetectFailed;
             if (CheckNeedToRecoveryWithErrorCode(errorCode))
             {
-                s = DeviceState.Recovery;
+                guideToState = DeviceState.Recovery;
             }
             else if (CheckNeedToDFUWithErrorCode(errorCode))
             {
-                s = DeviceState.DFU;
+                guideToState = DeviceState.DFU;
             }
-            return s;
+            return guideToState;
         }
 
         private bool CheckNeedToRecoveryWithErrorCode(int errorCode)
@@ -461,68 +461,68 @@ namespace ReiBoot.RepairSystem.Implementation
 
         private void OnRepairFinishedForGA(object sender, RepairFinishedEventArgs args)
         {
-            bool iA4 = sender is RepairSystemA4Impl;
+            bool isA4Repair = sender is RepairSystemA4Impl;
 
             GA.GetInstance().SendMessageToGA(new GAMessageEx
             {
-                EnumAction = iA4 ? GAAction.iA4End : GAAction.ItunesEnd,
+                EnumAction = isA4Repair ? GAAction.iA4End : GAAction.ItunesEnd,
                 Label = args.ErrorCode.ToString()
             });
 
 
-            string d = DeepRepair ? "ProRepair" : "StaRepair";
+            string repairMethod = DeepRepair ? "ProRepair" : "StaRepair";
             GA.GetInstance().SendMessageToGA(new GAMessageEx
             {
-                EnumAction = iA4 ? GAAction.iA4HasInvokeWithScenario : GAAction.ItunesHasInvokeWithScenario,
-                Label = string.Format(@"{0}_{1}_{2}", args.ErrorCode, d, _model)
+                EnumAction = isA4Repair ? GAAction.iA4HasInvokeWithScenario : GAAction.ItunesHasInvokeWithScenario,
+                Label = string.Format(@"{0}_{1}_{2}", args.ErrorCode, repairMethod, _startDeviceMode)
             });
 
 
            
 
-            string em = string.Empty;
-            string errCodeKey= iA4 ? "i4Code" : "iTunesCode";
-            Dictionary<string, string> d2 = new Dictionary<string, string>();
+            string repairAction = string.Empty;
+            string errCodeKey= isA4Repair ? "i4Code" : "iTunesCode";
+            Dictionary<string, string> labels = new Dictionary<string, string>();
             switch (ProductFunctionHelper.CurFunctionType)
             {
                 case ProductFunction.RepairSystem:
-                    em = DeepRepair ? "DeepRe" : "StandardRe";
+                    repairAction = DeepRepair ? "DeepRe" : "StandardRe";
 
-                    d2.Add("Label0", errCodeKey);
-                    d2.Add("Label1", em);
-                    d2.Add("Label5", string.Format(@"{0}", args.ErrorCode));
+                    labels.Add("Label0", errCodeKey);
+                    labels.Add("Label1", repairAction);
+                    labels.Add("Label5", string.Format(@"{0}", args.ErrorCode));
                     GA.GetInstance().SendMessageToGA(new GAMessageEx
                     {
                         EnumAction = GAAction.RepairStatistics,
-                        Labels = d2
+                        Labels = labels
                     });
                     break;
                 case ProductFunction.ResetDevice:
                     if (DeepRepair)
                     {
-                        em = "Factory_Configuration";
+                        repairAction = "Factory_Configuration";
 
-                        d2.Add("Label0", errCodeKey);
-                        d2.Add("Label1", em);
-                        d2.Add("Label5", string.Format(@"{0}", args.ErrorCode));
+                        labels.Add("Label0", errCodeKey);
+                        labels.Add("Label1", repairAction);
+                        labels.Add("Label5", string.Format(@"{0}", args.ErrorCode));
                         GA.GetInstance().SendMessageToGA(new GAMessageEx
                         {
                             EnumAction = GAAction.RepairStatistics,
-                            Labels = d2
+                            Labels = labels
                         });
                     }
                     break;
                 case ProductFunction.iOSToBetaVersion:
                     if (DeepRepair)
                     {
-                        em = "Explorebeta";
-                        d2.Add("Label0", errCodeKey);
-                        d2.Add("Label1", em);
-                        d2.Add("Label5", string.Format(@"{0}", args.ErrorCode));
+                        repairAction = "Explorebeta";
+                        labels.Add("Label0", errCodeKey);
+                        labels.Add("Label1", repairAction);
+                        labels.Add("Label5", string.Format(@"{0}", args.ErrorCode));
                         GA.GetInstance().SendMessageToGA(new GAMessageEx
                         {
                             EnumAction = GAAction.RepairStatistics,
-                            Labels = d2
+                            Labels = labels
                         });
                     }
                     break;
@@ -674,12 +674,12 @@ namespace ReiBoot.RepairSystem.Implementation
                 && RepairResultMgr.Instance.DeviceStateBefoneRepair == DeviceState.Recovery)
             {
 
-                System.Timers.Timer understandingTimer = null;
+                System.Timers.Timer fixDriveTimer = null;
                 // One-shot timer of 150 s. If step 1 lasts that long, listeners get the fix-drive
                 // event with null args.
-                understandingTimer = new System.Timers.Timer(150*1000);
-                understandingTimer.AutoReset = false;
-                understandingTimer.Elapsed += delegate{
+                fixDriveTimer = new System.Timers.Timer(150*1000);
+                fixDriveTimer.AutoReset = false;
+                fixDriveTimer.Elapsed += delegate{
                     this.RepairingFixDriveEvent?.Invoke(this, null);
                 };
 
@@ -689,16 +689,16 @@ namespace ReiBoot.RepairSystem.Implementation
                     // leaves it as it is.
                     if (args.Step == 1)
                     {
-                        if (understandingTimer != null && (!understandingTimer.Enabled))
+                        if (fixDriveTimer != null && (!fixDriveTimer.Enabled))
                         {
-                            understandingTimer.Start();
+                            fixDriveTimer.Start();
                         }
                     }
                     else if(args.Step!=0)
                     {
-                        if (understandingTimer != null)
+                        if (fixDriveTimer != null)
                         {
-                            understandingTimer.Stop();
+                            fixDriveTimer.Stop();
                         }
                     }
                 };
@@ -707,11 +707,11 @@ namespace ReiBoot.RepairSystem.Implementation
                 // touching a disposed timer.
                 impl.RepairFinishedEvent += delegate(object s, RepairFinishedEventArgs args)
                 {
-                    if (understandingTimer != null)
+                    if (fixDriveTimer != null)
                     {
-                        understandingTimer.Stop();
-                        understandingTimer.Dispose();
-                        understandingTimer = null;
+                        fixDriveTimer.Stop();
+                        fixDriveTimer.Dispose();
+                        fixDriveTimer = null;
                     }
 
                 };

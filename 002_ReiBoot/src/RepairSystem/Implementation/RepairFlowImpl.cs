@@ -51,7 +51,7 @@ namespace ReiBoot.RepairSystem.Implementation
         /// </summary>
         private List<string> _gaRepairPath = new List<string>();
         private string _productType = string.Empty;
-        private string _model = string.Empty;
+        private string _startDeviceMode = string.Empty;
         private bool _stopFlag = false;
         public bool DeepRepair { get; private set; }
         public string DeviceEcid { get; private set; }
@@ -142,16 +142,16 @@ namespace ReiBoot.RepairSystem.Implementation
                 gaEnumAction = GAAction.StaRepairFailedToRecovery;
             }
 
-            string recoverySucceed = string.Empty;
+            string choiceLabel = string.Empty;
             if (isContinue)
             {
-                recoverySucceed = "Continue";
+                choiceLabel = "Continue";
             }
             else
             {
-                recoverySucceed = "Back";
+                choiceLabel = "Back";
             }
-            GA.GetInstance().SendMessageToGA(new GAMessageEx { EnumAction = gaEnumAction, Label = recoverySucceed });
+            GA.GetInstance().SendMessageToGA(new GAMessageEx { EnumAction = gaEnumAction, Label = choiceLabel });
         }
 
         /// <summary>
@@ -164,16 +164,16 @@ namespace ReiBoot.RepairSystem.Implementation
             switch (DeviceManager.Instance.CurrentDevice.State)
             {
                 case DeviceState.Normal:
-                    this._model = "Normal";
+                    this._startDeviceMode = "Normal";
                     break;
                 case DeviceState.DFU:
-                    this._model = "DFU";
+                    this._startDeviceMode = "DFU";
                     break;
                 case DeviceState.Recovery:
-                    this._model = "Recovery";
+                    this._startDeviceMode = "Recovery";
                     break;
                 default:
-                    this._model = "UnConnect";
+                    this._startDeviceMode = "UnConnect";
                     break;
             }
 
@@ -182,20 +182,20 @@ namespace ReiBoot.RepairSystem.Implementation
                 this.RepairStaredEvent(this, args);
             }
 
-            RepairSystemImpl ret;
-            if ((ret = sender as RepairSystemImpl) != null)
+            RepairSystemImpl itunesRepair;
+            if ((itunesRepair = sender as RepairSystemImpl) != null)
             {
                 //说明第一次就安装的是传统的模式-尝试添加修复失败界面
-                DetectFixDriveTimer(ret);
+                DetectFixDriveTimer(itunesRepair);
             }
         }
 
         private void OnRepairBegin(object sender, EventArgs args)
         {
-            RepairSystemImpl ret;
-            if ((ret = sender as RepairSystemImpl) != null)
+            RepairSystemImpl itunesRepair;
+            if ((itunesRepair = sender as RepairSystemImpl) != null)
             {
-                if (ret.OriginalPlan)
+                if (itunesRepair.OriginalPlan)
                 {
                     //兼容两次
                     this._gaRepairPath.Add("iTunes1");
@@ -207,10 +207,10 @@ namespace ReiBoot.RepairSystem.Implementation
             }
             else
             {
-                RepairSystemA4Impl ret1;
-                if ((ret1 = sender as RepairSystemA4Impl) != null)
+                RepairSystemA4Impl a4Repair;
+                if ((a4Repair = sender as RepairSystemA4Impl) != null)
                 {
-                    if (ret1.NeedSpace > 0)
+                    if (a4Repair.NeedSpace > 0)
                     {
                         this._gaRepairPath.Add("Aisi1110");
                     }
@@ -381,21 +381,21 @@ namespace ReiBoot.RepairSystem.Implementation
 
         private bool CheckNeedToRecoveryWithErrorCode(int errorCode)
         {
-            bool hr = false;
+            bool needRecovery = false;
 
             // 1110 leads to Recovery only in standard repair. Deep repair keeps the plain retry
             // path for it.
             if(!this.DeepRepair && 1110 == errorCode)
             {
-                hr = true;
+                needRecovery = true;
             }
 
-            return hr;
+            return needRecovery;
         }
 
         private bool CheckNeedToDFUWithErrorCode(int errorCode)
         {
-            bool hr = false;
+            bool needDfu = false;
             // These codes need DFU only from firmware 14.6 up, and only if the next queued attempt
             // is still an iTunes one. Peek throws if the queue is empty, but callers check Count
             // first.
@@ -407,12 +407,12 @@ namespace ReiBoot.RepairSystem.Implementation
                     RepairSystemImpl repairSystemImpl;
                     if ((repairSystemImpl = this._repairLst.Peek() as RepairSystemImpl) != null)
                     {
-                        hr = true;
+                        needDfu = true;
                     }
                 }
             }
 
-            return hr;
+            return needDfu;
         }
 
         /// <summary>
@@ -448,25 +448,25 @@ namespace ReiBoot.RepairSystem.Implementation
             // counted.
             GA.GetInstance().SendMessageToGA(new GAMessageEx { EnumAction = isA4Repair ? GAAction.AppGuideRepairResult : GAAction.itunesRepairResult, Label = args.ErrorCode.ToString() });
             string repairMethod = this.DeepRepair ? "ProRepair" : "StaRepair";
-            GA.GetInstance().SendMessageToGA(new GAMessageEx { EnumAction = isA4Repair ? GAAction.AppGuideStadardRepairResultOSModel : GAAction.iTunesStadardRepairResultOSModel, Label = string.Format("{0}_{1}_{2}", args.ErrorCode, repairMethod,this._model) });
+            GA.GetInstance().SendMessageToGA(new GAMessageEx { EnumAction = isA4Repair ? GAAction.AppGuideStadardRepairResultOSModel : GAAction.iTunesStadardRepairResultOSModel, Label = string.Format("{0}_{1}_{2}", args.ErrorCode, repairMethod,this._startDeviceMode) });
 
             string strAction = string.Empty;
             string strCode = isA4Repair ? "i4Code" : "iTunesCode";
 
-            Dictionary<string, string> child = new Dictionary<string, string>();
+            Dictionary<string, string> labels = new Dictionary<string, string>();
             switch (ProductFunctionHelper.CurFunctionType)
             {
                 case ProductFunction.RepairSystem:
                     {
                         strAction = DeepRepair ? "DeepRe" : "StandardRe";
-                        child.Add("Label0", strCode);
-                        child.Add("Label1", strAction);
-                        child.Add("Label5", string.Format("{0}", args.ErrorCode));
+                        labels.Add("Label0", strCode);
+                        labels.Add("Label1", strAction);
+                        labels.Add("Label5", string.Format("{0}", args.ErrorCode));
                         GA.GetInstance().SendMessageToGA(
                             new GAMessageEx
                             {
                                 EnumAction = GAAction.RepairStatistics,
-                                Labels = child,
+                                Labels = labels,
                             });
                         break;
                     }
@@ -476,14 +476,14 @@ namespace ReiBoot.RepairSystem.Implementation
                         if (!this.DeepRepair) { break; }
 
                         strAction = "Factory_Configuration";
-                        child.Add("Label0", strCode);
-                        child.Add("Label1", strAction);
-                        child.Add("Label5", string.Format("{0}", args.ErrorCode));
+                        labels.Add("Label0", strCode);
+                        labels.Add("Label1", strAction);
+                        labels.Add("Label5", string.Format("{0}", args.ErrorCode));
                         GA.GetInstance().SendMessageToGA(
                             new GAMessageEx
                             {
                                 EnumAction = GAAction.RepairStatistics,
-                                Labels = child,
+                                Labels = labels,
                             });
                     }
                     break;
@@ -492,14 +492,14 @@ namespace ReiBoot.RepairSystem.Implementation
                         if (this.DeepRepair)
                         {
                             strAction = "Explorebeta";
-                            child.Add("Label0", strCode);
-                            child.Add("Label1", strAction);
-                            child.Add("Label5", string.Format("{0}", args.ErrorCode));
+                            labels.Add("Label0", strCode);
+                            labels.Add("Label1", strAction);
+                            labels.Add("Label5", string.Format("{0}", args.ErrorCode));
                             GA.GetInstance().SendMessageToGA(
                                 new GAMessageEx
                                 {
                                     EnumAction = GAAction.RepairStatistics,
-                                    Labels = child,
+                                    Labels = labels,
                                 });
                         }
                         break;

@@ -145,16 +145,16 @@ namespace ReiBoot.RepairSystem.Implementation
                                             break;
                                         }
 
-                                        int itResCode = _repairProcess.ExitCode;
+                                        int exitCode = _repairProcess.ExitCode;
                                         
-                                        if (itResCode == 0)
+                                        if (exitCode == 0)
                                         {
                                             repairFinishedArgs.IsSuccess = true;
                                         }
                                         else
                                         {
                                             // 针对restmode等待重置关系中出现的问题，做特殊处理
-                                            if (itResCode == -8)
+                                            if (exitCode == -8)
                                             {
                                                 // Exit code -8 is passed through as it is instead of
                                                 // being looked up from the restore log.
@@ -166,18 +166,18 @@ namespace ReiBoot.RepairSystem.Implementation
                                             }
                                         }
 
-                                        LogHelper.WriteLog($"Itres:{itResCode}");
+                                        LogHelper.WriteLog($"Itres:{exitCode}");
                                         break;
                                     }
 
                                     var bytes = new byte[1024];
-                                    var readSteam = pipeStream.Read(bytes, 0, bytes.Length);
+                                    var bytesRead = pipeStream.Read(bytes, 0, bytes.Length);
 
                                     // A message must hold more than 4 bytes to be read as a step
                                     // and a progress, two little-endian Int32 values at offsets 0
                                     // and 4; a 5 to 7 byte message would make the second read
                                     // throw.
-                                    if (readSteam > 4)
+                                    if (bytesRead > 4)
                                    
                                     {
                                         var step = BitConverter.ToInt32(bytes, 0);
