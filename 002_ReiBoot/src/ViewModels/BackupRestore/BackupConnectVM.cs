@@ -258,16 +258,16 @@ namespace ReiBoot.ViewModels.BackupRestore
                     Dictionary<string, string> encryptionDic = new Dictionary<string, string>();
                     if (encryptionflag == 1)
                     {
-                        using (var self = new PasswordDlgVM())
+                        using (var passwordVM = new PasswordDlgVM())
                         {
-                            DialogManager.ShowDialog<PasswordDialog>(self, false);
+                            DialogManager.ShowDialog<PasswordDialog>(passwordVM, false);
                             // A cancelled or failed unlock stops the whole command before any
                             // folder is made or any page change happens.
-                            if (!self.IsDecrySuccess)
+                            if (!passwordVM.IsDecrySuccess)
                             {
                                 return;
                             }
-                            BackupRestoreMgr.Instance.Password = self.PasswordText;
+                            BackupRestoreMgr.Instance.Password = passwordVM.PasswordText;
                             encryptionDic.Add("Label0", "PwdUnlock");
                             GA.GetInstance().SendMessageToGA(new GAMessageEx { EnumAction = GAAction.PwdReady, Labels = encryptionDic });
                         }
@@ -278,12 +278,12 @@ namespace ReiBoot.ViewModels.BackupRestore
                         GA.GetInstance().SendMessageToGA(new GAMessageEx { EnumAction = GAAction.PwdReady, Labels = encryptionDic });
                     }
 
-                    string strJudge = "13.0.0";
+                    string iOS13Version = "13.0.0";
                     Dictionary<string, string> iosDic = new Dictionary<string, string>();
                     // A result of zero or more means the OS version is 13.0.0 or higher, judging
                     // by the >= 0 comparison. A null version passes through the null-conditional
                     // operator, and its handling depends on IntNumberVersion.
-                    if (BuildVersionHelper.IntNumberVersion(DeviceManager.Instance.CurrentDevice?.OSVersion, strJudge) >= 0)
+                    if (BuildVersionHelper.IntNumberVersion(DeviceManager.Instance.CurrentDevice?.OSVersion, iOS13Version) >= 0)
                     {
                         iosDic.Add("Label0", "当前设备为iOS13及以上");
                         GA.GetInstance().SendMessageToGA(new GAMessageEx() { EnumAction = GAAction.CheckiOS13, Labels = iosDic });
@@ -294,10 +294,10 @@ namespace ReiBoot.ViewModels.BackupRestore
                         // disk by then.
                         if (BackupRestoreMgr.Instance.Password == string.Empty)
                         {
-                            using (var self = new SetPasswordDlgVM())
+                            using (var setPasswordVM = new SetPasswordDlgVM())
                             {
-                                DialogManager.ShowDialog<SetPasswordDialog>(self, false);
-                                if (!self.IsSetSuceess)
+                                DialogManager.ShowDialog<SetPasswordDialog>(setPasswordVM, false);
+                                if (!setPasswordVM.IsSetSuceess)
                                 {
                                     return;
                                 }

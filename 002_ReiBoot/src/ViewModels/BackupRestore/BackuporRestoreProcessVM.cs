@@ -350,9 +350,9 @@ namespace ReiBoot.ViewModels.BackupRestore
                                MessageBoxImage.Asterisk, Application.Current.MainWindow);
                             break;
                         case -4:
-                            var content3 = Components.LanSer.GetString("backup_data_is_corrupted_please_check_the");
+                            var corruptedMessage = Components.LanSer.GetString("backup_data_is_corrupted_please_check_the");
                             label = "PathError";
-                            CustomMessageDialog.ShowMessage<NoPermissionsMessageDialog>(content3,
+                            CustomMessageDialog.ShowMessage<NoPermissionsMessageDialog>(corruptedMessage,
                                 MainAssemblyHelper.Instance.Title,
                                 MessageBoxImage.Asterisk, Application.Current.MainWindow);
                             break;
@@ -617,18 +617,18 @@ namespace ReiBoot.ViewModels.BackupRestore
         {
             get
             {
-                var tg = string.Empty;
+                var backTarget = string.Empty;
                 if (IsBackup)
                 {
-                    tg = DeviceManager.CheckHasDeviceConnected() ?
+                    backTarget = DeviceManager.CheckHasDeviceConnected() ?
                         "/ReiBoot;component/View/BackupRestore/BackupConnectView.xaml" :
                         "/ReiBoot;component/View/BackupRestore/SelectFunctionView.xaml";
                 }
                 else
                 {
-                    tg = "/ReiBoot;component/View/BackupRestore/BackupFileListView.xaml";
+                    backTarget = "/ReiBoot;component/View/BackupRestore/BackupFileListView.xaml";
                 }
-                return tg;
+                return backTarget;
             }
         }
 

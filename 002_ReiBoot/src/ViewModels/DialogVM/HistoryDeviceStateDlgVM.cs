@@ -245,13 +245,13 @@ namespace ReiBoot.ViewModels.DialogVM
 
             {
 
-                foreach (var state in deviceStateModels)
+                foreach (var storedModel in deviceStateModels)
 
                 {
 
                     DeviceStateModel item = new DeviceStateModel();
 
-                    string detectionTime = state.DetectionTime;
+                    string detectionTime = storedModel.DetectionTime;
 
                     // Stored times are assumed to be in the same "date time" form. A value without
                     // a space makes time[1] throw, and this loop has no catch, so construction
@@ -262,11 +262,11 @@ namespace ReiBoot.ViewModels.DialogVM
 
                     item.DetectionTime = detectionTime;
 
-                    item.DeviceState = state.DeviceState;
+                    item.DeviceState = storedModel.DeviceState;
 
-                    item.DeviceName = string.IsNullOrEmpty(state.DeviceName) ? "- -" : state.DeviceName;
+                    item.DeviceName = string.IsNullOrEmpty(storedModel.DeviceName) ? "- -" : storedModel.DeviceName;
 
-                    item.DeviceType = state.DeviceType;
+                    item.DeviceType = storedModel.DeviceType;
 
                     // History rows take their display model from the device type, while the
                     // current row shows the raw type.
@@ -274,7 +274,7 @@ namespace ReiBoot.ViewModels.DialogVM
 
                     item.DeviceNameModel = "(" + name + ")";
 
-                    item.ECID = state.ECID;
+                    item.ECID = storedModel.ECID;
 
                     // History rows are display-only and never get an action button.
                     item.DeviceShowType = Enum.ShowType.Text;

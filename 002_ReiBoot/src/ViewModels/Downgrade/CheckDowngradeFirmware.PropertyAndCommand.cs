@@ -935,9 +935,9 @@ namespace ReiBoot.ViewModels.Downgrade
 
             // Network availability is checked last, after the disk checks, so a disk problem is
             // reported even when offline.
-            bool netataus = Network.NetworkStatus.IsAvailable;
-            LogHelper.WriteLog(string.Format("network：{0}", netataus));
-            if (!netataus)
+            bool isNetworkAvailable = Network.NetworkStatus.IsAvailable;
+            LogHelper.WriteLog(string.Format("network：{0}", isNetworkAvailable));
+            if (!isNetworkAvailable)
             {
                 LogHelper.WriteLog("No network");
                 CustomMessageDialog.ShowMessage<ReiBoot.Controls.OkMessageDialog>(Components.LanSer.GetString("Failed_to_download_firmware_package_Please_check_y"), MainAssemblyHelper.Instance.Title, MessageBoxImage.Information, System.Windows.Application.Current.MainWindow);

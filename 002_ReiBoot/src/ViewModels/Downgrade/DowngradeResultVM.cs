@@ -194,64 +194,64 @@ namespace ReiBoot.ViewModels.Downgrade
                 // upgrade, downgrade and beta.
                 if (object.Equals(ProductFunction.ResetDevice, ProductFunctionHelper.CurFunctionType))
                 {
-                    Dictionary<string, string> dictionary = new Dictionary<string, string>();
-                    dictionary.Add("Label1", "Factory_Configuration");
-                    dictionary.Add("Label7", ParamesMgr.CurParames.DeviceType);
-                    dictionary.Add("Label5", ParamesMgr.CurParames.CurrentDeviceFirmwareVersion?.Version);
+                    Dictionary<string, string> labels = new Dictionary<string, string>();
+                    labels.Add("Label1", "Factory_Configuration");
+                    labels.Add("Label7", ParamesMgr.CurParames.DeviceType);
+                    labels.Add("Label5", ParamesMgr.CurParames.CurrentDeviceFirmwareVersion?.Version);
                     GA.GetInstance().SendMessageToGA(new GAMessageEx
                     {
                         EnumAction = GAAction.ResetSucceed,
-                        Labels = dictionary
+                        Labels = labels
                     });
                 }
                 else if (ProductFunctionHelper.CurFunctionType == ProductFunction.iOSUpgrade || ProductFunctionHelper.CurFunctionType == ProductFunction.iOSDowngrade)
                 {
-                    string value = (object.Equals(ProductFunction.iOSUpgrade, ProductFunctionHelper.CurFunctionType) ? "Upgrade_Click" : "Downgrade_Click");
-                    Dictionary<string, string> dictionary2 = new Dictionary<string, string>();
-                    dictionary2.Add("Label1", value);
-                    dictionary2.Add("Label5", ParamesMgr.CurParames.CurrentDeviceFirmwareVersion?.Version);
+                    string clickLabel = (object.Equals(ProductFunction.iOSUpgrade, ProductFunctionHelper.CurFunctionType) ? "Upgrade_Click" : "Downgrade_Click");
+                    Dictionary<string, string> labels = new Dictionary<string, string>();
+                    labels.Add("Label1", clickLabel);
+                    labels.Add("Label5", ParamesMgr.CurParames.CurrentDeviceFirmwareVersion?.Version);
                     GA.GetInstance().SendMessageToGA(new GAMessageEx
                     {
                         EnumAction = GAAction.SucceedUpgrade_Downgrade,
-                        Labels = dictionary2
+                        Labels = labels
                     });
                 }
                 else if (object.Equals(ProductFunction.iOSToBetaVersion, ProductFunctionHelper.CurFunctionType))
                 {
-                    Dictionary<string, string> dictionary3 = new Dictionary<string, string>();
-                    dictionary3.Add("Label1", "Explorebeta_Click");
-                    dictionary3.Add("Label5", ParamesMgr.CurParames.CurrentDeviceFirmwareVersion?.Version);
+                    Dictionary<string, string> labels = new Dictionary<string, string>();
+                    labels.Add("Label1", "Explorebeta_Click");
+                    labels.Add("Label5", ParamesMgr.CurParames.CurrentDeviceFirmwareVersion?.Version);
                     GA.GetInstance().SendMessageToGA(new GAMessageEx
                     {
                         EnumAction = GAAction.SucceedUpgrade_Downgrade,
-                        Labels = dictionary3
+                        Labels = labels
                     });
                 }
             }
             else if (ProductFunctionHelper.CurFunctionType == ProductFunction.iOSUpgrade || ProductFunctionHelper.CurFunctionType == ProductFunction.iOSDowngrade)
             {
-                string value2 = (object.Equals(ProductFunction.iOSUpgrade, ProductFunctionHelper.CurFunctionType) ? "Upgrade_Click" : "Downgrade_Click");
-                Dictionary<string, string> dictionary4 = new Dictionary<string, string>();
-                dictionary4.Add("Label1", value2);
+                string clickLabel = (object.Equals(ProductFunction.iOSUpgrade, ProductFunctionHelper.CurFunctionType) ? "Upgrade_Click" : "Downgrade_Click");
+                Dictionary<string, string> labels = new Dictionary<string, string>();
+                labels.Add("Label1", clickLabel);
                 // The error code is sent as its decimal text, for example 4013 becomes "4013".
-                dictionary4.Add("Label4", $"{RepairErrorCode}");
-                dictionary4.Add("Label5", ParamesMgr.CurParames.CurrentDeviceFirmwareVersion?.Version);
+                labels.Add("Label4", $"{RepairErrorCode}");
+                labels.Add("Label5", ParamesMgr.CurParames.CurrentDeviceFirmwareVersion?.Version);
                 GA.GetInstance().SendMessageToGA(new GAMessageEx
                 {
                     EnumAction = GAAction.FailUpgrade_Downgrade,
-                    Labels = dictionary4
+                    Labels = labels
                 });
             }
             else if (object.Equals(ProductFunction.iOSToBetaVersion, ProductFunctionHelper.CurFunctionType))
             {
-                Dictionary<string, string> dictionary5 = new Dictionary<string, string>();
-                dictionary5.Add("Label1", "Explorebeta_Click");
-                dictionary5.Add("Label4", $"{RepairErrorCode}");
-                dictionary5.Add("Label5", ParamesMgr.CurParames.CurrentDeviceFirmwareVersion?.Version);
+                Dictionary<string, string> labels = new Dictionary<string, string>();
+                labels.Add("Label1", "Explorebeta_Click");
+                labels.Add("Label4", $"{RepairErrorCode}");
+                labels.Add("Label5", ParamesMgr.CurParames.CurrentDeviceFirmwareVersion?.Version);
                 GA.GetInstance().SendMessageToGA(new GAMessageEx
                 {
                     EnumAction = GAAction.FailUpgrade_Downgrade,
-                    Labels = dictionary5
+                    Labels = labels
                 });
             }
             // Classification runs even after a success, but OnPropertyChanged returns early then,
@@ -334,41 +334,41 @@ namespace ReiBoot.ViewModels.Downgrade
                 }
                 // Categories without a case, such as Standar68, are sent as
                 // standard_downgrade_failed with an empty label.
-                GAAction eNewValue = GAAction.standard_downgrade_failed;
-                string value = string.Empty;
+                GAAction failAction = GAAction.standard_downgrade_failed;
+                string failLabel = string.Empty;
                 switch (FailType)
                 {
                     case RepairFailType.StandarUnknow:
-                        eNewValue = GAAction.standard_downgrade_failed;
-                        value = "StaDowngradeFailed";
+                        failAction = GAAction.standard_downgrade_failed;
+                        failLabel = "StaDowngradeFailed";
                         break;
                     case RepairFailType.DeepUnknow:
-                        eNewValue = GAAction.depth_downgrade_failed;
-                        value = "DeepDowngradeFailed";
+                        failAction = GAAction.depth_downgrade_failed;
+                        failLabel = "DeepDowngradeFailed";
                         break;
                     case RepairFailType.Standar4013:
-                        eNewValue = GAAction.standard_downgrade_failed;
-                        value = "StdDowngrade4013";
+                        failAction = GAAction.standard_downgrade_failed;
+                        failLabel = "StdDowngrade4013";
                         break;
                     case RepairFailType.Deep4013:
-                        eNewValue = GAAction.depth_downgrade_failed;
-                        value = "AdvDowngrade4013";
+                        failAction = GAAction.depth_downgrade_failed;
+                        failLabel = "AdvDowngrade4013";
                         break;
                     case RepairFailType.Standar1002:
-                        eNewValue = GAAction.standard_downgrade_failed;
-                        value = "1002DowngradeFailed";
+                        failAction = GAAction.standard_downgrade_failed;
+                        failLabel = "1002DowngradeFailed";
                         break;
                     // A signing-closed failure is reported as a standard failure even when it came
                     // from a deep repair.
                     case RepairFailType.ServiceSignedClose:
-                        eNewValue = GAAction.standard_downgrade_failed;
-                        value = "server_authentication_failed";
+                        failAction = GAAction.standard_downgrade_failed;
+                        failLabel = "server_authentication_failed";
                         break;
                 }
                 GA.GetInstance().SendMessageToGA(new GAMessageEx
                 {
-                    EnumAction = eNewValue,
-                    Label = value
+                    EnumAction = failAction,
+                    Label = failLabel
                 });
             }
         }

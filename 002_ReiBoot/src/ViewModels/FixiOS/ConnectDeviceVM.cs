@@ -381,13 +381,13 @@ namespace ReiBoot.ViewModels.FixiOS
                 {
                     PageType = ConnectDevicePage.DFUGuide;
 
-                    var device = "";
+                    var repairMethod = "";
                     Dictionary<string, string> labelDic = new Dictionary<string, string>();
                     switch (ProductFunctionHelper.CurFunctionType)
                     {
                         case ProductFunction.RepairSystem:
-                            device = IsDeepRepair ? "DeepRe" : "StandardRe";
-                            labelDic.Add("Label0", device);
+                            repairMethod = IsDeepRepair ? "DeepRe" : "StandardRe";
+                            labelDic.Add("Label0", repairMethod);
                             labelDic.Add("Label1", "EnterDFUMode");
                             GAMessageEx gameRepair = new GAMessageEx
                             {
@@ -399,8 +399,8 @@ namespace ReiBoot.ViewModels.FixiOS
                         case ProductFunction.ResetDevice:
                             if (IsDeepRepair)
                             {
-                                device = "Factory_Configuration";
-                                labelDic.Add("Label0", device);
+                                repairMethod = "Factory_Configuration";
+                                labelDic.Add("Label0", repairMethod);
                                 labelDic.Add("Label1", "EnterDFUMode");
                                 GAMessageEx gameReset = new GAMessageEx
                                 {
@@ -413,8 +413,8 @@ namespace ReiBoot.ViewModels.FixiOS
                         case ProductFunction.iOSToBetaVersion:
                             if (IsDeepRepair)
                             {
-                                device = "Explorebeta";
-                                labelDic.Add("Label0", device);
+                                repairMethod = "Explorebeta";
+                                labelDic.Add("Label0", repairMethod);
                                 labelDic.Add("Label1", "EnterDFUMode");
                                 GAMessageEx gameUpgrade = new GAMessageEx
                                 {
@@ -462,13 +462,13 @@ namespace ReiBoot.ViewModels.FixiOS
                 {
                     PageType = ConnectDevicePage.RecoveryGuide;
 
-                    var device = "";
+                    var repairMethod = "";
                     Dictionary<string, string> labelDic = new Dictionary<string, string>();
                     switch (ProductFunctionHelper.CurFunctionType)
                     {
                         case ProductFunction.RepairSystem:
-                            device = IsDeepRepair ? "DeepRe" : "StandardRe";
-                            labelDic.Add("Label0", device);
+                            repairMethod = IsDeepRepair ? "DeepRe" : "StandardRe";
+                            labelDic.Add("Label0", repairMethod);
                             labelDic.Add("Label1", "EnterRecovery");
                             GAMessageEx gameRepair = new GAMessageEx
                             {
@@ -480,8 +480,8 @@ namespace ReiBoot.ViewModels.FixiOS
                         case ProductFunction.ResetDevice:
                             if (IsDeepRepair)
                             {
-                                device = "Factory_Configuration";
-                                labelDic.Add("Label0", device);
+                                repairMethod = "Factory_Configuration";
+                                labelDic.Add("Label0", repairMethod);
                                 labelDic.Add("Label1", "EnterRecovery");
                                 GAMessageEx gameReset = new GAMessageEx
                                 {
@@ -494,8 +494,8 @@ namespace ReiBoot.ViewModels.FixiOS
                         case ProductFunction.iOSToBetaVersion:
                             if (IsDeepRepair)
                             {
-                                device = "Explorebeta";
-                                labelDic.Add("Label0", device);
+                                repairMethod = "Explorebeta";
+                                labelDic.Add("Label0", repairMethod);
                                 labelDic.Add("Label1", "EnterRecovery");
                                 GAMessageEx gameUpgrade = new GAMessageEx
                                 {
@@ -626,12 +626,12 @@ namespace ReiBoot.ViewModels.FixiOS
                         case ProductFunction.PreventDataRecovery:
                             labelDic1.Add("Label2", _isUserImport ? "ImportFile" : "DownloadFile");
                             labelDic1.Add("Label5", ParamesMgr.CurParames?.FirmwareVersion);
-                            GAMessageEx gameRepair1017 = new GAMessageEx
+                            GAMessageEx antidataMessage = new GAMessageEx
                             {
                                 EnumAction = GAAction.Click_Antidata,
                                 Labels = labelDic1
                             };
-                            GA.GetInstance().SendMessageToGA(gameRepair1017);
+                            GA.GetInstance().SendMessageToGA(antidataMessage);
                             break;
                         case ProductFunction.Error1110:
                             labelDic1.Add("Label2", _isUserImport ? "ImportFile" : "DownloadFile");
@@ -695,15 +695,15 @@ namespace ReiBoot.ViewModels.FixiOS
                                 });
                                 break;
                         }
-                        Dictionary<string, string> labelDic1017 = new Dictionary<string, string>();
-                        labelDic1017.Add("Label0", $"{ProductFunctionHelper.CurFunctionType}");
-                        labelDic1017.Add("Label1", ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe");
-                        labelDic1017.Add("Label2", _isUserImport ? "ImportFile" : "DownloadFile");
-                        labelDic1017.Add("Label5", ParamesMgr.CurParames.FirmwareVersion);
+                        Dictionary<string, string> beginRepairLabels = new Dictionary<string, string>();
+                        beginRepairLabels.Add("Label0", $"{ProductFunctionHelper.CurFunctionType}");
+                        beginRepairLabels.Add("Label1", ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe");
+                        beginRepairLabels.Add("Label2", _isUserImport ? "ImportFile" : "DownloadFile");
+                        beginRepairLabels.Add("Label5", ParamesMgr.CurParames.FirmwareVersion);
                         GAMessageEx gameRepair = new GAMessageEx
                         {
                             EnumAction = GAAction.Begin_Repair,
-                            Labels = labelDic1017,
+                            Labels = beginRepairLabels,
                         };
                         GA.GetInstance().SendMessageToGA(gameRepair);
                         NavigationHelper.GoToPage("/ReiBoot;component/View/FixiOS/RepairView.xaml", null);
@@ -763,12 +763,12 @@ namespace ReiBoot.ViewModels.FixiOS
                             break;
                         case ProductFunction.PreventDataRecovery:
                             labelDic.Add("Label0", "Antidata");
-                            GAMessageEx gameRepair1017 = new GAMessageEx
+                            GAMessageEx antidataMessage = new GAMessageEx
                             {
                                 EnumAction = GAAction.iTunesClick,
                                 Labels = labelDic
                             };
-                            GA.GetInstance().SendMessageToGA(gameRepair1017);
+                            GA.GetInstance().SendMessageToGA(antidataMessage);
                             break;
                         case ProductFunction.iOSToBetaVersion:
                             labelDic.Add("Label0", "Explorebeta");
@@ -1044,14 +1044,14 @@ namespace ReiBoot.ViewModels.FixiOS
         protected void UpdateFirmwareInfosAndCDFSate()
         {
             List<FirmwareInfo> firmwareInfos = FirmwareInfoMgr.CurFirmwareMgr.CurrentDeviceFirmwareInfos;
-            List<FirmwareInfo> temp = new List<FirmwareInfo>();
+            List<FirmwareInfo> filteredFirmwares = new List<FirmwareInfo>();
             foreach (var item in firmwareInfos)
             {
                 // Deep mode lists every firmware the manager returned, in its original order.
                 if (ParamesMgr.CurParames.IsDeepRepair)
                 {
                     //在深度默认模式下，添加所有固件
-                    temp.Add(item);
+                    filteredFirmwares.Add(item);
                 }
                 else
                 {
@@ -1068,39 +1068,39 @@ namespace ReiBoot.ViewModels.FixiOS
                             Version osVersion = new Version(DeviceManager.Instance.CurrentDevice.OSVersion);
                             if (VersionHelper.VersionConvert(item.Version) >= osVersion)
                             {
-                                temp.Add(item);
+                                filteredFirmwares.Add(item);
                             }
                         }
                         else
                         {
-                            if (temp.Count == 0)
+                            if (filteredFirmwares.Count == 0)
                             {
-                                temp.Add(item);
+                                filteredFirmwares.Add(item);
                                 continue;
                             }
 
                             // The comparison is on the raw version strings, not numbers. An entry
                             // replaces the kept one only when the kept entry's string sorts before
                             // it.
-                            if (temp[0].Version?.CompareTo(item.Version) < 0)
+                            if (filteredFirmwares[0].Version?.CompareTo(item.Version) < 0)
                             {
-                                temp.Clear();
-                                temp.Add(item);
+                                filteredFirmwares.Clear();
+                                filteredFirmwares.Add(item);
                             }
                         }
                     }
                     else
                     {
                         //固件数量
-                        if (temp.Count == 0)
+                        if (filteredFirmwares.Count == 0)
                         {
-                            temp.Add(item);
+                            filteredFirmwares.Add(item);
                         }
                     }
                 }
             }
 
-            FirmwareInfos = temp;
+            FirmwareInfos = filteredFirmwares;
             // The selection is set before CFState on purpose. The CFState change triggers the
             // title refresh and the download check, and both read CurrentSelectFirmware.
             if (FirmwareInfos.Count > 0)
@@ -1159,9 +1159,9 @@ namespace ReiBoot.ViewModels.FixiOS
             //选中固件
             OpenFileDialog ofd = new OpenFileDialog();
             //选择用户最后一次打开的目录
-            string dir = ConfigHelper.GetAppConfig("LastOpenFilePath");
+            string lastFilePath = ConfigHelper.GetAppConfig("LastOpenFilePath");
             //如果用户最后一次打开的不存在
-            if (string.IsNullOrEmpty(dir))
+            if (string.IsNullOrEmpty(lastFilePath))
             {
                 ofd.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             }
@@ -1169,7 +1169,7 @@ namespace ReiBoot.ViewModels.FixiOS
             {
                 // The config key stores the last file's full path, so its directory is used as the
                 // start folder.
-                string path = Path.GetDirectoryName(dir);
+                string path = Path.GetDirectoryName(lastFilePath);
                 ofd.InitialDirectory = path;
             }
 
@@ -1388,39 +1388,39 @@ namespace ReiBoot.ViewModels.FixiOS
         /// <param name="obj"></param>
         protected void GoDownloadPage(object obj)
         {
-            string isDeepRepair = string.Empty;
+            string repairModeLabel = string.Empty;
             if (IsDeepRepair)
             {
-                isDeepRepair = "Deep";
+                repairModeLabel = "Deep";
             }
             else
             {
-                isDeepRepair = "Standard";
+                repairModeLabel = "Standard";
             }
 
             //开始下载点击
             GA.GetInstance().SendMessageToGA(new GAMessageEx
             {
                 EnumAction = GAAction.R_ClickDownload,
-                Label = isDeepRepair
+                Label = repairModeLabel
             });
             GA.GetInstance().SendMessageToGA(new GAMessageEx
             {
                 EnumAction = GAAction.BeginDownload,
                 Label = $"{ProductFunctionHelper.CurFunctionType}_{ParamesMgr.CurParames.CurrentDeviceFirmwareVersion?.Version}"
             });
-            Dictionary<string, string> labelDic1017 = new Dictionary<string, string>();
-            labelDic1017.Add("Label0", $"{ProductFunctionHelper.CurFunctionType}");
-            labelDic1017.Add("Label2", "ClickDownload");
-            labelDic1017.Add("Label5", ParamesMgr.CurParames.CurrentDeviceFirmwareVersion?.Version ?? "");
+            Dictionary<string, string> beginDownloadLabels = new Dictionary<string, string>();
+            beginDownloadLabels.Add("Label0", $"{ProductFunctionHelper.CurFunctionType}");
+            beginDownloadLabels.Add("Label2", "ClickDownload");
+            beginDownloadLabels.Add("Label5", ParamesMgr.CurParames.CurrentDeviceFirmwareVersion?.Version ?? "");
             GAMessageEx game = new GAMessageEx
             {
                 EnumAction = GAAction.Begin_Download,
-                Labels = labelDic1017,
+                Labels = beginDownloadLabels,
             };
             GA.GetInstance().SendMessageToGA(game);
 
-            long libraFreeSpace = DiskHelper.GetSpecifyDirectoryFreeSpace(FirmwareDownloadPath);
+            long freeSpace = DiskHelper.GetSpecifyDirectoryFreeSpace(FirmwareDownloadPath);
 
             //至少4G空间 固件校验需要至少2G的空间
             double fileSize = 4.0 * 1024 * 1024 * 1024;
@@ -1492,7 +1492,7 @@ namespace ReiBoot.ViewModels.FixiOS
             // (4,294,967,296 bytes) that comes to 10,737,418,240 bytes, which is 10 GiB. A
             // 6,000,000,000-byte package needs 15,000,000,000 bytes free.
             double requiredSpace = fileSize * 2.5;
-            if (libraFreeSpace < requiredSpace)
+            if (freeSpace < requiredSpace)
             {
                 GA.GetInstance().SendMessageToGA(new GAMessageEx
                 {
@@ -1636,12 +1636,12 @@ namespace ReiBoot.ViewModels.FixiOS
                             break;
                         case ProductFunction.PreventDataRecovery:
                             labelDic.Add("Label0", "Antidata");
-                            GAMessageEx gameRepair1017 = new GAMessageEx
+                            GAMessageEx antidataMessage = new GAMessageEx
                             {
                                 EnumAction = GAAction.ModeConnect,
                                 Labels = labelDic
                             };
-                            GA.GetInstance().SendMessageToGA(gameRepair1017);
+                            GA.GetInstance().SendMessageToGA(antidataMessage);
                             break;
                         case ProductFunction.Error1110:
                             labelDic.Add("Label0", "1110_Error");
@@ -1738,13 +1738,13 @@ namespace ReiBoot.ViewModels.FixiOS
                         else if (e.State == DeviceState.Normal_iOS)
                         {
                             //功能为修复界面
-                            string device = string.Empty;
+                            string repairMethod = string.Empty;
                             Dictionary<string, string> labelDicOne = new Dictionary<string, string>();
                             switch (ProductFunctionHelper.CurFunctionType)
                             {
                                 case ProductFunction.RepairSystem:
-                                    device = IsDeepRepair ? "DeepRe" : "StandardRe";
-                                    labelDicOne.Add("Label0", device);
+                                    repairMethod = IsDeepRepair ? "DeepRe" : "StandardRe";
+                                    labelDicOne.Add("Label0", repairMethod);
                                     labelDicOne.Add("Label1", "Nomal");
                                     GAMessageEx gameRepair = new GAMessageEx
                                     {
@@ -1756,8 +1756,8 @@ namespace ReiBoot.ViewModels.FixiOS
                                 case ProductFunction.ResetDevice:
                                     if (IsDeepRepair)
                                     {
-                                        device = "Factory_Configuration";
-                                        labelDicOne.Add("Label0", device);
+                                        repairMethod = "Factory_Configuration";
+                                        labelDicOne.Add("Label0", repairMethod);
                                         labelDicOne.Add("Label1", "Nomal");
                                         GAMessageEx gameReset = new GAMessageEx
                                         {
@@ -1770,8 +1770,8 @@ namespace ReiBoot.ViewModels.FixiOS
                                 case ProductFunction.iOSToBetaVersion:
                                     if (IsDeepRepair)
                                     {
-                                        device = "Explorebeta";
-                                        labelDicOne.Add("Label0", device);
+                                        repairMethod = "Explorebeta";
+                                        labelDicOne.Add("Label0", repairMethod);
                                         labelDicOne.Add("Label1", "Nomal");
                                         GAMessageEx gameUpgrade = new GAMessageEx
                                         {
@@ -1784,12 +1784,12 @@ namespace ReiBoot.ViewModels.FixiOS
                                 case ProductFunction.PreventDataRecovery:
                                     labelDicOne.Add("Label0", "Antidata");
                                     labelDicOne.Add("Label1", "Nomal");
-                                    GAMessageEx gameRepair1017 = new GAMessageEx
+                                    GAMessageEx antidataMessage = new GAMessageEx
                                     {
                                         EnumAction = GAAction.ModeSucceed,
                                         Labels = labelDicOne,
                                     };
-                                    GA.GetInstance().SendMessageToGA(gameRepair1017);
+                                    GA.GetInstance().SendMessageToGA(antidataMessage);
                                     break;
                                 case ProductFunction.Error1110:
                                     labelDicOne.Add("Label0", "1110_Error");
@@ -1817,13 +1817,13 @@ namespace ReiBoot.ViewModels.FixiOS
                     if (e.State == DeviceState.DfuMode)
                     {
                         //功能为修复界面
-                        string device = string.Empty;
+                        string repairMethod = string.Empty;
                         Dictionary<string, string> labelDicOne = new Dictionary<string, string>();
                         switch (ProductFunctionHelper.CurFunctionType)
                         {
                             case ProductFunction.RepairSystem:
-                                device = IsDeepRepair ? "DeepRe" : "StandardRe";
-                                labelDicOne.Add("Label0", device);
+                                repairMethod = IsDeepRepair ? "DeepRe" : "StandardRe";
+                                labelDicOne.Add("Label0", repairMethod);
                                 labelDicOne.Add("Label1", "DFU");
                                 GAMessageEx gameRepair = new GAMessageEx
                                 {
@@ -1835,8 +1835,8 @@ namespace ReiBoot.ViewModels.FixiOS
                             case ProductFunction.ResetDevice:
                                 if (IsDeepRepair)
                                 {
-                                    device = "Factory_Configuration";
-                                    labelDicOne.Add("Label0", device);
+                                    repairMethod = "Factory_Configuration";
+                                    labelDicOne.Add("Label0", repairMethod);
                                     labelDicOne.Add("Label1", "DFU");
                                     GAMessageEx gameReset = new GAMessageEx
                                     {
@@ -1849,8 +1849,8 @@ namespace ReiBoot.ViewModels.FixiOS
                             case ProductFunction.iOSToBetaVersion:
                                 if (IsDeepRepair)
                                 {
-                                    device = "Explorebeta";
-                                    labelDicOne.Add("Label0", device);
+                                    repairMethod = "Explorebeta";
+                                    labelDicOne.Add("Label0", repairMethod);
                                     labelDicOne.Add("Label1", "DFU");
                                     GAMessageEx gameUpgrade = new GAMessageEx
                                     {
@@ -1863,12 +1863,12 @@ namespace ReiBoot.ViewModels.FixiOS
                             case ProductFunction.PreventDataRecovery:
                                 labelDicOne.Add("Label0", "Antidata");
                                 labelDicOne.Add("Label1", "DFU");
-                                GAMessageEx gameRepair1017 = new GAMessageEx
+                                GAMessageEx antidataMessage = new GAMessageEx
                                 {
                                     EnumAction = GAAction.ModeSucceed,
                                     Labels = labelDicOne,
                                 };
-                                GA.GetInstance().SendMessageToGA(gameRepair1017);
+                                GA.GetInstance().SendMessageToGA(antidataMessage);
                                 break;
                             case ProductFunction.Error1110:
                                 labelDicOne.Add("Label0", "1110_Error");
@@ -1885,13 +1885,13 @@ namespace ReiBoot.ViewModels.FixiOS
                     if (e.State == DeviceState.RecoveryMode)
                     {
                         //功能为修复界面
-                        string device = string.Empty;
+                        string repairMethod = string.Empty;
                         Dictionary<string, string> labelDicOne = new Dictionary<string, string>();
                         switch (ProductFunctionHelper.CurFunctionType)
                         {
                             case ProductFunction.RepairSystem:
-                                device = IsDeepRepair ? "DeepRe" : "StandardRe";
-                                labelDicOne.Add("Label0", device);
+                                repairMethod = IsDeepRepair ? "DeepRe" : "StandardRe";
+                                labelDicOne.Add("Label0", repairMethod);
                                 labelDicOne.Add("Label1", "REC");
                                 GAMessageEx gameRepair = new GAMessageEx
                                 {
@@ -1903,8 +1903,8 @@ namespace ReiBoot.ViewModels.FixiOS
                             case ProductFunction.ResetDevice:
                                 if (IsDeepRepair)
                                 {
-                                    device = "Factory_Configuration";
-                                    labelDicOne.Add("Label0", device);
+                                    repairMethod = "Factory_Configuration";
+                                    labelDicOne.Add("Label0", repairMethod);
                                     labelDicOne.Add("Label1", "REC");
                                     GAMessageEx gameReset = new GAMessageEx
                                     {
@@ -1917,8 +1917,8 @@ namespace ReiBoot.ViewModels.FixiOS
                             case ProductFunction.iOSToBetaVersion:
                                 if (IsDeepRepair)
                                 {
-                                    device = "Explorebeta";
-                                    labelDicOne.Add("Label0", device);
+                                    repairMethod = "Explorebeta";
+                                    labelDicOne.Add("Label0", repairMethod);
                                     labelDicOne.Add("Label1", "REC");
                                     GAMessageEx gameUpgrade = new GAMessageEx
                                     {
@@ -1931,12 +1931,12 @@ namespace ReiBoot.ViewModels.FixiOS
                             case ProductFunction.PreventDataRecovery:
                                 labelDicOne.Add("Label0", "Antidata");
                                 labelDicOne.Add("Label1", "REC");
-                                GAMessageEx gameRepair1017 = new GAMessageEx
+                                GAMessageEx antidataMessage = new GAMessageEx
                                 {
                                     EnumAction = GAAction.ModeSucceed,
                                     Labels = labelDicOne,
                                 };
-                                GA.GetInstance().SendMessageToGA(gameRepair1017);
+                                GA.GetInstance().SendMessageToGA(antidataMessage);
                                 break;
                             case ProductFunction.Error1110:
                                 labelDicOne.Add("Label0", "1110_Error");
@@ -2067,13 +2067,13 @@ namespace ReiBoot.ViewModels.FixiOS
                     Label = IsDeepRepair ? "Deep" : "Standard"
                 });
 
-                string device = string.Empty;
+                string repairMethod = string.Empty;
                 Dictionary<string, string> labelDic = new Dictionary<string, string>();
                 switch (ProductFunctionHelper.CurFunctionType)
                 {
                     case ProductFunction.RepairSystem:
-                        device = IsDeepRepair ? "DeepRe" : "StandardRe";
-                        labelDic.Add("Label0", device);
+                        repairMethod = IsDeepRepair ? "DeepRe" : "StandardRe";
+                        labelDic.Add("Label0", repairMethod);
                         GAMessageEx gameRepair = new GAMessageEx
                         {
                             EnumAction = GAAction.ModePage,
@@ -2084,8 +2084,8 @@ namespace ReiBoot.ViewModels.FixiOS
                     case ProductFunction.ResetDevice:
                         if (IsDeepRepair)
                         {
-                            device = "Factory_Configuration";
-                            labelDic.Add("Label0", device);
+                            repairMethod = "Factory_Configuration";
+                            labelDic.Add("Label0", repairMethod);
                             GAMessageEx gameReset = new GAMessageEx
                             {
                                 EnumAction = GAAction.ModePage,
@@ -2097,8 +2097,8 @@ namespace ReiBoot.ViewModels.FixiOS
                     case ProductFunction.iOSToBetaVersion:
                         if (IsDeepRepair)
                         {
-                            device = "Explorebeta";
-                            labelDic.Add("Label0", device);
+                            repairMethod = "Explorebeta";
+                            labelDic.Add("Label0", repairMethod);
                             GAMessageEx gameUpgrade = new GAMessageEx
                             {
                                 EnumAction = GAAction.ModePage,
@@ -2109,12 +2109,12 @@ namespace ReiBoot.ViewModels.FixiOS
                         break;
                     case ProductFunction.PreventDataRecovery:
                         labelDic.Add("Label0", "Antidata");
-                        GAMessageEx gameRepair1017 = new GAMessageEx
+                        GAMessageEx antidataMessage = new GAMessageEx
                         {
                             EnumAction = GAAction.ModePage,
                             Labels = labelDic
                         };
-                        GA.GetInstance().SendMessageToGA(gameRepair1017);
+                        GA.GetInstance().SendMessageToGA(antidataMessage);
                         break;
                     case ProductFunction.Error1110:
                         labelDic.Add("Label0", "1110_Error");
@@ -2322,7 +2322,7 @@ namespace ReiBoot.ViewModels.FixiOS
 
             //获取到的设备类型
             DeviceState State = DeviceManager.Instance.CurrentDevice.State;
-            string Osversion = DeviceManager.Instance.CurrentDevice.OSVersion;
+            string deviceOsVersion = DeviceManager.Instance.CurrentDevice.OSVersion;
 
             //开线程获取
             Task.Factory.StartNew(() =>
@@ -2362,22 +2362,22 @@ namespace ReiBoot.ViewModels.FixiOS
                         Label = State.ToString(),
                     });
                     //正常获取固件系统版本
-                    string osVersion = string.Empty;
-                    if (Osversion != null && Osversion.Length > 0)
+                    string versionLabel = string.Empty;
+                    if (deviceOsVersion != null && deviceOsVersion.Length > 0)
                     {
-                        osVersion = Osversion + "-" + item.Version;
+                        versionLabel = deviceOsVersion + "-" + item.Version;
                     }
                     else
                     {
                         // "000" stands in for an empty OS version, for example "000-17.1".
-                        osVersion = "000-" + item.Version;
+                        versionLabel = "000-" + item.Version;
                         
                     }
                     //成功获取固件设备版本
                     GA.GetInstance().SendMessageToGA(new GAMessageEx
                     {
                         EnumAction = GAAction.FirmwareVersion,
-                        Label = osVersion
+                        Label = versionLabel
                     });
 
                 }
@@ -2387,19 +2387,19 @@ namespace ReiBoot.ViewModels.FixiOS
                     // as a network failure.
                     CFState = CheckFirmwareState.CheckFailed;
                     //无网络 获取固件失败
-                    string osVersion = string.Empty;
-                    if (Osversion != null && Osversion.Length > 0)
+                    string versionLabel = string.Empty;
+                    if (deviceOsVersion != null && deviceOsVersion.Length > 0)
                     {
-                        osVersion = Osversion + "-ErrorInternet";
+                        versionLabel = deviceOsVersion + "-ErrorInternet";
                     }
                     else
                     {
-                        osVersion = "000-ErrorInternet";
+                        versionLabel = "000-ErrorInternet";
                     }
                     GA.GetInstance().SendMessageToGA(new GAMessageEx
                     {
                         EnumAction = GAAction.FirmwareVersion,
-                        Label = osVersion
+                        Label = versionLabel
                     });
                 }
             }, CancellationToken.None, TaskCreationOptions.DenyChildAttach, TaskScheduler.Default);

@@ -440,22 +440,22 @@ namespace ReiBoot.ViewModels.FixiOS
                 // is 0 the double division yields Infinity (or NaN when nothing is left), which
                 // skips the seconds and minutes branches and shows "30min"; the catch only covers
                 // exceptions thrown elsewhere.
-                double tempTime = Math.Round(Math.Round(FromSizeToStorage(TotalSize - CurrentFileSize) /FromSizeToStorage(Speed), 2) / 60,2);
+                double remainingMinutes = Math.Round(Math.Round(BytesToMegabytes(TotalSize - CurrentFileSize) /BytesToMegabytes(Speed), 2) / 60,2);
                 // Estimates of 30 minutes or more are capped at "30min"; under one minute the
                 // value is shown in whole seconds, never below "1s".
-                if (tempTime < 30)//小于30分钟用xxm显示
+                if (remainingMinutes < 30)//小于30分钟用xxm显示
                 {
-                    if(tempTime < 1)
+                    if(remainingMinutes < 1)
                     {
                         // Converts fractional minutes back to seconds. Example: 0.42 min becomes
                         // floor(25.2) = 25, shown as "25s".
-                        var second = Math.Floor(tempTime * 60);
+                        var second = Math.Floor(remainingMinutes * 60);
                         Remainder = second < 1?  "1s" : string.Format("{0}s", second);
                     }
                     else
                     {
                         // Truncates rather than rounds, so 4.9 minutes is shown as "4min".
-                        Remainder = string.Format("{0}min", (int)tempTime);
+                        Remainder = string.Format("{0}min", (int)remainingMinutes);
                     }
                 }
                 else
@@ -471,9 +471,9 @@ namespace ReiBoot.ViewModels.FixiOS
            
         }
 
-        private double FromSizeToStorage(long tempSize)
+        private double BytesToMegabytes(long bytes)
         {
-            return tempSize / 1024.0 / 1024.0;
+            return bytes / 1024.0 / 1024.0;
         }
 
         private void OnDownloadCompletedEventHandle(object obj, DownloadCompletedEventArgs args)

@@ -173,9 +173,9 @@ namespace ReiBoot.ViewModels.FixiOS
 
                             case 2:
                                 content = Components.LanSer.GetString(@"Currently_in_DFU_mode_you_need_to_exit_the_current");
-                                TS.UI.Controls.MessageBoxResult rest = CustomMessageDialog.ShowMessage<CancelYesDialog>(content, MainAssemblyHelper.Instance.Title, MessageBoxImage.Asterisk, new Window[] { Application.Current.MainWindow });
+                                TS.UI.Controls.MessageBoxResult answer = CustomMessageDialog.ShowMessage<CancelYesDialog>(content, MainAssemblyHelper.Instance.Title, MessageBoxImage.Asterisk, new Window[] { Application.Current.MainWindow });
                                 
-                                if ((TS.UI.Controls.MessageBoxResult.Yes) == rest)
+                                if ((TS.UI.Controls.MessageBoxResult.Yes) == answer)
                                 {
                                     // The guide main page is opened first so that the exit-DFU
                                     // guide sits on top of it.

@@ -135,8 +135,7 @@ namespace ReiBoot.ViewModels.FixiOS
 				{
 					// If the problem guide page is still in history, repair returns there;
 					// otherwise it returns to mode selection.
-					bool flag = NavigationHistoryHelper.IsHistoryPage<ProblemGuideMainView>();
-					if (flag)
+					if (NavigationHistoryHelper.IsHistoryPage<ProblemGuideMainView>())
 					{
 						result = "/ReiBoot;component/View/ProblemGuide/ProblemGuideMainView.xaml";
 					}
@@ -154,8 +153,7 @@ namespace ReiBoot.ViewModels.FixiOS
 				{
 					// Beta upgrade returns to the main view when it is a main function, and to the
 					// problem guide otherwise.
-					bool flag = FunctionsHelper.IsMainFunction(ReiBoot.Enum.ProductFunction.iOSToBetaVersion);
-					if (flag)
+					if (FunctionsHelper.IsMainFunction(ReiBoot.Enum.ProductFunction.iOSToBetaVersion))
 					{
 						result = "/ReiBoot;component/View/MainView.xaml";
 					}
@@ -198,14 +196,12 @@ namespace ReiBoot.ViewModels.FixiOS
 					Dictionary<string, string> dictionary = new Dictionary<string, string>();
 					// The mode label is read before IsDeepRepair is switched on below, so this
 					// event records the mode that just failed.
-					string value = ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe";
-					dictionary.Add("Label1", value);
+					dictionary.Add("Label1", ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe");
 					dictionary.Add("Label2", "RepairRailure_Deep");
 					GAMessageEx gAMessageEx = new GAMessageEx();
 					gAMessageEx.EnumAction = GAAction.RailureRepair;
 					gAMessageEx.Labels = dictionary;
-					GA instance = GA.GetInstance();
-					instance.SendMessageToGA(gAMessageEx);
+					GA.GetInstance().SendMessageToGA(gAMessageEx);
 					// The flag is set before navigating back so that the next attempt runs as a
 					// deep repair.
 					ParamesMgr.CurParames.IsDeepRepair = true;
@@ -213,8 +209,7 @@ namespace ReiBoot.ViewModels.FixiOS
 					gAMessageEx = new GAMessageEx();
 					gAMessageEx.EnumAction = GAAction.RepairFailedToPro007;
 					gAMessageEx.Label = string.Empty;
-					instance = GA.GetInstance();
-					instance.SendMessageToGA(gAMessageEx);
+					GA.GetInstance().SendMessageToGA(gAMessageEx);
 				}, null);
 			}
 		}
@@ -225,22 +220,19 @@ namespace ReiBoot.ViewModels.FixiOS
 				return new RelayCommand(delegate
 				{
 					Dictionary<string, string> dictionary = new Dictionary<string, string>();
-					ProductFunction productFunction = ProductFunctionHelper.CurFunctionType;
 					// Only these three function types log a completion event; other types navigate
 					// back without one.
-					switch (productFunction)
+					switch (ProductFunctionHelper.CurFunctionType)
 					{
 					case ReiBoot.Enum.ProductFunction.RepairSystem:
 					{
 						dictionary.Add("Label0", "Enter_Repair");
-						string value = ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe";
-						dictionary.Add("Label1", value);
+						dictionary.Add("Label1", ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe");
 						dictionary.Add("Label2", "click_perform");
 						GAMessageEx gAMessageEx = new GAMessageEx();
 						gAMessageEx.EnumAction = GAAction.SuccessfulRepair;
 						gAMessageEx.Labels = dictionary;
-						GA instance = GA.GetInstance();
-						instance.SendMessageToGA(gAMessageEx);
+						GA.GetInstance().SendMessageToGA(gAMessageEx);
 						break;
 					}
 					case ReiBoot.Enum.ProductFunction.PreventDataRecovery:
@@ -249,8 +241,7 @@ namespace ReiBoot.ViewModels.FixiOS
 						GAMessageEx gAMessageEx = new GAMessageEx();
 						gAMessageEx.EnumAction = GAAction.SuccessfulAnti;
 						gAMessageEx.Labels = dictionary;
-						GA instance = GA.GetInstance();
-						instance.SendMessageToGA(gAMessageEx);
+						GA.GetInstance().SendMessageToGA(gAMessageEx);
 						break;
 					}
 					case ReiBoot.Enum.ProductFunction.Error1110:
@@ -259,8 +250,7 @@ namespace ReiBoot.ViewModels.FixiOS
 						GAMessageEx gAMessageEx = new GAMessageEx();
 						gAMessageEx.EnumAction = GAAction.Successful1110;
 						gAMessageEx.Labels = dictionary;
-						GA instance = GA.GetInstance();
-						instance.SendMessageToGA(gAMessageEx);
+						GA.GetInstance().SendMessageToGA(gAMessageEx);
 						break;
 					}
 					}
@@ -289,24 +279,20 @@ namespace ReiBoot.ViewModels.FixiOS
 					}
 					// The try-again event is sent only after a standard repair; the RailureRepair
 					// event below is sent for both modes.
-					bool flag = !ParamesMgr.CurParames.IsDeepRepair;
-					if (flag)
+					if (!ParamesMgr.CurParames.IsDeepRepair)
 					{
 						GAMessageEx gAMessageEx = new GAMessageEx();
 						gAMessageEx.EnumAction = GAAction.RepairFailedTotryagain;
 						gAMessageEx.Label = string.Empty;
-						GA instance = GA.GetInstance();
-						instance.SendMessageToGA(gAMessageEx);
+						GA.GetInstance().SendMessageToGA(gAMessageEx);
 					}
 					Dictionary<string, string> dictionary = new Dictionary<string, string>();
-					string value = ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe";
-					dictionary.Add("Label1", value);
+					dictionary.Add("Label1", ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe");
 					dictionary.Add("Label2", "RepairRailure_tautology");
 					GAMessageEx gAMessageEx2 = new GAMessageEx();
 					gAMessageEx2.EnumAction = GAAction.RailureRepair;
 					gAMessageEx2.Labels = dictionary;
-					GA instance2 = GA.GetInstance();
-					instance2.SendMessageToGA(gAMessageEx2);
+					GA.GetInstance().SendMessageToGA(gAMessageEx2);
 				}, null);
 			}
 		}
@@ -332,17 +318,14 @@ namespace ReiBoot.ViewModels.FixiOS
 					GAMessageEx gAMessageEx = new GAMessageEx();
 					gAMessageEx.EnumAction = GAAction.ReapirFailedToInstruction;
 					gAMessageEx.Label = (ParamesMgr.CurParames.IsDeepRepair ? "Adv" : "Sta");
-					GA instance = GA.GetInstance();
-					instance.SendMessageToGA(gAMessageEx);
+					GA.GetInstance().SendMessageToGA(gAMessageEx);
 					Dictionary<string, string> dictionary = new Dictionary<string, string>();
-					string value = ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe";
-					dictionary.Add("Label1", value);
+					dictionary.Add("Label1", ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe");
 					dictionary.Add("Label2", "RepairRailure_FAQ");
 					GAMessageEx gAMessageEx2 = new GAMessageEx();
 					gAMessageEx2.EnumAction = GAAction.RailureRepair;
 					gAMessageEx2.Labels = dictionary;
-					GA instance2 = GA.GetInstance();
-					instance2.SendMessageToGA(gAMessageEx2);
+					GA.GetInstance().SendMessageToGA(gAMessageEx2);
 				}, null);
 			}
 		}
@@ -355,17 +338,14 @@ namespace ReiBoot.ViewModels.FixiOS
 					GAMessageEx gAMessageEx = new GAMessageEx();
 					gAMessageEx.EnumAction = GAAction.ReapirFailedToDFUGuide;
 					gAMessageEx.Label = string.Empty;
-					GA instance = GA.GetInstance();
-					instance.SendMessageToGA(gAMessageEx);
+					GA.GetInstance().SendMessageToGA(gAMessageEx);
 					Dictionary<string, string> dictionary = new Dictionary<string, string>();
-					string value = ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe";
-					dictionary.Add("Label1", value);
+					dictionary.Add("Label1", ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe");
 					dictionary.Add("Label2", "RepairRailure_DFU");
 					GAMessageEx gAMessageEx2 = new GAMessageEx();
 					gAMessageEx2.EnumAction = GAAction.RailureRepair;
 					gAMessageEx2.Labels = dictionary;
-					GA instance2 = GA.GetInstance();
-					instance2.SendMessageToGA(gAMessageEx2);
+					GA.GetInstance().SendMessageToGA(gAMessageEx2);
 					// The events are sent before the dialog opens, so they are recorded even if
 					// the dialog is dismissed.
 					DialogManager.ShowDialog<DFUDialog>(false);
@@ -381,25 +361,21 @@ namespace ReiBoot.ViewModels.FixiOS
 					GAMessageEx gAMessageEx = new GAMessageEx();
 					gAMessageEx.EnumAction = GAAction.RepairSuccessTo4MeKey;
 					gAMessageEx.Label = string.Empty;
-					GA instance = GA.GetInstance();
-					instance.SendMessageToGA(gAMessageEx);
+					GA.GetInstance().SendMessageToGA(gAMessageEx);
 					Dictionary<string, string> dictionary = new Dictionary<string, string>();
-					ProductFunction productFunction = ProductFunctionHelper.CurFunctionType;
 					// The generic click event above is always sent; the per-function event is
 					// added only for these three function types, and the link opens last.
-					switch (productFunction)
+					switch (ProductFunctionHelper.CurFunctionType)
 					{
 					case ReiBoot.Enum.ProductFunction.RepairSystem:
 					{
 						dictionary.Add("Label0", "Enter_Repair");
-						string value = ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe";
-						dictionary.Add("Label1", value);
+						dictionary.Add("Label1", ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe");
 						dictionary.Add("Label2", "iCloudActivate");
 						GAMessageEx gAMessageEx2 = new GAMessageEx();
 						gAMessageEx2.EnumAction = GAAction.SuccessfulRepair;
 						gAMessageEx2.Labels = dictionary;
-						GA instance2 = GA.GetInstance();
-						instance2.SendMessageToGA(gAMessageEx2);
+						GA.GetInstance().SendMessageToGA(gAMessageEx2);
 						break;
 					}
 					case ReiBoot.Enum.ProductFunction.PreventDataRecovery:
@@ -408,8 +384,7 @@ namespace ReiBoot.ViewModels.FixiOS
 						GAMessageEx gAMessageEx2 = new GAMessageEx();
 						gAMessageEx2.EnumAction = GAAction.SuccessfulAnti;
 						gAMessageEx2.Labels = dictionary;
-						GA instance2 = GA.GetInstance();
-						instance2.SendMessageToGA(gAMessageEx2);
+						GA.GetInstance().SendMessageToGA(gAMessageEx2);
 						break;
 					}
 					case ReiBoot.Enum.ProductFunction.Error1110:
@@ -418,8 +393,7 @@ namespace ReiBoot.ViewModels.FixiOS
 						GAMessageEx gAMessageEx2 = new GAMessageEx();
 						gAMessageEx2.EnumAction = GAAction.Successful1110;
 						gAMessageEx2.Labels = dictionary;
-						GA instance2 = GA.GetInstance();
-						instance2.SendMessageToGA(gAMessageEx2);
+						GA.GetInstance().SendMessageToGA(gAMessageEx2);
 						break;
 					}
 					}
@@ -452,8 +426,7 @@ namespace ReiBoot.ViewModels.FixiOS
 							GAMessageEx gAMessageEx = new GAMessageEx();
 							gAMessageEx.EnumAction = GAAction.SuccessfulRepair;
 							gAMessageEx.Labels = dictionary;
-							GA instance = GA.GetInstance();
-							instance.SendMessageToGA(gAMessageEx);
+							GA.GetInstance().SendMessageToGA(gAMessageEx);
 							break;
 						}
 						case ReiBoot.Enum.ProductFunction.PreventDataRecovery:
@@ -462,8 +435,7 @@ namespace ReiBoot.ViewModels.FixiOS
 							GAMessageEx gAMessageEx = new GAMessageEx();
 							gAMessageEx.EnumAction = GAAction.SuccessfulAnti;
 							gAMessageEx.Labels = dictionary;
-							GA instance = GA.GetInstance();
-							instance.SendMessageToGA(gAMessageEx);
+							GA.GetInstance().SendMessageToGA(gAMessageEx);
 							break;
 						}
 						case ReiBoot.Enum.ProductFunction.Error1110:
@@ -472,8 +444,7 @@ namespace ReiBoot.ViewModels.FixiOS
 							GAMessageEx gAMessageEx = new GAMessageEx();
 							gAMessageEx.EnumAction = GAAction.Successful1110;
 							gAMessageEx.Labels = dictionary;
-							GA instance = GA.GetInstance();
-							instance.SendMessageToGA(gAMessageEx);
+							GA.GetInstance().SendMessageToGA(gAMessageEx);
 							break;
 						}
 						}
@@ -485,8 +456,7 @@ namespace ReiBoot.ViewModels.FixiOS
 					GAMessageEx gAMessageEx2 = new GAMessageEx();
 					gAMessageEx2.EnumAction = enumAction;
 					gAMessageEx2.Label = "";
-					GA instance2 = GA.GetInstance();
-					instance2.SendMessageToGA(gAMessageEx2);
+					GA.GetInstance().SendMessageToGA(gAMessageEx2);
 				}, null);
 			}
 		}
@@ -500,8 +470,7 @@ namespace ReiBoot.ViewModels.FixiOS
 					// types the guide opens with nothing reported.
 					GuideHelper.GuidUnlocker();
 					Dictionary<string, string> dictionary = new Dictionary<string, string>();
-					ProductFunction productFunction = ProductFunctionHelper.CurFunctionType;
-					switch (productFunction)
+					switch (ProductFunctionHelper.CurFunctionType)
 					{
 					case ReiBoot.Enum.ProductFunction.PreventDataRecovery:
 					{
@@ -509,8 +478,7 @@ namespace ReiBoot.ViewModels.FixiOS
 						GAMessageEx gAMessageEx = new GAMessageEx();
 						gAMessageEx.EnumAction = GAAction.SuccessfulAnti;
 						gAMessageEx.Labels = dictionary;
-						GA instance = GA.GetInstance();
-						instance.SendMessageToGA(gAMessageEx);
+						GA.GetInstance().SendMessageToGA(gAMessageEx);
 						break;
 					}
 					case ReiBoot.Enum.ProductFunction.Error1110:
@@ -519,8 +487,7 @@ namespace ReiBoot.ViewModels.FixiOS
 						GAMessageEx gAMessageEx = new GAMessageEx();
 						gAMessageEx.EnumAction = GAAction.Successful1110;
 						gAMessageEx.Labels = dictionary;
-						GA instance = GA.GetInstance();
-						instance.SendMessageToGA(gAMessageEx);
+						GA.GetInstance().SendMessageToGA(gAMessageEx);
 						break;
 					}
 					}
@@ -542,14 +509,12 @@ namespace ReiBoot.ViewModels.FixiOS
 						enumAction = GAAction.RepairSuccessToUltData003;
 						Dictionary<string, string> dictionary = new Dictionary<string, string>();
 						dictionary.Add("Label0", "Enter_Repair");
-						string value = ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe";
-						dictionary.Add("Label1", value);
+						dictionary.Add("Label1", ParamesMgr.CurParames.IsDeepRepair ? "DeepRe" : "StandRe");
 						dictionary.Add("Label2", "ios Data Recovery");
 						GAMessageEx gAMessageEx = new GAMessageEx();
 						gAMessageEx.EnumAction = GAAction.SuccessfulRepair;
 						gAMessageEx.Labels = dictionary;
-						GA instance = GA.GetInstance();
-						instance.SendMessageToGA(gAMessageEx);
+						GA.GetInstance().SendMessageToGA(gAMessageEx);
 					}
 					else
 					{
@@ -558,8 +523,7 @@ namespace ReiBoot.ViewModels.FixiOS
 					GAMessageEx gAMessageEx2 = new GAMessageEx();
 					gAMessageEx2.EnumAction = enumAction;
 					gAMessageEx2.Label = "";
-					GA instance2 = GA.GetInstance();
-					instance2.SendMessageToGA(gAMessageEx2);
+					GA.GetInstance().SendMessageToGA(gAMessageEx2);
 				}, null);
 			}
 		}
@@ -586,8 +550,7 @@ namespace ReiBoot.ViewModels.FixiOS
 			// FailType is decided in priority order. A pending app update wins over any error
 			// code. Next come deep repair or ResetDevice. Then the standard error codes are
 			// checked, and anything unmatched becomes StandarUnknow.
-			bool flag = MenuCommands.HasNewVersion();
-			if (flag)
+			if (MenuCommands.HasNewVersion())
 			{
 				FailType = ReiBoot.Enum.RepairFailType.VersionBelow;
 			}

@@ -461,11 +461,11 @@ namespace ReiBoot.ViewModels.FixiOS {
         protected void StartExtractor(string ipsw, string dir)
         {
             GA.GetInstance().SendMessageToGA(new GAMessageEx() { EnumAction = GAAction.FirmwareUnpakage, Label = "" });
-            ExtractorManager path = new ExtractorManager(ipsw);
-            path.StartExtractEvent += new EventHandler<EventArgs>(OnExtractorBegin);
-            path.ExtractingProgressEvent += new EventHandler<ExtractorProgressChangedEventArgs>(OnExtractorProgress);
-            path.ExtractionFinishedEvent += new EventHandler<EventArgs>(OnExtractorFinished);
-            path.StartExtract(dir);
+            ExtractorManager extractorManager = new ExtractorManager(ipsw);
+            extractorManager.StartExtractEvent += new EventHandler<EventArgs>(OnExtractorBegin);
+            extractorManager.ExtractingProgressEvent += new EventHandler<ExtractorProgressChangedEventArgs>(OnExtractorProgress);
+            extractorManager.ExtractionFinishedEvent += new EventHandler<EventArgs>(OnExtractorFinished);
+            extractorManager.StartExtract(dir);
         }
 
         /// <summary>
@@ -569,12 +569,12 @@ namespace ReiBoot.ViewModels.FixiOS {
             disk = string.Empty;
             extraSpace = 0;
 
-            string sda = System.Environment.GetFolderPath(System.Environment.SpecialFolder.System);
+            string systemFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.System);
             // Only the first character of each path is compared, so this is a drive letter match.
-            if (string.Equals(sda[0].ToString(), folder[0].ToString(), StringComparison.InvariantCultureIgnoreCase)) {
-                long freeSpace = DiskHelper.GetSpecifyDirectoryFreeSpace(sda);
+            if (string.Equals(systemFolder[0].ToString(), folder[0].ToString(), StringComparison.InvariantCultureIgnoreCase)) {
+                long freeSpace = DiskHelper.GetSpecifyDirectoryFreeSpace(systemFolder);
                 if (freeSpace < firmwareSize * 2) {
-                    disk = Path.GetPathRoot(sda);
+                    disk = Path.GetPathRoot(systemFolder);
                     extraSpace = firmwareSize * 2 - freeSpace;
                     return false;
                 }
@@ -594,17 +594,17 @@ namespace ReiBoot.ViewModels.FixiOS {
         {
             // The span is split into 50 steps; for 5 s each step sleeps 100 ms and adds a fiftieth
             // of the gap to 99.
-            double second = spanTime.TotalMilliseconds / 50.0;
-            double timespan = 0.0;
-            double one = (99 - beginValue) / 50.0;
+            double stepMilliseconds = spanTime.TotalMilliseconds / 50.0;
+            double elapsedMilliseconds = 0.0;
+            double stepIncrement = (99 - beginValue) / 50.0;
             // The loop condition is <=, so it runs 51 times and the bar can pass 99 slightly; the
             // Progress setter caps at 100.
-            while (timespan <= spanTime.TotalMilliseconds)
+            while (elapsedMilliseconds <= spanTime.TotalMilliseconds)
             {
-                beginValue += one;
+                beginValue += stepIncrement;
                 Progress = beginValue;
-                System.Threading.Thread.Sleep(Convert.ToInt32(second));
-                timespan += second;
+                System.Threading.Thread.Sleep(Convert.ToInt32(stepMilliseconds));
+                elapsedMilliseconds += stepMilliseconds;
             }
         }
 
@@ -828,7 +828,7 @@ namespace ReiBoot.ViewModels.FixiOS {
                     if (DeviceManager.Instance.CurrentDevice != null && (DeviceManager.Instance.CurrentDevice.DeviceType.ToLower().Contains("iphone 16") || DeviceManager.Instance.CurrentDevice.DeviceType.ToLower().Contains("iphone 15 pro") || DeviceManager.Instance.CurrentDevice.DeviceType.ToLower().Contains("iphone 15 pro max"))) {
                         // The bar value is captured here; any later change within 20 one-second
                         // ticks counts as the reinstall working.
-                        double currentprocess = Progress;
+                        double progressBeforeReinstall = Progress;
                         new iTunesRepairManager().ReinstallKis();
                         _dfuCheckDriveTimer.AutoReset = true;
                         _dfuCheckDriveTimer.Start();
@@ -836,7 +836,7 @@ namespace ReiBoot.ViewModels.FixiOS {
                         // shared, so a repeat adds a second handler to it.
                         _dfuCheckDriveTimer.Elapsed += (t, r) => {
                             tickCount++;
-                            if(currentprocess!=Progress) {
+                            if(progressBeforeReinstall!=Progress) {
                                 LogHelper.WriteLog("ReinstallKis:success");
                                 _dfuStuckTimer?.Stop();
                                 _dfuCheckDriveTimer?.Stop();

@@ -353,40 +353,40 @@ namespace ReiBoot.ViewModels.MacRepair
         /// </summary>
         protected void UpdateResultTitle()
         {
-            string sinkKey = string.Empty;
+            string titleKey = string.Empty;
             switch (ProductFunctionHelper.CurFunctionType)
             {
                 case ProductFunction.RepairSystem:
                 case ProductFunction.RepairMac:
                     if (IsDeepRepair)
                     {
-                        sinkKey = ((!RepairSuccess) ? "Deep_Repair_Failed" : "Deep_Repair_Completed");
+                        titleKey = ((!RepairSuccess) ? "Deep_Repair_Failed" : "Deep_Repair_Completed");
                     }
                     else
                     {
-                        sinkKey = ((!RepairSuccess) ? "Standard_Repair_Failed" : "Standard_Repair_Completed");
+                        titleKey = ((!RepairSuccess) ? "Standard_Repair_Failed" : "Standard_Repair_Completed");
                     }
 
                     break;
 
                 case ProductFunction.ResetDevice:
                 case ProductFunction.MacResetDevice:
-                    sinkKey = ((!RepairSuccess) ? "Reset_System_Failed" : "Reset_Completed");
+                    titleKey = ((!RepairSuccess) ? "Reset_System_Failed" : "Reset_Completed");
                     break;
 
                 case ProductFunction.iOSUpgrade:
                 case ProductFunction.MacUpgrade:
-                    sinkKey = ((!RepairSuccess) ? "Upgrade_failed" : "Upgraded_successfully");
+                    titleKey = ((!RepairSuccess) ? "Upgrade_failed" : "Upgraded_successfully");
                     break;
 
                 case ProductFunction.iOSDowngrade:
                 case ProductFunction.MacDowngrade:
-                    sinkKey = ((!RepairSuccess) ? "Downgrade_failed" : "Downgraded_successfully");
+                    titleKey = ((!RepairSuccess) ? "Downgrade_failed" : "Downgraded_successfully");
                     break;
             }
-            if (!string.IsNullOrEmpty(sinkKey))
+            if (!string.IsNullOrEmpty(titleKey))
             {
-                ResultTitle = AppService.Component.Components.LanSer.GetString(sinkKey);
+                ResultTitle = AppService.Component.Components.LanSer.GetString(titleKey);
             }
         }
     }
