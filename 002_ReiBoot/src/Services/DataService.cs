@@ -113,7 +113,7 @@ namespace ReiBoot.Services
            else
             {
                 ResourceDictionary res = new ResourceDictionary { Source = new Uri("Languages/DefaultLanguage.xaml", UriKind.Relative) };
-                foreach (Object key in defaultRes.Keys)
+                foreach (Object key in defaultRes.Keys.Cast<Object>().ToList())
                 {
                     defaultRes[key] = res[key];
                 }
