@@ -392,7 +392,7 @@ namespace ReiBoot.Services
                request = (HttpWebRequest.Create(configUrl)) as HttpWebRequest;
            }
            else
-               request = (HttpWebRequest.Create("http://www.peldabex.com/downloads/reiboot960.exe")) as HttpWebRequest;
+               request = (HttpWebRequest.Create("https://www.peldabex.com/downloads/reiboot960.exe")) as HttpWebRequest;
 
 
            
