@@ -876,7 +876,7 @@ namespace ReiBoot.ViewModels.FixiOS {
             DisplayEstimated = false;
 
             if (!OSVersionHelper.ISSupportOSVersion()) {
-                CustomMessageDialog.ShowMessage<OkMessageDialog>(">>?? lena, 不支持的系统", MainAssemblyHelper.Instance.Title, MessageBoxImage.Asterisk, Application.Current.MainWindow);
+                Execute.OnUIThread(() => CustomMessageDialog.ShowMessage<OkMessageDialog>(">>?? lena, 不支持的系统", MainAssemblyHelper.Instance.Title, MessageBoxImage.Asterisk, Application.Current.MainWindow));
                 return;
             }
 
